@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class RacingLineTriggerAI : MonoBehaviour
+{
+	public RacingLineTrigger racingLineTrigger;
+	
+	void OnTriggerEnter(Collider other)
+	{
+		int randomIndex = Random.Range(0, racingLineTrigger.routes.Count);
+		
+		if(Debug.isDebugBuild)
+		{
+			Debug.Log(other.name + " SELECTED ROUTE " + racingLineTrigger.routes[randomIndex].racingLine.name);
+		}
+		other.SendMessage("SwitchRacingLine", racingLineTrigger.routes[randomIndex].racingLine);
+	}
+}
