@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine.Resources (Unity engine): loads text assets from the `Resources` folders that the host names.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		private static readonly string[] _cTextExtensions = { ".txt", ".xml", ".json", ".bytes", ".csv" };
+
+		// the folders searched, in order; by default the Resources folder copied beside the program
+		internal static readonly List<string> _folders = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
+
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			foreach (string folder in _folders)
+			{
+				foreach (string extension in _cTextExtensions)
+				{
+					string file = Path.Combine(folder, path + extension);
+					if (File.Exists(file) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+					{
+						return new TextAsset(Path.GetFileName(path), File.ReadAllText(file));
+					}
+				}
+			}
+			return null;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			AsyncOperation operation = new AsyncOperation();
+			operation._isDone = true;
+			return operation;
+		}
+	}
+}

@@ -1,0 +1,303 @@
+// Stand-in for UnityEngine.Transform (Unity engine): the position, rotation and scale tree, with real maths.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		#region -variables
+		private Vector3 _localPosition = Vector3.zero;
+		private Quaternion _localRotation = Quaternion.identity;
+		private Vector3 _localScale = new Vector3(1.0f, 1.0f, 1.0f);
+		private Transform _parent;
+		internal readonly List<Transform> _children = new List<Transform>();
+		#endregion
+
+		#region -local pose
+		public Vector3 localPosition
+		{
+			get { return _localPosition; }
+			set { _localPosition = value; }
+		}
+
+		public Quaternion localRotation
+		{
+			get { return _localRotation; }
+			set { _localRotation = value; }
+		}
+
+		public Vector3 localScale
+		{
+			get { return _localScale; }
+			set { _localScale = value; }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return _localRotation.eulerAngles; }
+			set { _localRotation = Quaternion.Euler(value.x, value.y, value.z); }
+		}
+		#endregion
+
+		#region -world pose
+		public Vector3 position
+		{
+			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
+			set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+			set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
+		}
+
+		public Vector3 forward
+		{
+			get { return rotation * Vector3.forward; }
+			set { rotation = Quaternion.LookRotation(value, Vector3.up); }
+		}
+
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
+		}
+
+		public Vector3 lossyScale
+		{
+			get
+			{
+				Vector3 s = _localScale;
+				for (Transform p = _parent; p != null; p = p._parent)
+				{
+					s = new Vector3(s.x * p._localScale.x, s.y * p._localScale.y, s.z * p._localScale.z);
+				}
+				return s;
+			}
+		}
+		#endregion
+
+		#region -conversions
+		public Vector3 TransformPoint(Vector3 point)
+		{
+			Vector3 scaled = new Vector3(point.x * _localScale.x, point.y * _localScale.y, point.z * _localScale.z);
+			Vector3 p = _localRotation * scaled + _localPosition;
+			return _parent == null ? p : _parent.TransformPoint(p);
+		}
+
+		public Vector3 TransformPoint(float x, float y, float z)
+		{
+			return TransformPoint(new Vector3(x, y, z));
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 point)
+		{
+			Vector3 p = _parent == null ? point : _parent.InverseTransformPoint(point);
+			p = Quaternion.Inverse(_localRotation) * (p - _localPosition);
+			return new Vector3(Divide(p.x, _localScale.x), Divide(p.y, _localScale.y), Divide(p.z, _localScale.z));
+		}
+
+		public Vector3 TransformDirection(Vector3 direction)
+		{
+			return rotation * direction;
+		}
+
+		public Vector3 InverseTransformDirection(Vector3 direction)
+		{
+			return Quaternion.Inverse(rotation) * direction;
+		}
+
+		private static float Divide(float a, float b)
+		{
+			return b == 0.0f ? 0.0f : a / b;
+		}
+		#endregion
+
+		#region -rotation
+		public void Rotate(Vector3 eulerAngles)
+		{
+			Rotate(eulerAngles, Space.Self);
+		}
+
+		public void Rotate(Vector3 eulerAngles, Space relativeTo)
+		{
+			Quaternion r = Quaternion.Euler(eulerAngles.x, eulerAngles.y, eulerAngles.z);
+			if (relativeTo == Space.Self)
+			{
+				_localRotation = _localRotation * r;
+			}
+			else
+			{
+				rotation = r * rotation;
+			}
+		}
+
+		public void Rotate(float xAngle, float yAngle, float zAngle)
+		{
+			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+		}
+
+		public void Rotate(Vector3 axis, float angle)
+		{
+			Rotate(axis, angle, Space.Self);
+		}
+
+		public void Rotate(Vector3 axis, float angle, Space relativeTo)
+		{
+			if (relativeTo == Space.Self)
+			{
+				_localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
+			}
+			else
+			{
+				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+			}
+		}
+
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+
+		public void RotateAround(Vector3 axis, float angle)
+		{
+			// the obsolete form: the angle is in radians, about the transform's own position
+			rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation;
+		}
+
+		public void LookAt(Transform target)
+		{
+			LookAt(target.position, Vector3.up);
+		}
+
+		public void LookAt(Transform target, Vector3 worldUp)
+		{
+			LookAt(target.position, worldUp);
+		}
+
+		public void LookAt(Vector3 worldPosition)
+		{
+			LookAt(worldPosition, Vector3.up);
+		}
+
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 d = worldPosition - position;
+			if (d.sqrMagnitude > 0.0f)
+			{
+				rotation = Quaternion.LookRotation(d, worldUp);
+			}
+		}
+		#endregion
+
+		#region -hierarchy
+		public Transform parent
+		{
+			get { return _parent; }
+			set { SetParent(value, true); }
+		}
+
+		internal void SetParent(Transform newParent, bool worldPositionStays)
+		{
+			if (newParent == _parent)
+			{
+				return;
+			}
+			Vector3 p = position;
+			Quaternion r = rotation;
+			bool wasActive = gameObject.activeInHierarchy;
+			bool wasRoot = _parent == null;
+			if (_parent != null)
+			{
+				_parent._children.Remove(this);
+			}
+			_parent = newParent;
+			if (_parent != null)
+			{
+				_parent._children.Add(this);
+			}
+			if (worldPositionStays)
+			{
+				position = p;
+				rotation = r;
+			}
+			UnityHost.ParentChanged(gameObject, wasRoot, wasActive);
+		}
+
+		public Transform root
+		{
+			get { return _parent == null ? this : _parent.root; }
+		}
+
+		public int childCount
+		{
+			get { return _children.Count; }
+		}
+
+		public Transform GetChild(int index)
+		{
+			return _children[index];
+		}
+
+		public Transform Find(string name)
+		{
+			Transform current = this;
+			foreach (string part in name.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform child in current._children)
+				{
+					if (child.gameObject.name == part)
+					{
+						next = child;
+						break;
+					}
+				}
+				if (next == null)
+				{
+					return null;
+				}
+				current = next;
+			}
+			return current;
+		}
+
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; t != null; t = t._parent)
+			{
+				if (t == parent)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return _children.ToArray().GetEnumerator();
+		}
+		#endregion
+	}
+
+	public enum Space
+	{
+		World = 0,
+		Self = 1
+	}
+}

@@ -1,0 +1,104 @@
+// Stand-in for UnityEngine.Color (Unity engine): an RGBA colour of floats in 0..1, with Unity's maths.
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color(float r, float g, float b, float a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		#region Constants
+
+		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+		public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+		public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
+		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
+		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+
+		#endregion
+
+		#region Maths
+
+		// t is clamped to 0..1.
+		public static Color Lerp(Color a, Color b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+		}
+
+		public static Color operator +(Color a, Color b)
+		{
+			return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
+		}
+
+		public static Color operator *(Color a, float d)
+		{
+			return new Color(a.r * d, a.g * d, a.b * d, a.a * d);
+		}
+
+		public static Color operator *(float d, Color a)
+		{
+			return new Color(a.r * d, a.g * d, a.b * d, a.a * d);
+		}
+
+		public static Color operator /(Color a, float d)
+		{
+			return new Color(a.r / d, a.g / d, a.b / d, a.a / d);
+		}
+
+		// Approximate, as in Unity (compared as a Vector4): equal when closer than 1e-5.
+		public static bool operator ==(Color lhs, Color rhs)
+		{
+			float dr = lhs.r - rhs.r;
+			float dg = lhs.g - rhs.g;
+			float db = lhs.b - rhs.b;
+			float da = lhs.a - rhs.a;
+			return dr * dr + dg * dg + db * db + da * da < Vector3.kEpsilon * Vector3.kEpsilon;
+		}
+
+		public static bool operator !=(Color lhs, Color rhs)
+		{
+			return !(lhs == rhs);
+		}
+
+		#endregion
+
+		#region Object
+
+		public override bool Equals(object other)
+		{
+			if (!(other is Color))
+			{
+				return false;
+			}
+			Color c = (Color)other;
+			return r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
+		}
+
+		public override int GetHashCode()
+		{
+			return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+		}
+
+		#endregion
+	}
+}
