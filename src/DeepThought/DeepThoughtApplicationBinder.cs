@@ -5,6 +5,14 @@ namespace DeepThought
 	// Registers the neuron types of the application; games override BindApplicationNeurons and call the base first.
 	public class DeepThoughtApplicationBinder : MonoBehaviour
 	{
+		#region Internal Methods
+		// DeepThoughtBehaviour calls this as it wakes, before it builds the application tree.
+		internal void Bind()
+		{
+			BindApplicationNeurons();
+		}
+		#endregion
+
 		#region Protected Methods
 		protected virtual void BindApplicationNeurons()
 		{
@@ -12,6 +20,10 @@ namespace DeepThought
 			NeuronFactoryStore.add<Neuron>("Neuron");
 			NeuronFactoryStore.add<Neuron>("node");
 			NeuronFactoryStore.add<Relay>("relay");
+			NeuronFactoryStore.add<XMLLoader>("XMLLoader");
+			NeuronFactoryStore.add<DeepThoughtRoot>("DeepThoughtRoot");
+			NeuronFactoryStore.add<TrackingFacade>("TrackingFacade");
+			NeuronFactoryStore.add<FlowFacade>("FlowFacade");
 		}
 		#endregion
 	}

@@ -2,9 +2,15 @@ using UnityEngine;
 
 namespace DeepThought
 {
-	// The framework's MonoBehaviour on the DeepThought GameObject; the boot comes with a later issue.
+	// The framework's MonoBehaviour on the DeepThought GameObject. As it wakes it has the binder register the neuron types,
+	// builds the application tree from its XML (root DeepThoughtRoot; XMLLoaders load under the root) and sends initialise
+	// down it; each frame it ticks the relays.
 	public class DeepThoughtBehaviour : MonoBehaviour
 	{
+		#region Public Variables
+		public string _applicationXml = "Application";
+		#endregion
+
 		#region Delegates
 		public delegate void ReturnFunction();
 		#endregion
@@ -12,6 +18,8 @@ namespace DeepThought
 		#region Private Variables
 		private static DeepThoughtBehaviour _instance = null;
 		private float _totalFadeAlpha = 0f;
+		private DeepThoughtRoot _root = null;
+		private Neuron _tickMessage = null;
 		#endregion
 
 		#region Properties
@@ -36,6 +44,26 @@ namespace DeepThought
 				Debug.LogWarning("DeepThoughtBehaviour::Awake - a second instance on '" + gameObject.name + "'");
 			}
 			_instance = this;
+
+			DeepThoughtApplicationBinder binder = GetComponent<DeepThoughtApplicationBinder>();
+			if (binder != null)
+			{
+				binder.Bind();
+			}
+			BuildApplication();
+		}
+
+		protected virtual void Update()
+		{
+			if (_root == null)
+			{
+				return;
+			}
+			if (_tickMessage == null || !_tickMessage.Alive)
+			{
+				_tickMessage = Extensions.CreateMessage(Neuron.TICK_STRING, "down");
+			}
+			_root.GetTickRelayList().message(_tickMessage);
 		}
 
 		protected virtual void OnDestroy()
@@ -44,6 +72,35 @@ namespace DeepThought
 			{
 				_instance = null;
 			}
+		}
+		#endregion
+
+		#region Private Methods
+		private void BuildApplication()
+		{
+			TextAsset xml = Resources.Load(_applicationXml) as TextAsset;
+			if (xml == null)
+			{
+				Debug.LogError("DeepThoughtBehaviour::BuildApplication - the application XML '" + _applicationXml + "' is not in Resources");
+				return;
+			}
+
+			_root = Neuron.generate(xml.text, null) as DeepThoughtRoot;
+			if (_root == null)
+			{
+				Debug.LogError("DeepThoughtBehaviour::BuildApplication - the application XML's root is not a DeepThoughtRoot");
+				return;
+			}
+			foreach (Neuron child in _root)
+			{
+				XMLLoader loader = child as XMLLoader;
+				if (loader != null)
+				{
+					loader.LoadUnder(_root);
+				}
+			}
+			Debug.Log("DeepThoughtBehaviour::BuildApplication - application tree built, " + _root.numChildren + " nodes under the root; sending " + Neuron.INITIALISE_STRING);
+			_root.message(Extensions.CreateMessage(Neuron.INITIALISE_STRING, "down"));
 		}
 		#endregion
 	}

@@ -861,7 +861,7 @@ public class GameDataFacade :  Neuron
 			return false;
 		}
 
-		if(who >= GlobalDefines.CHARACTERS.kMAX)
+		if(who >= GlobalDefines.CHARACTERS.NUM_CHARACTERS)
 		{
 			return false;
 		}
@@ -923,7 +923,7 @@ public class GameDataFacade :  Neuron
 			return failValue;
 		}
 		
-		if(who >= GlobalDefines.CHARACTERS.kMAX)
+		if(who >= GlobalDefines.CHARACTERS.NUM_CHARACTERS)
 		{
 			return failValue;
 		}

@@ -75,7 +75,8 @@ public class GlobalDefines
         RAVEN_FIRST                 = 16,
         RAVEN_RAWZOM                = 16,
         RAVEN_LAST                  = 16,
-        NUM_CHARACTERS              = 17
+        NUM_CHARACTERS              = 17,
+        SPEEDOR1                    = -1	// named only by VehicleEngine's boost rule: no character is it
     }
 	
 	

@@ -495,7 +495,7 @@ public class AchievementsFacade : Neuron
                         }
                     }
                 }
-                achievement.ReEvaluateRequirements(fromSaveData: true);
+                achievement.ReEvaluateRequirements(fromSave: true);
             }
         }
         Debug.Log("Merged Achievement Save Data");

@@ -26,7 +26,7 @@ public class AchievementUI : Neuron
 			OnAchievementUpdate(messageItem);
 			break;
 		
-		case GameConstants.INITIALISE_STRING:
+		case Neuron.INITIALISE_STRING:
 			Initialise();
 			break;
 		}

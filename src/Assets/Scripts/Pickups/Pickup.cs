@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// A stud or chi pickup on the track.
+public class Pickup : MonoBehaviour
+{
+}
