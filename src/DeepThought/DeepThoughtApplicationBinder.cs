@@ -24,6 +24,14 @@ namespace DeepThought
 			NeuronFactoryStore.add<DeepThoughtRoot>("DeepThoughtRoot");
 			NeuronFactoryStore.add<TrackingFacade>("TrackingFacade");
 			NeuronFactoryStore.add<FlowFacade>("FlowFacade");
+			NeuronFactoryStore.add<StatisticsFacade>("StatisticsFacade");
+			NeuronFactoryStore.add<AchievementsFacade>("AchievementsFacade");
+			NeuronFactoryStore.add<UserAccountFacade>("UserAccountFacade");
+			NeuronFactoryStore.add<LEGOIDFacade>("LEGOIDFacade");
+			NeuronFactoryStore.add<LUFConfig>("LUFConfig");
+			NeuronFactoryStore.add<GUIRenderFacade>("GUIRenderFacade");
+			NeuronFactoryStore.add<GUILayoutFacade>("GUILayoutFacade");
+			GUILayoutFacade.StaticInitialise();
 		}
 		#endregion
 	}

@@ -1,10 +1,11 @@
+using System.Collections;
 using UnityEngine;
 
 namespace DeepThought
 {
 	// The framework's MonoBehaviour on the DeepThought GameObject. As it wakes it has the binder register the neuron types,
 	// builds the application tree from its XML (root DeepThoughtRoot; XMLLoaders load under the root) and sends initialise
-	// down it; each frame it ticks the relays.
+	// down it; a frame later it initialises the scene (GameSceneInitialise); each frame it ticks the relays.
 	public class DeepThoughtBehaviour : MonoBehaviour
 	{
 		#region Public Variables
@@ -51,6 +52,17 @@ namespace DeepThought
 				binder.Bind();
 			}
 			BuildApplication();
+		}
+
+		// the screens make their docks in their Start, so the scene is initialised a frame after the boot
+		protected virtual IEnumerator Start()
+		{
+			yield return null;
+			GameSceneInitialise scene = GetComponent<GameSceneInitialise>();
+			if (scene != null)
+			{
+				scene.Initialise();
+			}
 		}
 
 		protected virtual void Update()

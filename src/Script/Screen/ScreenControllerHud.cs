@@ -134,9 +134,9 @@ public class ScreenControllerHud : ScreenController
             chiNumber.textid = _chiDisplay.ToString();
         }
 
-        if(VehicleRipController.Instance != null)
+        if(VehicleRipCordController.Instance != null)
         {
-            VehicleRipController.Instance.initialise();
+            VehicleRipCordController.Instance.initialise();
         }
 
         if(VehicleRipCordController.Instance != null)

@@ -17,7 +17,7 @@ namespace LUFAPI.net.stateservice
 		{
 			Code = code;
 			GameObject go = new GameObject();
-			request = go.AddComponent("UnityUrlRequest") as UnityUrlRequest;
+			request = go.AddComponent<PlainUrlRequest>();
 			request.Url = ValidateCode.ServiceUrl + code;
 			request.IsEncrypted = false;
 			request.CallSuccess += new StateServiceEvent(this.ResponseSuccess);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources (Unity engine): loads text assets from the `Resources` folders that the host names.
+// Stand-in for UnityEngine.Resources (Unity engine): loads text assets, and views as prefabs (see ViewLoader), from the `Resources` folders that the host names.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +10,9 @@ namespace UnityEngine
 		private static readonly string[] _cTextExtensions = { ".txt", ".xml", ".json", ".bytes", ".csv" };
 
 		// the folders searched, in order; by default the Resources folder copied beside the program
+		// a view is loaded once, as Unity keeps a prefab loaded
+		private static readonly Dictionary<string, Object> _views = new Dictionary<string, Object>();
+
 		internal static readonly List<string> _folders = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
 
 		public static Object Load(string path)
@@ -19,8 +22,20 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object view;
+			if (_views.TryGetValue(path, out view) && view)
+			{
+				return view;
+			}
 			foreach (string folder in _folders)
 			{
+				string viewFile = Path.Combine(folder, path + ".view");
+				if (File.Exists(viewFile) && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
+				{
+					view = ViewLoader.Load(Path.GetFileName(path), File.ReadAllText(viewFile));
+					_views[path] = view;
+					return view;
+				}
 				foreach (string extension in _cTextExtensions)
 				{
 					string file = Path.Combine(folder, path + extension);

@@ -59,7 +59,7 @@ public class VehicleCamera : MonoBehaviour
 
     private void SetCurrentCamera(BaseCamera.eCameraType eCamera, bool force = false)
     {
-        if (eCamera >= 0 && eCamera < BaseCamera.eCameraType.MAX)
+        if (eCamera >= 0 && eCamera < BaseCamera.eCameraType.NUM_CAMS)
         {
             _currentCameraType = eCamera;
             // Versions used for updating camera objects.
@@ -182,7 +182,7 @@ public class VehicleCamera : MonoBehaviour
     
     public void SwitchCamera(int camera, bool force = false)
     {
-        if (camera >= 0 && camera < (int)BaseCamera.eCameraType.MAX)
+        if (camera >= 0 && camera < (int)BaseCamera.eCameraType.NUM_CAMS)
             SwitchCamera((BaseCamera.eCameraType)camera, force);
     }
     

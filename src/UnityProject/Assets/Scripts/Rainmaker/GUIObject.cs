@@ -162,7 +162,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
 
     public string texturePackImage
     {
-        get { return _monoObject.texturePack.GetNames()[_monoObject.texturePackIndex]; }
+        get { return _monoObject.texturePack.GetNames()[(int)_monoObject.texturePackIndex]; }
         set
         {
             int index = 0;
@@ -183,7 +183,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
 
     public string texturePackImageAlpha
     {
-        get { return _monoObject.texturePackAlpha.GetNames()[_monoObject.texturePackIndexAlpha]; }
+        get { return _monoObject.texturePackAlpha.GetNames()[(int)_monoObject.texturePackIndexAlpha]; }
         set
         {
             int index = 0;

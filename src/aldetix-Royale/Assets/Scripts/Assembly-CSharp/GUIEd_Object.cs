@@ -471,7 +471,7 @@ public class GUIEd_Object : MonoBehaviour {
 
 		transform.position = Vector3.zero;
 		GUIObjectImageData.FullRefreshMode = true;
-		_object.Refresh( refreshImages: true );
+		_object.Refresh( true );
 		GUIObjectImageData.FullRefreshMode = false;
 	}
 

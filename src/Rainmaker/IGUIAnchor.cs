@@ -1,0 +1,4 @@
+// The anchoring of a GUI object, as GUIObject.anchor hands it out.
+public interface IGUIAnchor
+{
+}

@@ -1,0 +1,6 @@
+// Where the origin of a normalised screen rect is: top left or bottom left.
+public enum ScreenSpace
+{
+	TLOrigin,
+	BLOrigin
+}

@@ -1,0 +1,229 @@
+using System;
+using System.IO;
+using DeepThought;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// The GUI through GUILayoutFacade: screens are GameObjects with a GUIEd_Screen, a controller and GUIEd_Objects on
+	// their children, as a prefab holds them; the tree is built and ticked as the boot does it.
+	[Collection("UnityHost")]
+	public class GuiTests
+	{
+		#region Test Scripts
+		// A screen's controller that records what the GUI tells it.
+		public class RecordingScreenController : ScreenController
+		{
+			public int activations;
+			public int deactivations;
+			public string[] locationInfo;
+			public int presses;
+			public int releases;
+
+			protected override void OnScreenActivatedInherited()
+			{
+				activations++;
+			}
+
+			protected override void OnScreenDeactivatedInherited()
+			{
+				deactivations++;
+			}
+
+			protected override void OnInitialiseInherited()
+			{
+			}
+
+			protected override void OnUpdateInherited()
+			{
+			}
+
+			protected override void OnLocationChangeInherited(string[] info)
+			{
+				locationInfo = info;
+			}
+
+			private void OnStartPressed()
+			{
+				presses++;
+			}
+
+			private void OnStartReleased()
+			{
+				releases++;
+			}
+		}
+
+		// Ticks the relays each frame, as DeepThoughtBehaviour does.
+		public class RelayTicker : MonoBehaviour
+		{
+			public Neuron relays;
+
+			private void Update()
+			{
+				relays.message(Extensions.CreateMessage(Neuron.TICK_STRING, "down"));
+			}
+		}
+		#endregion
+
+		#region Private Variables
+		private const string APPLICATION_XML = "<DeepThoughtRoot name=\"Root\"><node name=\"tickRelays\" relay=\"tick\"/><GUIRenderFacade name=\"GUIRenderFacade\"/>"
+			+ "<GUILayoutFacade name=\"GUILayoutFacade\"><node name=\"fonts\"/><node name=\"root\"/></GUILayoutFacade></DeepThoughtRoot>";
+
+		private GUILayoutFacade _layout;
+		#endregion
+
+		public GuiTests()
+		{
+			UnityHost.Reset();
+			UnityHost.SetScreenSize(1024, 768);
+			UnityHost.AddResourceFolder(FindResources());
+			Screen.fullScreen = false;
+			GUILayoutFacade.IS_LOW_MEMORY_MODE = false;
+
+			NeuronFactoryStore.add<Neuron>("default");
+			NeuronFactoryStore.add<Neuron>("Neuron");
+			NeuronFactoryStore.add<Neuron>("node");
+			NeuronFactoryStore.add<Relay>("relay");
+			NeuronFactoryStore.add<DeepThoughtRoot>("DeepThoughtRoot");
+			NeuronFactoryStore.add<GUIRenderFacade>("GUIRenderFacade");
+			NeuronFactoryStore.add<GUILayoutFacade>("GUILayoutFacade");
+			GUILayoutFacade.StaticInitialise();
+
+			DeepThoughtRoot root = (DeepThoughtRoot)Neuron.generate(APPLICATION_XML, null);
+			root.message(Extensions.CreateMessage(Neuron.INITIALISE_STRING, "down"));
+			_layout = (GUILayoutFacade)root.getChild("GUILayoutFacade");
+
+			new GameObject("DeepThought").AddComponent<RelayTicker>().relays = root.GetTickRelayList();
+		}
+
+		[Fact]
+		public void FlowChangeShowsTheNamedScreenAndHidesTheOther()
+		{
+			RecordingScreenController intro = MakeScreen("Intro");
+			RecordingScreenController levelSelect = MakeScreen("LevelSelect");
+			UnityHost.RunFrame();
+			Assert.False(intro.gameObject.activeSelf);
+			Assert.False(levelSelect.gameObject.activeSelf);
+
+			ChangeLocation("", "Intro", "Intro");
+			ChangeLocation("Intro", "LevelSelect", "LevelSelect");
+
+			Assert.True(levelSelect.gameObject.activeSelf);
+			Assert.True(_layout.GetDock("LevelSelect").active);
+			Assert.Equal(1, levelSelect.activations);
+			Assert.Equal(new string[] { "Intro", "LevelSelect" }, levelSelect.locationInfo);
+			Assert.False(intro.gameObject.activeSelf);
+			Assert.False(_layout.GetDock("Intro").active);
+			Assert.Equal(1, intro.activations);
+			Assert.Equal(1, intro.deactivations);
+		}
+
+		[Fact]
+		public void ClickOnAButtonCallsItsHandlerOnTheScreen()
+		{
+			RecordingScreenController intro = MakeScreen("Intro");
+			GUIEd_Object start = AddElement(intro.gameObject, "startBtn", 100f, 200f, 150f, 50f);
+			start.onPressEvents = new GUIEd_Event[] { new GUIEd_Event { method = "OnStartPressed" } };
+			start.onReleaseEvents = new GUIEd_Event[] { new GUIEd_Event { method = "OnStartReleased" } };
+			UnityHost.RunFrame();
+			ChangeLocation("", "Intro", "Intro");
+
+			Click(new Vector2(90f, 225f));
+			Assert.Equal(0, intro.presses + intro.releases);
+
+			Rect bounds = start._object.screenBounds;
+			UnityHost.SetMousePosition(new Vector3(bounds.center.x, Screen.height - bounds.center.y, 0f));
+			UnityHost.SetButton("mouse 0", true);
+			UnityHost.RunFrame();
+			Assert.Equal(1, intro.presses);
+			Assert.Equal(0, intro.releases);
+			UnityHost.SetButton("mouse 0", false);
+			UnityHost.RunFrame();
+			Assert.Equal(1, intro.releases);
+		}
+
+		[Fact]
+		public void ALabelShowsItsLocalisedString()
+		{
+			RecordingScreenController endRace = MakeScreen("EndOfRace");
+			GUIEd_Object panel = AddElement(endRace.gameObject, "panel", 0f, 0f, 1f, 1f);
+			panel.widthunit = MeasurementUnit.Percent;
+			panel.heightunit = MeasurementUnit.Percent;
+			GUIEd_Object result = AddElement(panel.gameObject, "result", 10f, 10f, 200f, 40f);
+			result.textid = "WIN";
+			UnityHost.RunFrame();
+			ChangeLocation("", "EndOfRace", "EndOfRace");
+
+			GUIObject label = _layout.GetDock("EndOfRace").tryGetNeuron("panel/result") as GUIObject;
+			Assert.Same(endRace.GetComponent<GUIEd_Screen>().GetGUIObject("panel/result")._object, label);
+			Assert.Equal("You win!", label.textData.GetLocalisedText());
+			Assert.Equal("You win!".Length, label.textLength);
+
+			label.guiText = "1:02.50";
+			UnityHost.RunFrame();
+			Assert.Equal("1:02.50", label.textData.GetLocalisedText());
+			Assert.Equal("1:02.50".Length, label.textLength);
+		}
+
+		#region Helpers
+		private static RecordingScreenController MakeScreen(string location)
+		{
+			return new GameObject(location).AddComponent<RecordingScreenController>();
+		}
+
+		private static GUIEd_Object AddElement(GameObject parent, string name, float x, float y, float width, float height)
+		{
+			GameObject element = new GameObject(name);
+			element.transform.parent = parent.transform;
+			GUIEd_Object editorObject = element.AddComponent<GUIEd_Object>();
+			editorObject.xoffset = x;
+			editorObject.yoffset = y;
+			editorObject.width = width;
+			editorObject.height = height;
+			return editorObject;
+		}
+
+		// As FlowFacade tells its location change targets.
+		private void ChangeLocation(string previous, string current, string link)
+		{
+			Neuron messageItem = Extensions.CreateMessage("onLocationChange", null);
+			messageItem.addChild("previousLocation", previous);
+			messageItem.addChild("currentLocation", current);
+			messageItem.addChild("link", link);
+			_layout.message(messageItem);
+			UnityHost.RunFrame();
+		}
+
+		// layoutPoint: pixels from the top left, as screen bounds are; the mouse counts from the bottom left.
+		private static void Click(Vector2 layoutPoint)
+		{
+			UnityHost.SetMousePosition(new Vector3(layoutPoint.x, Screen.height - layoutPoint.y, 0f));
+			UnityHost.SetButton("mouse 0", true);
+			UnityHost.RunFrame();
+			UnityHost.SetButton("mouse 0", false);
+			UnityHost.RunFrame();
+		}
+
+		// The Resources folder beside the tests (the game's data files are copied there), else src/Assets/Resources above them.
+		private static string FindResources()
+		{
+			string beside = Path.Combine(AppContext.BaseDirectory, "Resources");
+			if (File.Exists(Path.Combine(beside, "Strings.xml")))
+			{
+				return beside;
+			}
+			for (DirectoryInfo directory = new DirectoryInfo(AppContext.BaseDirectory); directory != null; directory = directory.Parent)
+			{
+				string candidate = Path.Combine(directory.FullName, "src", "Assets", "Resources");
+				if (File.Exists(Path.Combine(candidate, "Strings.xml")))
+				{
+					return candidate;
+				}
+			}
+			return beside;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using DeepThought;
+using LUFAPI.net.stateservice;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// The network jobs against the services' stand-in (stubs/ServiceStandIn): sign-in and the online save, the local save when
+	// nobody is signed in, friends, and code validation. The service settings point at the stand-in.
+	[Collection("UnityHost")]
+	public class NetworkTests : IDisposable
+	{
+		#region Setup
+		private const string _cTitleSaveKey = "networkTestSave";
+		private static readonly TimeSpan _cReplyTime = TimeSpan.FromSeconds(10);
+
+		private readonly ServiceStandIn _server = new ServiceStandIn();
+		private readonly List<string> _log = new List<string>();
+		private readonly FlowFacade _flow;
+		private readonly SaveDataFacade _saveData;
+
+		public NetworkTests()
+		{
+			_server.Start();
+			UnityHost.Reset();
+			UnityHost.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), "NetworkTests-" + Guid.NewGuid().ToString("N") + ".txt");
+			UnityHost.LogWritten += OnLog;
+			SaveDataFacade.TITLE_SAVE_KEY = _cTitleSaveKey;
+
+			NeuronFactoryStore.add<Neuron>("Neuron");
+			NeuronFactoryStore.add<Neuron>("node");
+			NeuronFactoryStore.add<DeepThoughtRoot>("DeepThoughtRoot");
+			NeuronFactoryStore.add<FlowFacade>("FlowFacade");
+			NeuronFactoryStore.add<SaveDataFacade>("SaveDataFacade");
+			NeuronFactoryStore.add<UserAccountFacade>("UserAccountFacade");
+			NeuronFactoryStore.add<LEGOIDFacade>("LEGOIDFacade");
+			NeuronFactoryStore.add<LUFConfig>("LUFConfig");
+			NeuronFactoryStore.add<ChimaUserAccountFacade>("ChimaUserAccountFacade");
+			NeuronFactoryStore.add<ChimaFriendshipFacade>("ChimaFriendshipFacade");
+
+			Neuron root = Neuron.generate(
+				"<DeepThoughtRoot name=\"Root\">" +
+				"<FlowFacade name=\"FlowFacade\"><node name=\"links\" Intro=\"Intro\" Login=\"Login\"/></FlowFacade>" +
+				"<UserAccountFacade name=\"UserAccountFacade\"/>" +
+				"<LEGOIDFacade name=\"LEGOIDFacade\">" +
+				"<LUFConfig name=\"UserAccountFacade\" url=\"" + _server.StateUrl + "\" call=\"form\" encryption=\"XOR\" key=\"" + _server.StateKey +
+				"\" iv_ID=\"chima2012\" Xml_RootName=\"StateService\" checkSignIn=\"signin/check\" loadState=\"state/load\"/>" +
+				"<LUFConfig name=\"ChimaFriendshipFacade\" url=\"" + _server.FriendsUrl + "\" call=\"body\" encryption=\"AES\" key=\"" + _server.FriendsKey +
+				"\" iv_ID=\"" + _server.FriendsIv + "\" Xml_RootName=\"Friends\">" +
+				"<node name=\"getFriendshipList\" value=\"friendship/list\" response=\"JSON\"/>" +
+				"<node name=\"requestFriendship\" value=\"friendship/request\" response=\"JSON\"/>" +
+				"</LUFConfig></LEGOIDFacade>" +
+				"<SaveDataFacade name=\"SaveDataFacade\"/>" +
+				"<ChimaUserAccountFacade name=\"ChimaUserAccountFacade\"/>" +
+				"<ChimaFriendshipFacade name=\"ChimaFriendshipFacade\"/>" +
+				"</DeepThoughtRoot>", null);
+			root.message(Extensions.CreateMessage(Neuron.INITIALISE_STRING, "down"));
+			_flow = Facades<FlowFacade>.Instance;
+			_saveData = Facades<SaveDataFacade>.Instance;
+			ApplicationSettings.CODE_VALIDATION_URL = ValidateCode.ServiceUrl = _server.CodeValidationUrl;
+		}
+
+		public void Dispose()
+		{
+			UnityHost.LogWritten -= OnLog;
+			UnityHost.Reset();
+			_server.Dispose();
+			File.Delete(UnityHost.PlayerPrefsFile);
+		}
+
+		private void OnLog(string text, LogType type)
+		{
+			lock (_log)
+			{
+				_log.Add(text);
+			}
+		}
+
+		private string Logged(string start)
+		{
+			lock (_log)
+			{
+				return _log.FindLast(line => line.StartsWith(start));
+			}
+		}
+
+		// runs frames while the replies come over the network, for as long as a reply may take
+		private static bool RunUntil(Func<bool> condition)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!UnityHost.RunUntil(condition, 1))
+			{
+				if (watch.Elapsed > _cReplyTime)
+				{
+					return false;
+				}
+				Thread.Sleep(2);
+			}
+			return true;
+		}
+
+		// the player's session, as the page signs it in
+		private void UseSession(string userToken, string legoId)
+		{
+			PlayerPrefs.SetString("LEGOID_SessionToken", userToken);
+			if (legoId != null)
+			{
+				_server.SignIn(userToken, legoId);
+			}
+		}
+		#endregion
+
+		[Fact]
+		public void SignedInUsersOnlineSaveLoadsAndSyncs()
+		{
+			UseSession("token-alice", "Alice");
+			_server.SaveState("Alice", "<node name=\"gameDataSaved\"><node name=\"STUD_POINTS\" value=\"500\"/></node>");
+			_flow.FollowLink("Intro");
+
+			_flow.FollowLink("Login");
+
+			Assert.True(RunUntil(() => _flow.CurrentLocation == "Intro"), "the Login screen was not left");
+			Assert.True(Facades<UserAccountFacade>.Instance.isSignedIn);
+			Assert.True(Facades<ChimaUserAccountFacade>.Instance.isSignedIn);
+			Assert.Equal("500", _saveData.getText("gameDataSaved/STUD_POINTS"));
+		}
+
+		[Fact]
+		public void UserNotSignedInGoesBackAndLoadsTheLocalSave()
+		{
+			UseSession("token-nobody", null);
+			PlayerPrefs.SetString(_cTitleSaveKey, "<node name=\"gameDataSaved\"><node name=\"STUD_POINTS\" value=\"1234\"/></node>");
+			_flow.FollowLink("Intro");
+
+			_flow.FollowLink("Login");
+
+			Assert.True(RunUntil(() => _saveData.getText("gameDataSaved/STUD_POINTS") != null), "the local save was not loaded");
+			Assert.Equal("Intro", _flow.CurrentLocation);
+			Assert.False(Facades<UserAccountFacade>.Instance.isSignedIn);
+			Assert.True(Facades<UserAccountFacade>.Instance.isOnline);
+			Assert.Equal("1234", _saveData.getText("gameDataSaved/STUD_POINTS"));
+		}
+
+		[Fact]
+		public void FriendsListIsRequestedAndItsReplyParsed()
+		{
+			UseSession("token-alice", "Alice");
+			_server.SignIn("token-bob", "Bob");
+			_server.SignIn("token-carol", "Carol");
+			_server.RequestFriendship("Bob", "Alice");
+			_server.RequestFriendship("Alice", "Bob");
+			_server.RequestFriendship("Carol", "Alice");
+			GameObject screen = new GameObject("Friends");
+			screen.AddComponent<FriendsScreen>();
+
+			screen.SendMessage("OnScreenActivated");
+
+			const string listed = "Chima Friendship facade got friendship list. Data: ";
+			Assert.True(RunUntil(() => Logged(listed) != null), "no friends list came back");
+			Assert.Contains("<Neuron name=\"Status\" value=\"0\" />", Logged(listed));
+			Assert.Contains("<Neuron name=\"friends\"><Neuron name=\"0\" value=\"Bob\" /></Neuron>", Logged(listed));
+			Assert.Contains("<Neuron name=\"requests\"><Neuron name=\"0\" value=\"Carol\" /></Neuron>", Logged(listed));
+		}
+
+		[Fact]
+		public void AddingAFriendByLegoIdSendsTheRequestAndReadsStatus()
+		{
+			UseSession("token-alice", "Alice");
+			_server.SignIn("token-bob", "Bob");
+
+			Facades<UserAccountFacade>.Instance.AddFriend("Bob");
+
+			Assert.True(RunUntil(() => Logged("Friend successfully requested") != null), "the request got no success status");
+			Assert.Equal(new string[] { "Alice" }, _server.FriendRequestsTo("Bob"));
+
+			Facades<UserAccountFacade>.Instance.AddFriend("Bob");
+
+			Assert.True(RunUntil(() => Logged("Friend request failed") != null), "the repeated request got no failure status");
+			Assert.Contains("Bob has been asked already", Logged("Friend request failed"));
+		}
+
+		[Fact]
+		public void CodeIsValidatedFromTheReply()
+		{
+			_server.AddCode("CHIMA-2012");
+			ValidateCode valid = new ValidateCode("CHIMA-2012");
+			ValidateCode unknown = new ValidateCode("NOT-A-CODE");
+			int answered = 0;
+			valid.setListeners(eData => ++answered, eData => Assert.Fail("the valid code's call failed"));
+			unknown.setListeners(eData => ++answered, eData => Assert.Fail("the unknown code's call failed"));
+
+			valid.execute();
+			unknown.execute();
+
+			Assert.True(RunUntil(() => answered == 2), "the validation replies did not come");
+			Assert.Equal(1, valid.ValidationResult);
+			Assert.Equal(0, unknown.ValidationResult);
+		}
+	}
+}
