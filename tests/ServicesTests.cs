@@ -24,7 +24,7 @@ namespace Tests
 
 		private static GameDataFacade BootGameData(string prefsFile = null)
 		{
-			TestHost.Boot<ServicesBinder>(prefsFile);
+			TestHost.Boot(prefsFile);
 			return Facades<GameDataFacade>.Instance;
 		}
 

@@ -9,18 +9,8 @@ using Xunit;
 
 namespace Tests
 {
-	// Registers what GameApplicationBinder registers of the services, until that binder joins the build.
-	public class ServicesBinder : DeepThoughtApplicationBinder
-	{
-		protected override void BindApplicationNeurons()
-		{
-			base.BindApplicationNeurons();
-			NeuronFactoryStore.add<SaveDataFacade>("SaveDataFacade");
-			NeuronFactoryStore.add<GameDataFacade>("GameDataFacade");
-		}
-	}
-
-	// Plays the host's part: an empty scene, a fresh PlayerPrefs file, then the DeepThought object waking as the boot scene loads.
+	// Plays the host's part: an empty scene and a fresh PlayerPrefs file, then the DeepThought object waking as the boot scene
+	// loads (Boot), or the whole boot scene of the example (BootGame).
 	public static class TestHost
 	{
 		public static string NewPrefsFile()
@@ -28,19 +18,29 @@ namespace Tests
 			return Path.Combine(Path.GetTempPath(), "chima-prefs-" + Guid.NewGuid().ToString("N") + ".txt");
 		}
 
-		public static GameObject Boot<TBinder>(string prefsFile = null) where TBinder : DeepThoughtApplicationBinder
+		private static void Fresh(string prefsFile)
 		{
 			UnityHost.Reset();
 			UnityHost.PlayerPrefsFile = prefsFile ?? NewPrefsFile();
 			GlobalInGameData.ResetGameData();
 			SaveDataFacade.TITLE_SAVE_KEY = "chima2012";
+		}
 
+		public static GameObject Boot(string prefsFile = null)
+		{
+			Fresh(prefsFile);
 			GameObject deepThought = new GameObject("DeepThought");
 			deepThought.SetActive(false);
-			deepThought.AddComponent<TBinder>();
 			deepThought.AddComponent<DeepThoughtBehaviour>();
+			deepThought.AddComponent<GameApplicationBinder>();
 			deepThought.SetActive(true);
 			return deepThought;
+		}
+
+		public static GameObject BootGame(string prefsFile = null)
+		{
+			Fresh(prefsFile);
+			return BootScene.Build();
 		}
 	}
 }

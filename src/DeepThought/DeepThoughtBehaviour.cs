@@ -103,6 +103,7 @@ namespace DeepThought
 				Debug.LogError("DeepThoughtBehaviour::BuildApplication - the application XML's root is not a DeepThoughtRoot");
 				return;
 			}
+			string built = string.Empty;
 			foreach (Neuron child in _root)
 			{
 				XMLLoader loader = child as XMLLoader;
@@ -111,7 +112,11 @@ namespace DeepThought
 					loader.LoadUnder(_root);
 				}
 			}
-			Debug.Log("DeepThoughtBehaviour::BuildApplication - application tree built, " + _root.numChildren + " nodes under the root; sending " + Neuron.INITIALISE_STRING);
+			foreach (Neuron child in _root)
+			{
+				built += " " + child.getName();
+			}
+			Debug.Log("DeepThoughtBehaviour::BuildApplication - application tree built:" + built + "; sending " + Neuron.INITIALISE_STRING);
 			_root.message(Extensions.CreateMessage(Neuron.INITIALISE_STRING, "down"));
 		}
 		#endregion

@@ -146,7 +146,7 @@ namespace UnityEngine
 				}
 				return copy;
 			}
-			if (type.IsSerializable && !(value is Delegate) && !(value is IDictionary))
+			if ((type.Attributes & TypeAttributes.Serializable) != 0 && !(value is Delegate) && !(value is IDictionary))
 			{
 				object copy = RuntimeHelpers.GetUninitializedObject(type);
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)

@@ -9,6 +9,8 @@
 //                                             "x y z" for a Vector3, "x y" for a Vector2, "r g b a" for a Color
 //         <field name="f" ref="a/b"/>         the object at that path under the view's root object ("" is the root itself);
 //                                             a field of a Component type gets that object's component of the field's type
+//         <field name="f" asset="Name"/>      an asset (AudioClip, Texture, AnimationClip, ...) of the field's type with that
+//                                             name: art and sound are blank placeholders here
 //         <field name="f">                    an array or a List: one <item> for each element, each with value=, ref= or fields;
 //           <item ref="a/c"/>                 a [Serializable] class (the field, or an item): its own nested <field>s
 //         </field>
@@ -106,6 +108,13 @@ namespace UnityEngine
 					return null;
 				}
 				return type.IsAssignableFrom(typeof(GameObject)) ? (object)found.gameObject : found.gameObject.GetComponent(type);
+			}
+			string asset = (string)element.Attribute("asset");
+			if (asset != null)
+			{
+				Object placeholder = (Object)Activator.CreateInstance(type, true);
+				placeholder.name = asset;
+				return placeholder;
 			}
 			string value = (string)element.Attribute("value");
 			if (value != null)

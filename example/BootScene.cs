@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using DeepThought;
+using UnityEngine;
+
+// The boot scene that Unity would load, built by the host: the DeepThought object, the SoundManager object and the screens.
+public static class BootScene
+{
+	public static GameObject Build()
+	{
+		GameObject deepThought = new GameObject("DeepThought");
+		deepThought.SetActive(false);
+		deepThought.AddComponent<DeepThoughtBehaviour>();
+		deepThought.AddComponent<GameApplicationBinder>();
+		deepThought.AddComponent<GameSceneInitialise>();
+		deepThought.AddComponent<FlowLoader>();
+		deepThought.AddComponent<ExternalMessageHandler>();
+		deepThought.SetActive(true);
+
+		UnityEngine.Object.Instantiate(Resources.Load("SoundManager"));
+		foreach (string view in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "*.view"))
+		{
+			string name = Path.GetFileNameWithoutExtension(view);
+			if (name != "SoundManager")
+			{
+				UnityEngine.Object.Instantiate(Resources.Load(name));
+			}
+		}
+		return deepThought;
+	}
+
+	public static bool ScreenShows(string location)
+	{
+		GUILayoutFacade layout = Facades<GUILayoutFacade>.Instance;
+		GUIScreenDock dock = layout == null ? null : layout.GetDock(location);
+		return dock != null && dock.active && dock.MonoScreen.gameObject.activeInHierarchy;
+	}
+}
