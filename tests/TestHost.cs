@@ -23,6 +23,7 @@ namespace Tests
 			UnityHost.Reset();
 			UnityHost.PlayerPrefsFile = prefsFile ?? NewPrefsFile();
 			GlobalInGameData.ResetGameData();
+			GlobalInGameData._firstTimePLay = true;
 			SaveDataFacade.TITLE_SAVE_KEY = "chima2012";
 		}
 
@@ -41,6 +42,24 @@ namespace Tests
 		{
 			Fresh(prefsFile);
 			return BootScene.Build();
+		}
+
+		// follows a link as the game does, and runs frames until its screen shows
+		public static void GoTo(string link, string location)
+		{
+			Facades<FlowFacade>.Instance.FollowLink(link);
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows(location), 300), location + " did not show");
+		}
+
+		// a click at the element's centre, as a player's: press for a frame, then release
+		public static void Click(GUIEd_Object element)
+		{
+			Rect bounds = element._object.screenBounds;
+			UnityHost.SetMousePosition(new Vector3(bounds.center.x, Screen.height - bounds.center.y, 0.0f));
+			UnityHost.SetButton("mouse 0", true);
+			UnityHost.RunFrame();
+			UnityHost.SetButton("mouse 0", false);
+			UnityHost.RunFrame();
 		}
 	}
 }
