@@ -23,7 +23,7 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object view;
-			if (_views.TryGetValue(path, out view) && view)
+			if (_views.TryGetValue(path, out view) && view && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
 			{
 				return view;
 			}

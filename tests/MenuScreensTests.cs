@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// The menu screens' jobs, each from the boot, driven by clicks or the flow as a player would.
+	public class MenuScreensTests
+	{
+		private static GameObject BootToIntro()
+		{
+			GameObject deepThought = TestHost.BootGame();
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			return deepThought;
+		}
+
+		private static GUIEd_Screen ScreenAt(string location)
+		{
+			return Facades<GUILayoutFacade>.Instance.GetDock(location).MonoScreen;
+		}
+
+		private static string Shown(GUIEd_Object element)
+		{
+			return element._object.textData.GetLocalisedText();
+		}
+
+		[Fact]
+		public void DialogConfirmsAndGoesBack()
+		{
+			BootToIntro();
+			TestHost.GoTo("SAFE_SIGN_IN", "Dialog");
+			GUIEd_Screen dialog = ScreenAt("Dialog");
+			Assert.Equal("SAFE_SIGN_IN_TITLE", Shown(dialog.GetGUIObject("title")));
+			Assert.Equal("SAFE_SIGN_IN_MESSAGE", Shown(dialog.GetGUIObject("message")));
+
+			TestHost.Click(dialog.GetGUIObject("confirmButton"));
+			Assert.Equal("Intro", Facades<FlowFacade>.Instance.CurrentLocation);
+			Assert.True(BootScene.ScreenShows("Intro"));
+			Assert.False(BootScene.ScreenShows("Dialog"));
+		}
+
+		[Fact]
+		public void CoolHomePaysAnIncentiveOnce()
+		{
+			BootToIntro();
+			TestHost.GoTo("CoolStuff_Home", "CoolStuff_Home");
+			GUIEd_Screen home = ScreenAt("CoolStuff_Home");
+			GUIEd_Object news = home.GetGUIObject("button2");
+			Assert.Equal("10,000", Shown(home.GetGUIObject("button2/incentiveLabel")));
+
+			TestHost.Click(news);
+			Assert.Equal(10000, Facades<GameDataFacade>.Instance.GetStudsValue());
+			Assert.Equal("10,000", Shown(home.GetGUIObject("navBtnsHolder/studsTotal/label")));
+			Assert.False(home.GetGUIObject("button2/incentiveLabel").isActive);
+
+			TestHost.GoTo("Intro", "Intro");
+			TestHost.GoTo("CoolStuff_Home", "CoolStuff_Home");
+			Assert.False(home.GetGUIObject("button2/incentiveImage").isActive);
+			TestHost.Click(news);
+			Assert.Equal(10000, Facades<GameDataFacade>.Instance.GetStudsValue());
+		}
+
+		[Fact]
+		public void CoolBioPagesThroughTheBios()
+		{
+			BootToIntro();
+			TestHost.Click(ScreenAt("Intro").GetGUIObject("coolStuffButton"));
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("CoolStuff_Bio"), 300));
+			GUIEd_Screen bios = ScreenAt("CoolStuff_Bio");
+			Assert.Equal("Laval", Shown(bios.GetGUIObject("name")));
+			Assert.Equal("1/4", Shown(bios.GetGUIObject("page")));
+
+			TestHost.Click(bios.GetGUIObject("rightButton"));
+			Assert.Equal("Cragger", Shown(bios.GetGUIObject("name")));
+			Assert.Equal("BIO_CRAGGER", Shown(bios.GetGUIObject("bio")));
+			Assert.True(bios.GetGUIObject("imageCragger").isVisible);
+			Assert.False(bios.GetGUIObject("imageLaval").isVisible);
+
+			TestHost.Click(bios.GetGUIObject("leftButton"));
+			TestHost.Click(bios.GetGUIObject("leftButton"));
+			Assert.Equal("Worriz", Shown(bios.GetGUIObject("name")));
+			Assert.Equal("4/4", Shown(bios.GetGUIObject("page")));
+		}
+
+		[Fact]
+		public void AchievementsListsEveryAchievementAndScrolls()
+		{
+			BootToIntro();
+			TestHost.GoTo("Achievements", "Achievements");
+			GUIEd_Screen list = ScreenAt("Achievements");
+			List<string> all = AchievementsFacade.GetInstance().AchievementLookup.Values.Select(a => a.NameId).ToList();
+			Assert.NotEmpty(all);
+			Assert.Equal(all[1], Shown(list.GetGUIObject("bar2/name")));
+			Assert.True(list.GetGUIObject("bar1/locked").isActive);
+
+			List<string> seen = new List<string>();
+			for (int i = 0; i < all.Count; i++)
+			{
+				seen.Add(Shown(list.GetGUIObject("bar1/name")));
+				TestHost.Click(list.GetGUIObject("downButton"));
+			}
+			Assert.Equal(all, seen);
+			Assert.Equal(all[0], Shown(list.GetGUIObject("bar1/name")));
+
+			TestHost.Click(list.GetGUIObject("upButton"));
+			Assert.Equal(all[all.Count - 1], Shown(list.GetGUIObject("bar1/name")));
+		}
+
+		[Fact]
+		public void CreditsAndLoginOpen()
+		{
+			GameObject deepThought = BootToIntro();
+			TestHost.GoTo("Credits", "Credits");
+
+			// the page tells the game that the player signed in
+			deepThought.SendMessage("UserSignedIn", 1);
+			Assert.True(BootScene.ScreenShows("Login"));
+			Assert.False(BootScene.ScreenShows("Credits"));
+		}
+	}
+}
