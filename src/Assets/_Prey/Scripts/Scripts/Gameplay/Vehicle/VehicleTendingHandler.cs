@@ -82,6 +82,13 @@ public class VehicleTendingHandler : MonoBehaviour
 		}
 	}
 
+	/// \brief a trigger has chosen the racing line to tend to from here
+	void SwitchRacingLine( BaseRacingLine racingLine )
+	{
+		RacingLineCreated( racingLine );
+		_currentRacingLine = racingLine;
+	}
+
 	private void _SelectNearestRacingLine()
 	{
 		int index = _racingLines.GetClosestRacingLineIndex( transform.position );
