@@ -1,0 +1,182 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class MenuTests
+	{
+		// the game starts and shows the Intro, with the routes up to unlockedRoutes won, with these stars, as a race end saves them
+		private static void BootWithRoutesWon(int unlockedRoutes, params int[] stars)
+		{
+			TestHost.BootGame();
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			GameDataFacade gameData = Facades<GameDataFacade>.Instance;
+			for (int route = 1; route <= unlockedRoutes; route++)
+			{
+				GlobalDefines._globalDummyValue.setNumber(1f);
+				gameData.ManageSavedRouteData(true, GameDataFacade.DATA_PARAM.UNLOCKED, ref GlobalDefines._globalDummyValue, route);
+				GlobalDefines._globalDummyValue.setNumber(stars[route - 1]);
+				gameData.ManageSavedRouteData(true, GameDataFacade.DATA_PARAM.STARS_EARNED, ref GlobalDefines._globalDummyValue, route);
+			}
+		}
+
+		private static GUIEd_Screen Screen(string location)
+		{
+			return Facades<GUILayoutFacade>.Instance.GetDock(location).MonoScreen;
+		}
+
+		[Fact]
+		public void SplashShowsItsPagesInTurnThenTheIntro()
+		{
+			TestHost.BootGame();
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("copyrightInfo"), 30));
+			GUIEd_Screen splash = Screen("copyrightInfo");
+			GUIObject logo = splash.GetGUIObject("legoLogo")._object;
+			GUIObject copyright = splash.GetGUIObject("copyright")._object;
+			Assert.Equal(1f, logo.alphaInShader);
+			Assert.Equal(0f, copyright.alphaInShader);
+
+			Assert.True(UnityHost.RunUntil(() => copyright.alphaInShader == 1f, 300));
+			Assert.Equal(0f, logo.alphaInShader);
+			Assert.True(BootScene.ScreenShows("copyrightInfo"));
+
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 300));
+			Assert.Equal(0f, copyright.alphaInShader);
+		}
+
+		[Fact]
+		public void TournamentPicksAnUnlockedCupAndALockedOneStaysLocked()
+		{
+			BootWithRoutesWon(6, 3, 3, 2, 2, 1, 1);
+			TestHost.GoTo("TournamentSelect", "TournamentSelect");
+			GUIEd_Screen tournament = Screen("TournamentSelect");
+
+			Assert.False(tournament.GetGUIObject("lock2").isVisible);
+			Assert.True(tournament.GetGUIObject("lock3").isVisible);
+			Assert.Equal(0.1f, tournament.GetGUIObject("characters3")._object.uniformColor.r);
+
+			TestHost.Click(tournament.GetGUIObject("characters3"));
+			Assert.Equal("TournamentSelect", Facades<FlowFacade>.Instance.CurrentLocation);
+
+			TestHost.Click(tournament.GetGUIObject("characters2"));
+			Assert.True(BootScene.ScreenShows("LevelSelect"));
+			Assert.True(Screen("LevelSelect").GetGUIObject("map2").isVisible);
+			Assert.False(Screen("LevelSelect").GetGUIObject("map1").isVisible);
+		}
+
+		[Fact]
+		public void LevelSelectShowsTheSavedRoutesAndRacesThePickedOne()
+		{
+			BootWithRoutesWon(3, 3, 1, 0);
+			GlobalInGameData._firstTimePLay = false;
+			TestHost.Click(Screen("Intro").GetGUIObject("startButton"));
+			TestHost.Click(Screen("TournamentSelect").GetGUIObject("characters1"));
+			Assert.True(BootScene.ScreenShows("LevelSelect"));
+			GUIEd_Screen levelSelect = Screen("LevelSelect");
+
+			Assert.True(levelSelect.GetGUIObject("route1/starOn3").isVisible);
+			Assert.True(levelSelect.GetGUIObject("route2/starOn1").isVisible);
+			Assert.False(levelSelect.GetGUIObject("route2/starOn2").isVisible);
+			Assert.True(levelSelect.GetGUIObject("route2/starOff2").isVisible);
+			Assert.False(levelSelect.GetGUIObject("route3/lock").isVisible);
+			Assert.True(levelSelect.GetGUIObject("route4/lock").isVisible);
+			Assert.True(levelSelect.GetGUIObject("route3/highlight").isVisible);
+
+			TestHost.Click(levelSelect.GetGUIObject("route4"));
+			Assert.True(levelSelect.GetGUIObject("route3/highlight").isVisible);
+			TestHost.Click(levelSelect.GetGUIObject("route2"));
+			Assert.True(levelSelect.GetGUIObject("route2/highlight").isVisible);
+			Assert.False(levelSelect.GetGUIObject("route3/highlight").isVisible);
+
+			TestHost.Click(levelSelect.GetGUIObject("raceButton"));
+			Assert.True(BootScene.ScreenShows("Loading"));
+			Facades<GameDataFacade>.Instance.ManageGameData(false, GameDataFacade.DATA_PARAM.ROUTE, ref GlobalDefines._globalDummyValue);
+			Assert.Equal(2, (int)GlobalDefines._globalDummyValue.getNumber());
+		}
+
+		[Fact]
+		public void LoadingShowsATipAndTheNextOneNextTime()
+		{
+			TestHost.BootGame();
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			GUIEd_Screen loading = Screen("Loading");
+
+			TestHost.GoTo("Loading", "Loading");
+			UnityHost.RunFrames(5);
+			Assert.True(loading.GetGUIObject("tip1").isActive);
+			Assert.True(loading.GetGUIObject("tipText1").isActive);
+			Assert.False(loading.GetGUIObject("tip2").isActive);
+			Assert.True(loading.GetGUIObject("spinner").imagerot != 0f);
+
+			TestHost.GoTo("Intro", "Intro");
+			TestHost.GoTo("Loading", "Loading");
+			Assert.False(loading.GetGUIObject("tip1").isActive);
+			Assert.True(loading.GetGUIObject("tip2").isActive);
+			Assert.True(loading.GetGUIObject("tipText2").isActive);
+		}
+
+		[Fact]
+		public void TutorialsShowTheirHintAndGoBack()
+		{
+			TestHost.BootGame();
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			GUIEd_Screen tutorials = Screen("TutorialScreen_Mobile");
+
+			GlobalInGameData.ShowTutorialScreen(GlobalDefines.TUTORIALS.CHI);
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("TutorialScreen_Mobile"), 30));
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal("TUTORIAL_CHI", tutorials.GetGUIObject("title").textid);
+			Assert.True(tutorials.GetGUIObject("hintChi1").isActive);
+			Assert.False(tutorials.GetGUIObject("hintBoost1").isActive);
+			Assert.True(UnityHost.RunUntil(() => tutorials.GetGUIObject("hintChi2").isActive, 45));
+			Assert.False(tutorials.GetGUIObject("hintChi1").isActive);
+
+			TestHost.Click(tutorials.GetGUIObject("exitButton"));
+			UnityHost.RunFrame();
+			Assert.Equal("3", tutorials.GetGUIObject("count").textid);
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 120));
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void PauseStopsTimeAndReturnLetsItRun()
+		{
+			TestHost.BootGame();
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+
+			TestHost.GoTo("Pause", "Pause_Mobile");
+			float pausedAt = Time.time;
+			UnityHost.RunFrames(10);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(pausedAt, Time.time);
+
+			TestHost.Click(Screen("Pause_Mobile").GetGUIObject("returnButton"));
+			Assert.Equal("Game_Web", Facades<FlowFacade>.Instance.CurrentLocation);
+			Assert.Equal(1f, Time.timeScale);
+			UnityHost.RunFrame();
+			Assert.True(Time.time > pausedAt);
+		}
+
+		[Fact]
+		public void TheMuteButtonMutesTheSoundAndIsSaved()
+		{
+			string prefsFile = TestHost.NewPrefsFile();
+			TestHost.BootGame(prefsFile);
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			GUIEd_Screen intro = Screen("Intro");
+			UnityHost.RunFrame();
+			Assert.False(intro.GetGUIObject("navBtnsHolder/audioBtn").isActive);
+
+			TestHost.Click(intro.GetGUIObject("navBtnsHolder/audioBtnOff"));
+			Assert.True(SoundManager.Instance.Mute);
+			Assert.True(SoundManager.Instance.transform.Find("Music").GetComponent<AudioSource>().mute);
+			Assert.True(intro.GetGUIObject("navBtnsHolder/audioBtn").isActive);
+			Assert.False(intro.GetGUIObject("navBtnsHolder/audioBtnOff").isActive);
+
+			TestHost.BootGame(prefsFile);
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			Facades<GameDataFacade>.Instance.ManageGameData(false, GameDataFacade.DATA_PARAM.SOUND, ref GlobalDefines._globalDummyValue);
+			Assert.Equal(0, (int)GlobalDefines._globalDummyValue.getNumber());
+		}
+	}
+}
