@@ -20,10 +20,10 @@ public static class BootScene
 		UnityEngine.Object.Instantiate(Resources.Load("SoundManager"));
 		foreach (string view in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "*.view"))
 		{
-			string name = Path.GetFileNameWithoutExtension(view);
-			if (name != "SoundManager")
+			GameObject prefab = Resources.Load(Path.GetFileNameWithoutExtension(view)) as GameObject;
+			if (prefab.GetComponent<GUIEd_Screen>() != null)
 			{
-				UnityEngine.Object.Instantiate(Resources.Load(name));
+				UnityEngine.Object.Instantiate(prefab);
 			}
 		}
 		return deepThought;

@@ -166,7 +166,7 @@ namespace Tests
 		[InlineData(GlobalDefines.CHALLENGES.SLALOM_GATES, 3, 2, "perfectGates")]
 		public void AChallengeAwardsChiByWhatThePlayerHits(GlobalDefines.CHALLENGES type, int hits, int chi, string perfectStat)
 		{
-			TestHost.Boot<ServicesBinder>();
+			TestHost.Boot();
 			bool slalom = type == GlobalDefines.CHALLENGES.SLALOM_GATES;
 			GameObject root = new GameObject("Challenge");
 			root.SetActive(false);
@@ -204,7 +204,7 @@ namespace Tests
 		[Fact]
 		public void TheAiSteersForTheRacingLineWhileASwapTriggerHasItOn()
 		{
-			TestHost.Boot<ServicesBinder>();
+			TestHost.Boot();
 			Func<float, BaseRacingLine> straight = x => Line(false, new Vector3(x, 0f, 0f), new Vector3(x, 0f, 50f), new Vector3(x, 0f, 100f), new Vector3(x, 0f, 150f));
 			straight(-10f);	// the main line, which the vehicle tends to first
 			BaseRacingLine branch = straight(0f);
@@ -309,7 +309,7 @@ namespace Tests
 		[Fact]
 		public void TheDriverIsDressedFromTheSaveOrAsTheRoutesResident()
 		{
-			TestHost.Boot<ServicesBinder>();
+			TestHost.Boot();
 			GameDataFacade gameData = Facades<GameDataFacade>.Instance;
 			gameData.setValue("gameDataSaved/head", "NAME_CRAGGER");
 			gameData.setValue("gameDataSaved/torso", "NAME_ERIS");
@@ -342,7 +342,7 @@ namespace Tests
 		[Fact]
 		public void TheSceneToolsLoadScenesCullFogAndEndTheCutscene()
 		{
-			TestHost.Boot<ServicesBinder>();
+			TestHost.Boot();
 			List<string> scenesLoaded = new List<string>();
 			VehicleEngine vehicle = Vehicle<VehicleEngine>(Vector3.zero);
 			vehicle._pCanUpdate = false;
