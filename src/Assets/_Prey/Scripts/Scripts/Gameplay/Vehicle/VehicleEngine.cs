@@ -284,6 +284,12 @@ public class VehicleEngine : MonoBehaviour
 		_pCanUpdate = true;
 	}
 
+	// a checkpoint we cross hears of us, the finish's DuelController among them
+	void CrossedCheckpoint( CheckPoint.CheckpointCrossInfo info )
+	{
+		info._checkpoint.BroadcastMessage( "OnPlayerEnter", SendMessageOptions.DontRequireReceiver );
+	}
+
 	void OnDisable()
 	{
 	}

@@ -108,6 +108,12 @@ public class VehicleRipCordController : MonoBehaviour
 		_holdTimer = _cPulledHoldTime;
 		_SetProportion( 1.0f );
 	}
+
+	/// \brief the vehicle has crossed a rip point: the race's count down starts ( once the race is on, StartRace does nothing )
+	private void CrossedRipPoint( CheckPoint.CheckpointCrossInfo info )
+	{
+		GetComponent<VehicleEngine>().StartRace( ( (RipPoint)info._checkpoint )._countDownLength );
+	}
 	#endregion
 
 	#region update
@@ -189,6 +195,8 @@ public class VehicleRipCordController : MonoBehaviour
 		{
 			Facades<StatisticsFacade>.Instance.modifyStat( "game", "perfectRip", 1 );
 		}
+
+		GetComponent<VehicleEngine>().AddBoost_Rip( _ripPower );
 	}
 
 	private void _SetProportion( float proportion )

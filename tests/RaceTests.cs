@@ -1,0 +1,225 @@
+using System;
+using DeepThought;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// A race through the stand-in's frames: the vehicle on a straight racing line along +z, started by its rip cord.
+	public class RaceTests
+	{
+		#region Test Scripts
+		// a script on a checkpoint's object, as the finish's DuelController is
+		public class EntryRecorder : MonoBehaviour
+		{
+			public int entries;
+
+			private void OnPlayerEnter()
+			{
+				entries++;
+			}
+		}
+		#endregion
+
+		#region Private Variables
+		private VehicleEngine _engine;
+		private BoostController _boost;
+		#endregion
+
+		// the start: the vehicle on the grid, over the start's rip point (a stationary start holds the vehicle still, so it
+		// is put over it), which begins a one second count down
+		private void Grid()
+		{
+			RaceScene.Boot();
+			_engine = RaceScene.Vehicle(new Vector3(0.0f, 0.0f, -1.0f));
+			RaceScene.Line(new Vector3(0, 0, -50), new Vector3(0, 0, 0), new Vector3(0, 0, 100), new Vector3(0, 0, 200), new Vector3(0, 0, 300), new Vector3(0, 0, 400));
+			RaceScene.Across<RipPoint>("StartRipPoint", 0.0f)._countDownLength = 1.0f;
+			new GameObject("GameTimer").AddComponent<GameTimer>();
+			_boost = RaceScene.BoostButton();
+			UnityHost.RunFrame();
+			_engine.transform.position = new Vector3(0.0f, 0.0f, 1.0f);
+			UnityHost.RunFrame();
+		}
+
+		// the player pulls the cord on "go", with the HUD's boost button
+		private void Go()
+		{
+			Assert.True(UnityHost.RunUntil(() => GlobalInGameData._pRipCordProportion <= 0.05f, 60));
+			_boost.SendMessage("OnButtonPress");
+			UnityHost.RunFrame();
+			_boost.SendMessage("OnButtonRelease");
+		}
+
+		[Fact]
+		public void PullingTheRipCordOnGoStartsTheRaceAndItsTimer()
+		{
+			Grid();
+			UnityHost.RunFrames(15);
+			Assert.False(GlobalInGameData._pRaceStarted);
+			Assert.Equal(1.0f, _engine.transform.position.z);
+
+			Go();
+
+			Assert.True(GlobalInGameData._pRaceStarted);
+			Assert.True(_engine._pIsBoosting);
+			Assert.Equal(1.0f, Facades<StatisticsFacade>.Instance.getStatisticForCurrentPlayer("game", "perfectRip").StatValue);
+			UnityHost.RunFrames(75);
+			Assert.Equal(2.0f, GlobalInGameData._pRaceTime);
+			Assert.True(_engine.transform.position.z > 30.0f);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void TheVehicleDrivesUnderThrottleAndTurnsWithSteering()
+		{
+			Grid();
+			Go();
+			UnityHost.SetAxis("Vertical", 1.0f);
+			UnityHost.RunFrames(90);
+			Assert.InRange(_engine._pCurrentSpeed, _engine._bottomSpeed, _engine._topSpeedBoost);
+			Assert.True(_engine.transform.position.z > 60.0f);
+			Assert.Equal(0.0f, _engine.transform.forward.x, 3);
+
+			UnityHost.SetAxis("Horizontal", 1.0f);
+			UnityHost.RunFrames(30);
+			Assert.True(_engine._pMoveVector.x > 0.3f && _engine.transform.forward.x > 0.1f);
+			UnityHost.SetAxis("Horizontal", -1.0f);
+			UnityHost.RunFrames(75);
+			Assert.True(_engine._pMoveVector.x < -0.3f && _engine.transform.forward.x < -0.1f);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void BoostSpendsChiAndSpeedsTheVehicleUp()
+		{
+			Grid();
+			Go();
+			UnityHost.RunFrames(120);
+			float cruising = _engine._pCurrentSpeed;
+			Assert.False(_engine._pIsBoosting);
+			Assert.Equal(1, GlobalInGameData._pChiCurrent);
+
+			UnityHost.SetButton("Boost", true);
+			UnityHost.RunFrames(30);
+			UnityHost.SetButton("Boost", false);
+
+			Assert.Equal(0, GlobalInGameData._pChiCurrent);
+			Assert.True(_engine._pIsBoosting);
+			Assert.True(_engine._pCurrentSpeed > cruising + 5.0f);
+			UnityHost.SetButton("Boost", true);
+			UnityHost.RunFrame();
+			Assert.Equal(0, GlobalInGameData._pChiCurrent);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void CrossingACheckpointOrARipPointIsRegistered()
+		{
+			Grid();
+			EntryRecorder checkpoint = RaceScene.Across<CheckPoint>("CheckPoint", 40.0f).gameObject.AddComponent<EntryRecorder>();
+			UnityHost.RunFrames(6);
+
+			Assert.True(_engine._pRip._waitingForRip);
+			Assert.InRange(GlobalInGameData._pRipCordProportion, 0.5f, 0.9f);
+			Go();
+			Assert.True(UnityHost.RunUntil(() => _engine.transform.position.z > 60.0f, 150));
+
+			Assert.Equal(1, checkpoint.entries);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void ACollisionDropsStudsAndDeflectsTheVehicle()
+		{
+			Grid();
+			RaceScene.Box("Wall", "InvisibleWalls", new Vector3(3.5f, 1.0f, 200.0f), new Vector3(4.0f, 4.0f, 400.0f), false);
+			Go();
+			UnityHost.RunFrames(75);	// no studs are dropped for two seconds after a boost
+			GlobalInGameData._pStudsCurrent = 1500;	// picked up on the way
+			UnityHost.SetAxis("Horizontal", 1.0f);	// into the wall on the right
+
+			float intoWall = 0.0f;
+			for (int frame = 0; frame < 120 && GlobalInGameData._pStudsCurrent == 1500; ++frame)
+			{
+				intoWall = _engine._pMoveVector.x;
+				UnityHost.RunFrame();
+			}
+			Assert.InRange(GlobalInGameData._pStudsCurrent, 1, 1499);
+			Assert.True(_engine._pJustCollided);
+			Assert.True(_engine._pMoveVector.x < intoWall - 0.1f);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void TheCamerasFollowTheVehicle()
+		{
+			Grid();
+			RaceScene.Box("TopCameraVolume", "Default", new Vector3(0.0f, 0.0f, 150.0f), new Vector3(20.0f, 10.0f, 40.0f), true).AddComponent<CameraVolume>()._typeToChangeTo = BaseCamera.eCameraType.TOP;
+			Transform camera = _engine.GetComponentInChildren<Camera>().transform;
+			Go();
+			UnityHost.RunFrames(60);
+
+			Vector3 behind = _engine.transform.InverseTransformPoint(camera.position);
+			Assert.True(behind.z < -2.0f && behind.y > 1.0f);
+			Assert.True(Vector3.Dot(camera.forward, (_engine.transform.position - camera.position).normalized) > 0.9f);
+
+			Assert.True(UnityHost.RunUntil(() => _engine.transform.position.z > 140.0f, 150));
+			Assert.Equal(BaseCamera.eCameraType.TOP, _engine.GetComponentInChildren<VehicleCamera>().CurrentCameraType);
+			Assert.Equal(3.0f, (camera.position - _engine.transform.position).y, 3);
+			Assert.True(UnityHost.RunUntil(() => _engine.transform.position.z > 175.0f, 150));
+			Assert.Equal(BaseCamera.eCameraType.FIRST, _engine.GetComponentInChildren<VehicleCamera>().CurrentCameraType);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void ReachingTheFinishEndsTheRaceAndRecordsTheResult()
+		{
+			Grid();
+			CheckPoint finish = RaceScene.Across<CheckPoint>("Finish", 100.0f);
+			GameObject cutscene = new GameObject("WinCutscene");
+			cutscene.AddComponent<CutsceneHandler>();
+			DuelController duel = finish.gameObject.AddComponent<DuelController>();
+			duel._winCutscenePrefabs = duel._looseCutscenePrefabs = new[] { cutscene };
+			Go();
+
+			Assert.True(UnityHost.RunUntil(() => !GlobalInGameData._pRaceStarted, 300));
+			float raceTime = GlobalInGameData._pRaceTime;
+			Assert.False(_engine.gameObject.activeSelf);
+			Assert.Equal(1.0f, Facades<StatisticsFacade>.Instance.getStatisticForCurrentPlayer("game", "racesWon").StatValue);
+			UnityHost.RunFrames(80);
+			UnityHost.SetButton("space", true);
+			UnityHost.RunFrame();
+
+			Assert.Equal(raceTime, Facades<GameDataFacade>.Instance.getNumber("gameDataSaved/progression/routes/route1/bestTime"));
+			Assert.Equal("EndOfRace", Facades<FlowFacade>.Instance.CurrentLocation);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void SoundManagerPlaysAndMutesClipsByName()
+		{
+			RaceScene.Boot();
+			GameObject go = new GameObject("SoundManager");
+			go.SetActive(false);
+			SoundManager sound = go.AddComponent<SoundManager>();
+			sound.allSFXClips = new[] { new AudioClip("Veh_Rip_01", 1.0f), new AudioClip("Obj_Collision_01", 1.0f) };
+			sound.allMusic = new[] { new AudioClip("MusicVeh_EnterArena", 60.0f) };
+			go.SetActive(true);
+			Func<string, int> playing = name => Array.FindAll(go.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == name).Length;
+
+			sound.PlayOneShot3DSound("Veh_Rip_01", Vector3.zero);
+			sound.PlayOneShot3DSound("Veh_Rip_01", Vector3.zero);
+			sound.PlayOneShot3DSound("NoSuchClip", Vector3.zero);
+			sound.PlayMusic("MusicVeh_EnterArena");
+			Assert.Equal(2, playing("Veh_Rip_01"));
+			Assert.Equal("MusicVeh_EnterArena", sound.CurrentMusic);
+			UnityHost.RunFrames(31);
+			Assert.Equal(0, playing("Veh_Rip_01"));
+
+			sound.Mute = true;
+			Assert.All(go.GetComponentsInChildren<AudioSource>(), s => Assert.True(s.mute));
+			Assert.Equal(0.0f, Facades<GameDataFacade>.Instance.getNumber("gameDataSaved/sound"));
+			Assert.Empty(RaceScene.errors);
+		}
+	}
+}
