@@ -17,7 +17,7 @@ namespace Tests
 		// boots the services, as the game has them when a race loads, and keeps the errors and exceptions the scripts log
 		public static void Boot()
 		{
-			TestHost.Boot<ServicesBinder>();
+			TestHost.Boot();
 			errors.Clear();
 			UnityHost.LogWritten = (text, type) =>
 			{
