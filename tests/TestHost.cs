@@ -24,6 +24,8 @@ namespace Tests
 			UnityHost.PlayerPrefsFile = prefsFile ?? NewPrefsFile();
 			GlobalInGameData.ResetGameData();
 			GlobalInGameData._firstTimePLay = true;
+			GlobalInGameData._pCompletedStage = GlobalDefines._cInvalidInt;
+			GlobalInGameData.setTournamentNum(0);
 			SaveDataFacade.TITLE_SAVE_KEY = "chima2012";
 		}
 
