@@ -26,6 +26,7 @@ namespace Tests
 			GlobalInGameData._firstTimePLay = true;
 			GlobalInGameData._pCompletedStage = GlobalDefines._cInvalidInt;
 			GlobalInGameData._pRaceTime = 0.0f;
+			GlobalInGameData.setTournamentNum(0);
 			SaveDataFacade.TITLE_SAVE_KEY = "chima2012";
 		}
 
