@@ -160,23 +160,37 @@ namespace UnityEngine
 			Input._pressedThisFrame.Clear();
 		}
 
+		// the enabled components of the active objects, in scene order; inactive trees are passed over whole
 		private static List<T> Live<T>() where T : Component
 		{
 			List<T> found = new List<T>();
 			foreach (GameObject go in _scene.ToArray())
 			{
-				if (go.activeInHierarchy)
+				if (go.transform.parent == null)
 				{
-					foreach (Component c in go._components.ToArray())
-					{
-						if (c is T t && !c._destroyed && (!(c is Behaviour b) || b.enabled))
-						{
-							found.Add(t);
-						}
-					}
+					Collect(go, found);
 				}
 			}
 			return found;
+		}
+
+		private static void Collect<T>(GameObject go, List<T> found) where T : Component
+		{
+			if (!go._activeSelf || go._destroyed)
+			{
+				return;
+			}
+			foreach (Component c in go._components.ToArray())
+			{
+				if (c is T t && !c._destroyed && (!(c is Behaviour b) || b.enabled))
+				{
+					found.Add(t);
+				}
+			}
+			foreach (Transform child in go.transform._children.ToArray())
+			{
+				Collect(child.gameObject, found);
+			}
 		}
 
 		private static void CallAll(string message)
