@@ -51,28 +51,6 @@ namespace UnityEngine
 		#endregion
 
 		#region -get and set
-		public static int GetInt(string key, int defaultValue = 0)
-		{
-			string value = Get(key, _cInt);
-			return value != null ? int.Parse(value, CultureInfo.InvariantCulture) : defaultValue;
-		}
-
-		public static void SetInt(string key, int value)
-		{
-			Set(key, _cInt, value.ToString(CultureInfo.InvariantCulture));
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0.0f)
-		{
-			string value = Get(key, _cFloat);
-			return value != null ? float.Parse(value, CultureInfo.InvariantCulture) : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Set(key, _cFloat, value.ToString("R", CultureInfo.InvariantCulture));
-		}
-
 		public static string GetString(string key, string defaultValue = "")
 		{
 			return Get(key, _cString) ?? defaultValue;
@@ -101,16 +79,6 @@ namespace UnityEngine
 				{
 					Write();
 				}
-			}
-		}
-
-		public static void DeleteAll()
-		{
-			lock (_lock)
-			{
-				Load();
-				_values.Clear();
-				Write();
 			}
 		}
 
