@@ -12,11 +12,9 @@ namespace Tests
 {
 	// The network jobs against the services' stand-in (stubs/ServiceStandIn): sign-in and the online save, the local save when
 	// nobody is signed in, friends, and code validation. The service settings point at the stand-in.
-	[Collection("UnityHost")]
 	public class NetworkTests : IDisposable
 	{
 		#region Setup
-		private const string _cTitleSaveKey = "networkTestSave";
 		private static readonly TimeSpan _cReplyTime = TimeSpan.FromSeconds(10);
 
 		private readonly ServiceStandIn _server = new ServiceStandIn();
@@ -27,50 +25,20 @@ namespace Tests
 		public NetworkTests()
 		{
 			_server.Start();
-			UnityHost.Reset();
-			UnityHost.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), "NetworkTests-" + Guid.NewGuid().ToString("N") + ".txt");
+			TestHost.Boot();
 			UnityHost.LogWritten += OnLog;
-			SaveDataFacade.TITLE_SAVE_KEY = _cTitleSaveKey;
-
-			NeuronFactoryStore.add<Neuron>("Neuron");
-			NeuronFactoryStore.add<Neuron>("node");
-			NeuronFactoryStore.add<DeepThoughtRoot>("DeepThoughtRoot");
-			NeuronFactoryStore.add<FlowFacade>("FlowFacade");
-			NeuronFactoryStore.add<SaveDataFacade>("SaveDataFacade");
-			NeuronFactoryStore.add<UserAccountFacade>("UserAccountFacade");
-			NeuronFactoryStore.add<LEGOIDFacade>("LEGOIDFacade");
-			NeuronFactoryStore.add<LUFConfig>("LUFConfig");
-			NeuronFactoryStore.add<ChimaUserAccountFacade>("ChimaUserAccountFacade");
-			NeuronFactoryStore.add<ChimaFriendshipFacade>("ChimaFriendshipFacade");
-
-			Neuron root = Neuron.generate(
-				"<DeepThoughtRoot name=\"Root\">" +
-				"<FlowFacade name=\"FlowFacade\"><node name=\"links\" Intro=\"Intro\" Login=\"Login\"/></FlowFacade>" +
-				"<UserAccountFacade name=\"UserAccountFacade\"/>" +
-				"<LEGOIDFacade name=\"LEGOIDFacade\">" +
-				"<LUFConfig name=\"UserAccountFacade\" url=\"" + _server.StateUrl + "\" call=\"form\" encryption=\"XOR\" key=\"" + _server.StateKey +
-				"\" iv_ID=\"chima2012\" Xml_RootName=\"StateService\" checkSignIn=\"signin/check\" loadState=\"state/load\"/>" +
-				"<LUFConfig name=\"ChimaFriendshipFacade\" url=\"" + _server.FriendsUrl + "\" call=\"body\" encryption=\"AES\" key=\"" + _server.FriendsKey +
-				"\" iv_ID=\"" + _server.FriendsIv + "\" Xml_RootName=\"Friends\">" +
-				"<node name=\"getFriendshipList\" value=\"friendship/list\" response=\"JSON\"/>" +
-				"<node name=\"requestFriendship\" value=\"friendship/request\" response=\"JSON\"/>" +
-				"</LUFConfig></LEGOIDFacade>" +
-				"<SaveDataFacade name=\"SaveDataFacade\"/>" +
-				"<ChimaUserAccountFacade name=\"ChimaUserAccountFacade\"/>" +
-				"<ChimaFriendshipFacade name=\"ChimaFriendshipFacade\"/>" +
-				"</DeepThoughtRoot>", null);
-			root.message(Extensions.CreateMessage(Neuron.INITIALISE_STRING, "down"));
+			// the service settings of the application XML, pointed at the stand-in
+			Facades<LEGOIDFacade>.Instance.tryGetNeuron("UserAccountFacade/url").Text = _server.StateUrl;
+			Facades<LEGOIDFacade>.Instance.tryGetNeuron("ChimaFriendshipFacade/url").Text = _server.FriendsUrl;
+			ApplicationSettings.CODE_VALIDATION_URL = ValidateCode.ServiceUrl = _server.CodeValidationUrl;
 			_flow = Facades<FlowFacade>.Instance;
 			_saveData = Facades<SaveDataFacade>.Instance;
-			ApplicationSettings.CODE_VALIDATION_URL = ValidateCode.ServiceUrl = _server.CodeValidationUrl;
 		}
 
 		public void Dispose()
 		{
 			UnityHost.LogWritten -= OnLog;
-			UnityHost.Reset();
 			_server.Dispose();
-			File.Delete(UnityHost.PlayerPrefsFile);
 		}
 
 		private void OnLog(string text, LogType type)
@@ -134,7 +102,7 @@ namespace Tests
 		public void UserNotSignedInGoesBackAndLoadsTheLocalSave()
 		{
 			UseSession("token-nobody", null);
-			PlayerPrefs.SetString(_cTitleSaveKey, "<node name=\"gameDataSaved\"><node name=\"STUD_POINTS\" value=\"1234\"/></node>");
+			PlayerPrefs.SetString(SaveDataFacade.TITLE_SAVE_KEY, "<node name=\"gameDataSaved\"><node name=\"STUD_POINTS\" value=\"1234\"/></node>");
 			_flow.FollowLink("Intro");
 
 			_flow.FollowLink("Login");
