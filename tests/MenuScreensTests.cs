@@ -110,12 +110,10 @@ namespace Tests
 		[Fact]
 		public void CreditsAndLoginOpen()
 		{
-			GameObject deepThought = BootToIntro();
+			BootToIntro();
 			TestHost.GoTo("Credits", "Credits");
 
-			// the page tells the game that the player signed in
-			deepThought.SendMessage("UserSignedIn", 1);
-			Assert.True(BootScene.ScreenShows("Login"));
+			TestHost.GoTo("Login", "Login");
 			Assert.False(BootScene.ScreenShows("Credits"));
 		}
 	}

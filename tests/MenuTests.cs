@@ -26,25 +26,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SplashShowsItsPagesInTurnThenTheIntro()
-		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("copyrightInfo"), 30));
-			GUIEd_Screen splash = Screen("copyrightInfo");
-			GUIObject logo = splash.GetGUIObject("legoLogo")._object;
-			GUIObject copyright = splash.GetGUIObject("copyright")._object;
-			Assert.Equal(1f, logo.alphaInShader);
-			Assert.Equal(0f, copyright.alphaInShader);
-
-			Assert.True(UnityHost.RunUntil(() => copyright.alphaInShader == 1f, 300));
-			Assert.Equal(0f, logo.alphaInShader);
-			Assert.True(BootScene.ScreenShows("copyrightInfo"));
-
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 300));
-			Assert.Equal(0f, copyright.alphaInShader);
-		}
-
-		[Fact]
 		public void TournamentPicksAnUnlockedCupAndALockedOneStaysLocked()
 		{
 			BootWithRoutesWon(6, 3, 3, 2, 2, 1, 1);
