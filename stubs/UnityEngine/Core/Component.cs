@@ -126,11 +126,6 @@ namespace UnityEngine
 			_gameObject.SendMessageUpwards(methodName, value, options);
 		}
 
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			_gameObject.SendMessageUpwards(methodName, options);
-		}
-
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			_gameObject.BroadcastMessage(methodName, parameter, options);

@@ -278,11 +278,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool received = Broadcast(methodName, parameter);
@@ -350,11 +345,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] found = FindGameObjectsWithTag(tag);
-			return found.Length > 0 ? found[0] : null;
-		}
 		#endregion
 	}
 

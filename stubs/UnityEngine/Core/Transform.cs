@@ -53,12 +53,6 @@ namespace UnityEngine
 			set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
-		}
-
 		public Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }
@@ -75,18 +69,6 @@ namespace UnityEngine
 			get { return rotation * Vector3.up; }
 		}
 
-		public Vector3 lossyScale
-		{
-			get
-			{
-				Vector3 s = _localScale;
-				for (Transform p = _parent; p != null; p = p._parent)
-				{
-					s = new Vector3(s.x * p._localScale.x, s.y * p._localScale.y, s.z * p._localScale.z);
-				}
-				return s;
-			}
-		}
 		#endregion
 
 		#region -conversions
@@ -95,11 +77,6 @@ namespace UnityEngine
 			Vector3 scaled = new Vector3(point.x * _localScale.x, point.y * _localScale.y, point.z * _localScale.z);
 			Vector3 p = _localRotation * scaled + _localPosition;
 			return _parent == null ? p : _parent.TransformPoint(p);
-		}
-
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 point)
@@ -126,44 +103,14 @@ namespace UnityEngine
 		#endregion
 
 		#region -rotation
-		public void Rotate(Vector3 eulerAngles)
-		{
-			Rotate(eulerAngles, Space.Self);
-		}
-
-		public void Rotate(Vector3 eulerAngles, Space relativeTo)
-		{
-			Quaternion r = Quaternion.Euler(eulerAngles.x, eulerAngles.y, eulerAngles.z);
-			if (relativeTo == Space.Self)
-			{
-				_localRotation = _localRotation * r;
-			}
-			else
-			{
-				rotation = r * rotation;
-			}
-		}
-
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+			_localRotation = _localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
 		}
 
 		public void Rotate(Vector3 axis, float angle)
 		{
-			Rotate(axis, angle, Space.Self);
-		}
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			if (relativeTo == Space.Self)
-			{
-				_localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
-			}
-			else
-			{
-				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-			}
+			_localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
 		}
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -177,16 +124,6 @@ namespace UnityEngine
 		{
 			// the obsolete form: the angle is in radians, about the transform's own position
 			rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation;
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)
@@ -243,16 +180,6 @@ namespace UnityEngine
 			get { return _parent == null ? this : _parent.root; }
 		}
 
-		public int childCount
-		{
-			get { return _children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return _children[index];
-		}
-
 		public Transform Find(string name)
 		{
 			Transform current = this;
@@ -276,28 +203,10 @@ namespace UnityEngine
 			return current;
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t._parent)
-			{
-				if (t == parent)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return _children.ToArray().GetEnumerator();
 		}
 		#endregion
-	}
-
-	public enum Space
-	{
-		World = 0,
-		Self = 1
 	}
 }
