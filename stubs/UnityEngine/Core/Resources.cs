@@ -9,10 +9,10 @@ namespace UnityEngine
 	{
 		private static readonly string[] _cTextExtensions = { ".txt", ".xml", ".json", ".bytes", ".csv" };
 
-		// the folders searched, in order; by default the Resources folder copied beside the program
 		// a view is loaded once, as Unity keeps a prefab loaded
 		private static readonly Dictionary<string, Object> _views = new Dictionary<string, Object>();
 
+		// the folders searched, in order; by default the Resources folder copied beside the program
 		internal static readonly List<string> _folders = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
 
 		public static Object Load(string path)
@@ -32,7 +32,7 @@ namespace UnityEngine
 				string viewFile = Path.Combine(folder, path + ".view");
 				if (File.Exists(viewFile) && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
 				{
-					view = ViewLoader.Load(Path.GetFileName(path), File.ReadAllText(viewFile));
+					view = ViewLoader.Load(File.ReadAllText(viewFile));
 					_views[path] = view;
 					return view;
 				}

@@ -157,7 +157,6 @@ namespace UnityEngine
 			Vector3 p = position;
 			Quaternion r = rotation;
 			bool wasActive = gameObject.activeInHierarchy;
-			bool wasRoot = _parent == null;
 			if (_parent != null)
 			{
 				_parent._children.Remove(this);
@@ -172,7 +171,10 @@ namespace UnityEngine
 				position = p;
 				rotation = r;
 			}
-			UnityHost.ParentChanged(gameObject, wasRoot, wasActive);
+			if (gameObject.activeInHierarchy != wasActive)
+			{
+				UnityHost.ActiveChanged(gameObject, !wasActive);
+			}
 		}
 
 		public Transform root

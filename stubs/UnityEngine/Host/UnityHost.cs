@@ -16,7 +16,6 @@ namespace UnityEngine
 		private class Routine
 		{
 			public MonoBehaviour owner;
-			public string name;
 			public Stack<IEnumerator> stack = new Stack<IEnumerator>();
 			public object waitFor;
 			public float resumeAt;
@@ -316,14 +315,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void ParentChanged(GameObject go, bool wasRoot, bool wasActive)
-		{
-			if (go.activeInHierarchy != wasActive)
-			{
-				ActiveChanged(go, !wasActive);
-			}
-		}
-
 		// wakes every active object of a tree that has just been put in the scene
 		internal static void Awaken(GameObject root)
 		{
@@ -442,24 +433,15 @@ namespace UnityEngine
 		#endregion
 
 		#region -coroutines
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name = null)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Routine r = new Routine { owner = owner, name = name };
+			Routine r = new Routine { owner = owner };
 			r.stack.Push(routine);
 			if (Step(r))
 			{
 				_routines.Add(r);
 			}
 			return r.handle;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner, string name)
-		{
-			foreach (Routine r in _routines.FindAll(r => r.owner == owner && (name == null || r.name == name)))
-			{
-				r.handle._done = true;
-				_routines.Remove(r);
-			}
 		}
 
 		// runs the routine to its next yield; false when it has finished

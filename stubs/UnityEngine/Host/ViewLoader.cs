@@ -33,7 +33,7 @@ namespace UnityEngine
 	{
 		private const BindingFlags _cFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-		internal static GameObject Load(string name, string text)
+		internal static GameObject Load(string text)
 		{
 			XElement view = XElement.Parse(text);
 			XElement rootElement = view.Element("object");

@@ -3,27 +3,15 @@ namespace UnityEngine
 {
 	public class AnimationClip : Object
 	{
-		#region -variables
-		private float _length;
-		#endregion
-
 		public AnimationClip()
 		{
 		}
 
-		internal AnimationClip(string name, float length)
-		{
-			this.name = name;
-			_length = length;
-		}
-
-		#region Properties
-		// seconds
+		// seconds; a placeholder clip has no curves, so no length
 		public float length
 		{
-			get { return _length; }
+			get { return 0.0f; }
 		}
-		#endregion
 	}
 
 	public enum WrapMode
