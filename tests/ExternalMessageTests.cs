@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -15,9 +13,8 @@ namespace Tests
 		public ExternalMessageTests()
 		{
 			_server.Start();
-			_deepThought = TestHost.BootGame();
+			_deepThought = TestHost.BootToIntro();
 			Facades<LEGOIDFacade>.Instance.tryGetNeuron("UserAccountFacade/url").Text = _server.StateUrl;
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
 		}
 
 		public void Dispose()
@@ -45,12 +42,7 @@ namespace Tests
 			Assert.Equal("Login", Facades<FlowFacade>.Instance.CurrentLocation);
 
 			// nobody signed in at the stand-in: the game goes back and loads the local save
-			Stopwatch watch = Stopwatch.StartNew();
-			while (Facades<FlowFacade>.Instance.CurrentLocation == "Login" && watch.Elapsed < TimeSpan.FromSeconds(10))
-			{
-				UnityHost.RunFrame();
-				Thread.Sleep(2);
-			}
+			Assert.True(TestHost.RunUntilReplied(() => Facades<FlowFacade>.Instance.CurrentLocation != "Login"));
 			Assert.Equal("Intro", Facades<FlowFacade>.Instance.CurrentLocation);
 		}
 	}

@@ -8,18 +8,6 @@ namespace Tests
 	// The menu screens' jobs, each from the boot, driven by clicks or the flow as a player would.
 	public class MenuScreensTests
 	{
-		private static GameObject BootToIntro()
-		{
-			GameObject deepThought = TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
-			return deepThought;
-		}
-
-		private static GUIEd_Screen ScreenAt(string location)
-		{
-			return Facades<GUILayoutFacade>.Instance.GetDock(location).MonoScreen;
-		}
-
 		private static string Shown(GUIEd_Object element)
 		{
 			return element._object.textData.GetLocalisedText();
@@ -28,9 +16,9 @@ namespace Tests
 		[Fact]
 		public void DialogConfirmsAndGoesBack()
 		{
-			BootToIntro();
+			TestHost.BootToIntro();
 			TestHost.GoTo("SAFE_SIGN_IN", "Dialog");
-			GUIEd_Screen dialog = ScreenAt("Dialog");
+			GUIEd_Screen dialog = TestHost.Screen("Dialog");
 			Assert.Equal("SAFE_SIGN_IN_TITLE", Shown(dialog.GetGUIObject("title")));
 			Assert.Equal("SAFE_SIGN_IN_MESSAGE", Shown(dialog.GetGUIObject("message")));
 
@@ -43,9 +31,9 @@ namespace Tests
 		[Fact]
 		public void CoolHomePaysAnIncentiveOnce()
 		{
-			BootToIntro();
+			TestHost.BootToIntro();
 			TestHost.GoTo("CoolStuff_Home", "CoolStuff_Home");
-			GUIEd_Screen home = ScreenAt("CoolStuff_Home");
+			GUIEd_Screen home = TestHost.Screen("CoolStuff_Home");
 			GUIEd_Object news = home.GetGUIObject("button2");
 			Assert.Equal("10,000", Shown(home.GetGUIObject("button2/incentiveLabel")));
 
@@ -64,10 +52,10 @@ namespace Tests
 		[Fact]
 		public void CoolBioPagesThroughTheBios()
 		{
-			BootToIntro();
-			TestHost.Click(ScreenAt("Intro").GetGUIObject("coolStuffButton"));
+			TestHost.BootToIntro();
+			TestHost.Click(TestHost.Screen("Intro").GetGUIObject("coolStuffButton"));
 			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("CoolStuff_Bio"), 300));
-			GUIEd_Screen bios = ScreenAt("CoolStuff_Bio");
+			GUIEd_Screen bios = TestHost.Screen("CoolStuff_Bio");
 			Assert.Equal("Laval", Shown(bios.GetGUIObject("name")));
 			Assert.Equal("1/4", Shown(bios.GetGUIObject("page")));
 
@@ -86,9 +74,9 @@ namespace Tests
 		[Fact]
 		public void AchievementsListsEveryAchievementAndScrolls()
 		{
-			BootToIntro();
+			TestHost.BootToIntro();
 			TestHost.GoTo("Achievements", "Achievements");
-			GUIEd_Screen list = ScreenAt("Achievements");
+			GUIEd_Screen list = TestHost.Screen("Achievements");
 			List<string> all = AchievementsFacade.GetInstance().AchievementLookup.Values.Select(a => a.NameId).ToList();
 			Assert.NotEmpty(all);
 			Assert.Equal(all[1], Shown(list.GetGUIObject("bar2/name")));
@@ -110,7 +98,7 @@ namespace Tests
 		[Fact]
 		public void CreditsAndLoginOpen()
 		{
-			BootToIntro();
+			TestHost.BootToIntro();
 			TestHost.GoTo("Credits", "Credits");
 
 			TestHost.GoTo("Login", "Login");

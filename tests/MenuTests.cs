@@ -8,8 +8,7 @@ namespace Tests
 		// the game starts and shows the Intro, with the routes up to unlockedRoutes won, with these stars, as a race end saves them
 		private static void BootWithRoutesWon(int unlockedRoutes, params int[] stars)
 		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			TestHost.BootToIntro();
 			GameDataFacade gameData = Facades<GameDataFacade>.Instance;
 			for (int route = 1; route <= unlockedRoutes; route++)
 			{
@@ -20,17 +19,12 @@ namespace Tests
 			}
 		}
 
-		private static GUIEd_Screen Screen(string location)
-		{
-			return Facades<GUILayoutFacade>.Instance.GetDock(location).MonoScreen;
-		}
-
 		[Fact]
 		public void TournamentPicksAnUnlockedCupAndALockedOneStaysLocked()
 		{
 			BootWithRoutesWon(6, 3, 3, 2, 2, 1, 1);
 			TestHost.GoTo("TournamentSelect", "TournamentSelect");
-			GUIEd_Screen tournament = Screen("TournamentSelect");
+			GUIEd_Screen tournament = TestHost.Screen("TournamentSelect");
 
 			Assert.False(tournament.GetGUIObject("lock2").isVisible);
 			Assert.True(tournament.GetGUIObject("lock3").isVisible);
@@ -41,8 +35,8 @@ namespace Tests
 
 			TestHost.Click(tournament.GetGUIObject("characters2"));
 			Assert.True(BootScene.ScreenShows("LevelSelect"));
-			Assert.True(Screen("LevelSelect").GetGUIObject("map2").isVisible);
-			Assert.False(Screen("LevelSelect").GetGUIObject("map1").isVisible);
+			Assert.True(TestHost.Screen("LevelSelect").GetGUIObject("map2").isVisible);
+			Assert.False(TestHost.Screen("LevelSelect").GetGUIObject("map1").isVisible);
 		}
 
 		[Fact]
@@ -50,10 +44,10 @@ namespace Tests
 		{
 			BootWithRoutesWon(3, 3, 1, 0);
 			GlobalInGameData._firstTimePLay = false;
-			TestHost.Click(Screen("Intro").GetGUIObject("startButton"));
-			TestHost.Click(Screen("TournamentSelect").GetGUIObject("characters1"));
+			TestHost.Click(TestHost.Screen("Intro").GetGUIObject("startButton"));
+			TestHost.Click(TestHost.Screen("TournamentSelect").GetGUIObject("characters1"));
 			Assert.True(BootScene.ScreenShows("LevelSelect"));
-			GUIEd_Screen levelSelect = Screen("LevelSelect");
+			GUIEd_Screen levelSelect = TestHost.Screen("LevelSelect");
 
 			Assert.True(levelSelect.GetGUIObject("route1/starOn3").isVisible);
 			Assert.True(levelSelect.GetGUIObject("route2/starOn1").isVisible);
@@ -78,9 +72,8 @@ namespace Tests
 		[Fact]
 		public void LoadingShowsATipAndTheNextOneNextTime()
 		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
-			GUIEd_Screen loading = Screen("Loading");
+			TestHost.BootToIntro();
+			GUIEd_Screen loading = TestHost.Screen("Loading");
 
 			TestHost.GoTo("Loading", "Loading");
 			UnityHost.RunFrames(5);
@@ -99,9 +92,8 @@ namespace Tests
 		[Fact]
 		public void TutorialsShowTheirHintAndGoBack()
 		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
-			GUIEd_Screen tutorials = Screen("TutorialScreen_Mobile");
+			TestHost.BootToIntro();
+			GUIEd_Screen tutorials = TestHost.Screen("TutorialScreen_Mobile");
 
 			GlobalInGameData.ShowTutorialScreen(GlobalDefines.TUTORIALS.CHI);
 			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("TutorialScreen_Mobile"), 30));
@@ -122,8 +114,7 @@ namespace Tests
 		[Fact]
 		public void PauseStopsTimeAndReturnLetsItRun()
 		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			TestHost.BootToIntro();
 
 			TestHost.GoTo("Pause", "Pause_Mobile");
 			float pausedAt = Time.time;
@@ -131,7 +122,7 @@ namespace Tests
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Equal(pausedAt, Time.time);
 
-			TestHost.Click(Screen("Pause_Mobile").GetGUIObject("returnButton"));
+			TestHost.Click(TestHost.Screen("Pause_Mobile").GetGUIObject("returnButton"));
 			Assert.Equal("Game_Web", Facades<FlowFacade>.Instance.CurrentLocation);
 			Assert.Equal(1f, Time.timeScale);
 			UnityHost.RunFrame();
@@ -142,9 +133,8 @@ namespace Tests
 		public void TheMuteButtonMutesTheSoundAndIsSaved()
 		{
 			string prefsFile = TestHost.NewPrefsFile();
-			TestHost.BootGame(prefsFile);
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
-			GUIEd_Screen intro = Screen("Intro");
+			TestHost.BootToIntro(prefsFile);
+			GUIEd_Screen intro = TestHost.Screen("Intro");
 			UnityHost.RunFrame();
 			Assert.False(intro.GetGUIObject("navBtnsHolder/audioBtn").isActive);
 
@@ -154,8 +144,7 @@ namespace Tests
 			Assert.True(intro.GetGUIObject("navBtnsHolder/audioBtn").isActive);
 			Assert.False(intro.GetGUIObject("navBtnsHolder/audioBtnOff").isActive);
 
-			TestHost.BootGame(prefsFile);
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			TestHost.BootToIntro(prefsFile);
 			Facades<GameDataFacade>.Instance.ManageGameData(false, GameDataFacade.DATA_PARAM.SOUND, ref GlobalDefines._globalDummyValue);
 			Assert.Equal(0, (int)GlobalDefines._globalDummyValue.getNumber());
 		}

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Threading;
 using DeepThought;
 using LUFAPI.net.stateservice;
 using UnityEngine;
@@ -15,8 +12,6 @@ namespace Tests
 	public class NetworkTests : IDisposable
 	{
 		#region Setup
-		private static readonly TimeSpan _cReplyTime = TimeSpan.FromSeconds(10);
-
 		private readonly ServiceStandIn _server = new ServiceStandIn();
 		private readonly List<string> _log = new List<string>();
 		private readonly FlowFacade _flow;
@@ -57,21 +52,6 @@ namespace Tests
 			}
 		}
 
-		// runs frames while the replies come over the network, for as long as a reply may take
-		private static bool RunUntil(Func<bool> condition)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!UnityHost.RunUntil(condition, 1))
-			{
-				if (watch.Elapsed > _cReplyTime)
-				{
-					return false;
-				}
-				Thread.Sleep(2);
-			}
-			return true;
-		}
-
 		// the player's session, as the page signs it in
 		private void UseSession(string userToken, string legoId)
 		{
@@ -92,7 +72,7 @@ namespace Tests
 
 			_flow.FollowLink("Login");
 
-			Assert.True(RunUntil(() => _flow.CurrentLocation == "Intro"), "the Login screen was not left");
+			Assert.True(TestHost.RunUntilReplied(() => _flow.CurrentLocation == "Intro"), "the Login screen was not left");
 			Assert.True(Facades<UserAccountFacade>.Instance.isSignedIn);
 			Assert.True(Facades<ChimaUserAccountFacade>.Instance.isSignedIn);
 			Assert.Equal("500", _saveData.getText("gameDataSaved/STUD_POINTS"));
@@ -107,7 +87,7 @@ namespace Tests
 
 			_flow.FollowLink("Login");
 
-			Assert.True(RunUntil(() => _saveData.getText("gameDataSaved/STUD_POINTS") != null), "the local save was not loaded");
+			Assert.True(TestHost.RunUntilReplied(() => _saveData.getText("gameDataSaved/STUD_POINTS") != null), "the local save was not loaded");
 			Assert.Equal("Intro", _flow.CurrentLocation);
 			Assert.False(Facades<UserAccountFacade>.Instance.isSignedIn);
 			Assert.True(Facades<UserAccountFacade>.Instance.isOnline);
@@ -129,7 +109,7 @@ namespace Tests
 			screen.SendMessage("OnScreenActivated");
 
 			const string listed = "Chima Friendship facade got friendship list. Data: ";
-			Assert.True(RunUntil(() => Logged(listed) != null), "no friends list came back");
+			Assert.True(TestHost.RunUntilReplied(() => Logged(listed) != null), "no friends list came back");
 			Assert.Contains("<Neuron name=\"Status\" value=\"0\" />", Logged(listed));
 			Assert.Contains("<Neuron name=\"friends\"><Neuron name=\"0\" value=\"Bob\" /></Neuron>", Logged(listed));
 			Assert.Contains("<Neuron name=\"requests\"><Neuron name=\"0\" value=\"Carol\" /></Neuron>", Logged(listed));
@@ -143,12 +123,12 @@ namespace Tests
 
 			Facades<UserAccountFacade>.Instance.AddFriend("Bob");
 
-			Assert.True(RunUntil(() => Logged("Friend successfully requested") != null), "the request got no success status");
+			Assert.True(TestHost.RunUntilReplied(() => Logged("Friend successfully requested") != null), "the request got no success status");
 			Assert.Equal(new string[] { "Alice" }, _server.FriendRequestsTo("Bob"));
 
 			Facades<UserAccountFacade>.Instance.AddFriend("Bob");
 
-			Assert.True(RunUntil(() => Logged("Friend request failed") != null), "the repeated request got no failure status");
+			Assert.True(TestHost.RunUntilReplied(() => Logged("Friend request failed") != null), "the repeated request got no failure status");
 			Assert.Contains("Bob has been asked already", Logged("Friend request failed"));
 		}
 
@@ -165,7 +145,7 @@ namespace Tests
 			valid.execute();
 			unknown.execute();
 
-			Assert.True(RunUntil(() => answered == 2), "the validation replies did not come");
+			Assert.True(TestHost.RunUntilReplied(() => answered == 2), "the validation replies did not come");
 			Assert.Equal(1, valid.ValidationResult);
 			Assert.Equal(0, unknown.ValidationResult);
 		}

@@ -8,8 +8,7 @@ namespace Tests
 		[Fact]
 		public void TheHudShowsRaceTimeStudsAndChiDuringARace()
 		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			TestHost.BootToIntro();
 
 			// the race scene has loaded (its clock, the count down): the Loading screen follows Game; the clock runs from "go"
 			new GameObject("GameTimer").AddComponent<GameTimer>();
@@ -31,8 +30,7 @@ namespace Tests
 		[Fact]
 		public void AFinishedRaceShowsItsResultsOnEndRaceAndContinues()
 		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			TestHost.BootToIntro();
 
 			// route 1 (times to beat 85, 70 and 55 seconds, resident Laval), picked on LevelSelect, which clears the last cup won;
 			// finished in 62 seconds with studs and chi, a win (as the finish counts it)

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
 using DeepThought;
 using UnityEngine;
 using Xunit;
@@ -12,18 +10,6 @@ namespace Tests
 	public class ShopTests
 	{
 		#region Helpers
-		private static GUIEd_Screen BootToIntro()
-		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
-			return Screen("Intro");
-		}
-
-		private static GUIEd_Screen Screen(string location)
-		{
-			return Facades<GUILayoutFacade>.Instance.GetDock(location).MonoScreen;
-		}
-
 		private static bool Shows(GUIEd_Screen screen, string path)
 		{
 			GUIObject element = screen.GetGUIObject(path)._object;
@@ -57,30 +43,17 @@ namespace Tests
 			Facades<GameDataFacade>.Instance.EndLevel();
 		}
 
-		// runs frames while the service's replies come over the network
-		private static bool RunUntilReplied(Func<bool> condition)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!UnityHost.RunUntil(condition, 1))
-			{
-				if (watch.Elapsed > TimeSpan.FromSeconds(10))
-				{
-					return false;
-				}
-				Thread.Sleep(2);
-			}
-			return true;
-		}
 		#endregion
 
 		[Fact]
 		public void CharacterShopCyclesThePartsAndSavesTheUnlockedChoice()
 		{
-			GUIEd_Screen intro = BootToIntro();
+			TestHost.BootToIntro();
+			GUIEd_Screen intro = TestHost.Screen("Intro");
 			Unlock(GlobalDefines.CHARACTERS.CROC_CRUG, GameDataFacade.SHOP_ITEM.HEAD, GameDataFacade.SHOP_ITEM.TORSO, GameDataFacade.SHOP_ITEM.LEG);
 			TestHost.Click(intro.GetGUIObject("startButton"));
 			Assert.True(BootScene.ScreenShows("CharacterShop"));
-			GUIEd_Screen shop = Screen("CharacterShop");
+			GUIEd_Screen shop = TestHost.Screen("CharacterShop");
 			Assert.True(Shows(shop, "head/centre/NAME_LIONFS"));
 
 			TestHost.Click(shop.GetGUIObject("head/cycleRight"));
@@ -109,12 +82,12 @@ namespace Tests
 		[Fact]
 		public void SpeedorShopBuysWhatThePlayerCanAffordAndEquipsWhatIsOwned()
 		{
-			BootToIntro();
+			TestHost.BootToIntro();
 			Facades<GameDataFacade>.Instance.ModifyStuds(120000);
 			Unlock(GlobalDefines.CHARACTERS.CROC_CRUG, GameDataFacade.SHOP_ITEM.SPEEDOR);
 			Unlock(GlobalDefines.CHARACTERS.LION_LEONIDAS, GameDataFacade.SHOP_ITEM.SPEEDOR);
 			TestHost.GoTo("SpeedorShop", "SpeedorShop");
-			GUIEd_Screen shop = Screen("SpeedorShop");
+			GUIEd_Screen shop = TestHost.Screen("SpeedorShop");
 			Assert.True(Shows(shop, "equippedButton"));
 
 			TestHost.Click(shop.GetGUIObject("cycleRight"));
@@ -148,7 +121,7 @@ namespace Tests
 		[Fact]
 		public void ShopFrontShowsTheEquippedSpeedorAndCharacter()
 		{
-			BootToIntro();
+			TestHost.BootToIntro();
 			GameDataFacade gameData = Facades<GameDataFacade>.Instance;
 			string[] equipped = { "NAME_ERIS", "NAME_CRUG", "NAME_WINZAR", "NAME_LAVAL" };
 			GameDataFacade.DATA_PARAM[] parameters = { GameDataFacade.DATA_PARAM.SPEEDOR, GameDataFacade.DATA_PARAM.HEAD, GameDataFacade.DATA_PARAM.TORSO, GameDataFacade.DATA_PARAM.LEGS };
@@ -160,7 +133,7 @@ namespace Tests
 
 			TestHost.GoTo("ShopFront", "ShopFront");
 
-			GUIEd_Screen front = Screen("ShopFront");
+			GUIEd_Screen front = TestHost.Screen("ShopFront");
 			string[] paths = { "speedor", "character/head", "character/torso", "character/legs" };
 			for (int i = 0; i < paths.Length; i++)
 			{
@@ -174,7 +147,7 @@ namespace Tests
 		[Fact]
 		public void AWonCupReachesCupWinWhichPaysItsStudsOnce()
 		{
-			BootToIntro();
+			TestHost.BootToIntro();
 			GameDataFacade gameData = Facades<GameDataFacade>.Instance;
 			DeepThought.Value value = new DeepThought.Value(null, string.Empty);
 			for (int route = 1; route <= 5; route++)
@@ -189,7 +162,7 @@ namespace Tests
 			FinishRace(100.0f);
 
 			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("cupWin"), 300));
-			GUIEd_Screen cupWin = Screen("cupWin");
+			GUIEd_Screen cupWin = TestHost.Screen("cupWin");
 			Assert.True(Shows(cupWin, "tribalCupImg"));
 			Assert.True(Shows(cupWin, "royalCupUnlock"));
 			Assert.False(Shows(cupWin, "royalCupImg"));
@@ -206,13 +179,13 @@ namespace Tests
 		[Fact]
 		public void SpeedorNoticeShowsTheUnlockedSpeedorAndMovesOn()
 		{
-			BootToIntro();
+			TestHost.BootToIntro();
 			FinishRace(80.0f);
 			Assert.Equal(GlobalDefines.CHARACTERS.LION_LAVAL, GlobalInGameData._pUnlockedSpeedor);
 
 			TestHost.GoTo("SpeedorSaleScreen", "SpeedorSaleScreen");
 
-			GUIEd_Screen notice = Screen("SpeedorSaleScreen");
+			GUIEd_Screen notice = TestHost.Screen("SpeedorSaleScreen");
 			foreach (string name in GlobalDefines._characterNames)
 			{
 				Assert.Equal(name == "NAME_LAVAL", Shows(notice, "speedor/" + name));
@@ -243,7 +216,7 @@ namespace Tests
 				server.SignIn("token-carol", "Carol");
 				server.RequestFriendship("Bob", "Alice");
 				server.RequestFriendship("Alice", "Bob");
-				BootToIntro();
+				TestHost.BootToIntro();
 				Facades<LEGOIDFacade>.Instance.getNeuron("ChimaFriendshipFacade/url").Value.setText(server.FriendsUrl);
 				PlayerPrefs.SetString("LEGOID_SessionToken", "token-alice");
 				UnityHost.LogWritten += onLog;
@@ -251,14 +224,14 @@ namespace Tests
 				{
 					TestHost.GoTo("Friends", "Friends");
 
-					Assert.True(RunUntilReplied(() => { lock (listed) { return listed.Count > 0; } }), "no friends list came back");
+					Assert.True(TestHost.RunUntilReplied(() => { lock (listed) { return listed.Count > 0; } }), "no friends list came back");
 					Assert.Contains("<Neuron name=\"friends\"><Neuron name=\"0\" value=\"Bob\" /></Neuron>", listed[0]);
 
-					GUIEd_Object field = Screen("Friends").GetGUIObject("legoIdField");
+					GUIEd_Object field = TestHost.Screen("Friends").GetGUIObject("legoIdField");
 					field.GetComponent<GUIEd_Textfield>().text = "Carol";
 					TestHost.Click(field);
 
-					Assert.True(RunUntilReplied(() => server.FriendRequestsTo("Carol").Length > 0), "no friend request came");
+					Assert.True(TestHost.RunUntilReplied(() => server.FriendRequestsTo("Carol").Length > 0), "no friend request came");
 					Assert.Equal(new string[] { "Alice" }, server.FriendRequestsTo("Carol"));
 				}
 				finally

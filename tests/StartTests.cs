@@ -11,7 +11,7 @@ namespace Tests
 		{
 			TestHost.BootGame();
 			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("copyrightInfo"), 30));
-			GUIEd_Screen splash = Facades<GUILayoutFacade>.Instance.GetDock("copyrightInfo").MonoScreen;
+			GUIEd_Screen splash = TestHost.Screen("copyrightInfo");
 			GUIObject logo = splash.GetGUIObject("legoLogo")._object;
 			GUIObject copyright = splash.GetGUIObject("copyright")._object;
 			Assert.Equal((1f, 0f), (logo.alphaInShader, copyright.alphaInShader));
@@ -27,9 +27,8 @@ namespace Tests
 		[Fact]
 		public void IntroStartGoesToTheShopOnTheFirstPlayOnly()
 		{
-			TestHost.BootGame();
-			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
-			GUIEd_Screen intro = Facades<GUILayoutFacade>.Instance.GetDock("Intro").MonoScreen;
+			TestHost.BootToIntro();
+			GUIEd_Screen intro = TestHost.Screen("Intro");
 
 			TestHost.Click(intro.GetGUIObject("startButton"));
 			Assert.Equal("CharacterShop", Facades<FlowFacade>.Instance.CurrentLocation);

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using DeepThought;
 using UnityEngine;
 using Xunit;
@@ -47,6 +49,35 @@ namespace Tests
 			return BootScene.Build();
 		}
 
+		// the whole game, run through the splash until the Intro screen shows
+		public static GameObject BootToIntro(string prefsFile = null)
+		{
+			GameObject deepThought = BootGame(prefsFile);
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Intro"), 900));
+			return deepThought;
+		}
+
+		// the screen object of a location's dock
+		public static GUIEd_Screen Screen(string location)
+		{
+			return Facades<GUILayoutFacade>.Instance.GetDock(location).MonoScreen;
+		}
+
+		// runs frames while a service's replies come over the network, for as long as a reply may take
+		public static bool RunUntilReplied(Func<bool> condition)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!UnityHost.RunUntil(condition, 1))
+			{
+				if (watch.Elapsed > TimeSpan.FromSeconds(10))
+				{
+					return false;
+				}
+				Thread.Sleep(2);
+			}
+			return true;
+		}
+
 		// follows a link as the game does, and runs frames until its screen shows
 		public static void GoTo(string link, string location)
 		{
@@ -58,7 +89,7 @@ namespace Tests
 		public static void Click(GUIEd_Object element)
 		{
 			Rect bounds = element._object.screenBounds;
-			UnityHost.SetMousePosition(new Vector3(bounds.center.x, Screen.height - bounds.center.y, 0.0f));
+			UnityHost.SetMousePosition(new Vector3(bounds.center.x, UnityEngine.Screen.height - bounds.center.y, 0.0f));
 			UnityHost.SetButton("mouse 0", true);
 			UnityHost.RunFrame();
 			UnityHost.SetButton("mouse 0", false);
