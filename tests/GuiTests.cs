@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using DeepThought;
 using UnityEngine;
 using Xunit;
@@ -78,7 +76,6 @@ namespace Tests
 		{
 			UnityHost.Reset();
 			UnityHost.SetScreenSize(1024, 768);
-			UnityHost.AddResourceFolder(FindResources());
 			Screen.fullScreen = false;
 			GUILayoutFacade.IS_LOW_MEMORY_MODE = false;
 
@@ -204,25 +201,6 @@ namespace Tests
 			UnityHost.RunFrame();
 			UnityHost.SetButton("mouse 0", false);
 			UnityHost.RunFrame();
-		}
-
-		// The Resources folder beside the tests (the game's data files are copied there), else src/Assets/Resources above them.
-		private static string FindResources()
-		{
-			string beside = Path.Combine(AppContext.BaseDirectory, "Resources");
-			if (File.Exists(Path.Combine(beside, "Strings.xml")))
-			{
-				return beside;
-			}
-			for (DirectoryInfo directory = new DirectoryInfo(AppContext.BaseDirectory); directory != null; directory = directory.Parent)
-			{
-				string candidate = Path.Combine(directory.FullName, "src", "Assets", "Resources");
-				if (File.Exists(Path.Combine(candidate, "Strings.xml")))
-				{
-					return candidate;
-				}
-			}
-			return beside;
 		}
 		#endregion
 	}

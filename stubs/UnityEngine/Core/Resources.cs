@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources (Unity engine): loads text assets, and views as prefabs (see ViewLoader), from the `Resources` folders that the host names.
+// Stand-in for UnityEngine.Resources (Unity engine): loads text assets, and views as prefabs (see ViewLoader), from the `Resources` folder beside the program.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,8 +12,8 @@ namespace UnityEngine
 		// a view is loaded once, as Unity keeps a prefab loaded
 		private static readonly Dictionary<string, Object> _views = new Dictionary<string, Object>();
 
-		// the folders searched, in order; by default the Resources folder copied beside the program
-		internal static readonly List<string> _folders = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
+		// the Resources folder copied beside the program
+		private static readonly string _cFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static Object Load(string path)
 		{
@@ -27,22 +27,19 @@ namespace UnityEngine
 			{
 				return view;
 			}
-			foreach (string folder in _folders)
+			string viewFile = Path.Combine(_cFolder, path + ".view");
+			if (File.Exists(viewFile) && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
 			{
-				string viewFile = Path.Combine(folder, path + ".view");
-				if (File.Exists(viewFile) && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
+				view = ViewLoader.Load(File.ReadAllText(viewFile));
+				_views[path] = view;
+				return view;
+			}
+			foreach (string extension in _cTextExtensions)
+			{
+				string file = Path.Combine(_cFolder, path + extension);
+				if (File.Exists(file) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				{
-					view = ViewLoader.Load(File.ReadAllText(viewFile));
-					_views[path] = view;
-					return view;
-				}
-				foreach (string extension in _cTextExtensions)
-				{
-					string file = Path.Combine(folder, path + extension);
-					if (File.Exists(file) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
-					{
-						return new TextAsset(Path.GetFileName(path), File.ReadAllText(file));
-					}
+					return new TextAsset(Path.GetFileName(path), File.ReadAllText(file));
 				}
 			}
 			return null;

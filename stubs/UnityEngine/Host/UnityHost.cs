@@ -1,8 +1,8 @@
 // UnityHost: the host-side class of the Unity engine stand-in. It plays the part of the Unity player: it keeps the scene's
 // objects, calls the scripts' messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy),
 // runs coroutines, steps the plain physics (bodies move by their velocity; trigger overlaps of world bounds), advances
-// animations, destroys objects at the end of the frame, and holds the settings of the player (input, screen, resource
-// folders, the PlayerPrefs file). The example and the tests use it; nothing in src/ does.
+// animations, destroys objects at the end of the frame, and holds the settings of the player (input, screen,
+// the PlayerPrefs file). The example and the tests use it; nothing in src/ does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -41,14 +41,6 @@ namespace UnityEngine
 		#endregion
 
 		#region -settings
-		public static void AddResourceFolder(string folder)
-		{
-			if (!Resources._folders.Contains(folder))
-			{
-				Resources._folders.Insert(0, folder);
-			}
-		}
-
 		public static string PlayerPrefsFile
 		{
 			get { return PlayerPrefs.FilePath; }
