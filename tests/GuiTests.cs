@@ -5,8 +5,7 @@ using Xunit;
 namespace Tests
 {
 	// The GUI through GUILayoutFacade: screens are GameObjects with a GUIEd_Screen, a controller and GUIEd_Objects on
-	// their children, as a prefab holds them; the tree is built and ticked as the boot does it.
-	[Collection("UnityHost")]
+	// their children, as a prefab holds them, in the booted application.
 	public class GuiTests
 	{
 		#region Test Scripts
@@ -52,47 +51,19 @@ namespace Tests
 				releases++;
 			}
 		}
-
-		// Ticks the relays each frame, as DeepThoughtBehaviour does.
-		public class RelayTicker : MonoBehaviour
-		{
-			public Neuron relays;
-
-			private void Update()
-			{
-				relays.message(Extensions.CreateMessage(Neuron.TICK_STRING, "down"));
-			}
-		}
 		#endregion
 
 		#region Private Variables
-		private const string APPLICATION_XML = "<DeepThoughtRoot name=\"Root\"><node name=\"tickRelays\" relay=\"tick\"/><GUIRenderFacade name=\"GUIRenderFacade\"/>"
-			+ "<GUILayoutFacade name=\"GUILayoutFacade\"><node name=\"fonts\"/><node name=\"root\"/></GUILayoutFacade></DeepThoughtRoot>";
-
 		private GUILayoutFacade _layout;
 		#endregion
 
 		public GuiTests()
 		{
-			UnityHost.Reset();
+			TestHost.Boot();
 			UnityHost.SetScreenSize(1024, 768);
 			Screen.fullScreen = false;
 			GUILayoutFacade.IS_LOW_MEMORY_MODE = false;
-
-			NeuronFactoryStore.add<Neuron>("default");
-			NeuronFactoryStore.add<Neuron>("Neuron");
-			NeuronFactoryStore.add<Neuron>("node");
-			NeuronFactoryStore.add<Relay>("relay");
-			NeuronFactoryStore.add<DeepThoughtRoot>("DeepThoughtRoot");
-			NeuronFactoryStore.add<GUIRenderFacade>("GUIRenderFacade");
-			NeuronFactoryStore.add<GUILayoutFacade>("GUILayoutFacade");
-			GUILayoutFacade.StaticInitialise();
-
-			DeepThoughtRoot root = (DeepThoughtRoot)Neuron.generate(APPLICATION_XML, null);
-			root.message(Extensions.CreateMessage(Neuron.INITIALISE_STRING, "down"));
-			_layout = (GUILayoutFacade)root.getChild("GUILayoutFacade");
-
-			new GameObject("DeepThought").AddComponent<RelayTicker>().relays = root.GetTickRelayList();
+			_layout = Facades<GUILayoutFacade>.Instance;
 		}
 
 		[Fact]
