@@ -32,7 +32,9 @@ namespace Tests
 		public void CoolHomePaysAnIncentiveOnce()
 		{
 			TestHost.BootToIntro();
-			TestHost.GoTo("CoolStuff_Home", "CoolStuff_Home");
+			GUIEd_Screen bios = TestHost.Screen("CoolStuff_Bio");
+			TestHost.Click(TestHost.Screen("Intro").GetGUIObject("coolStuffButton"));
+			TestHost.Click(bios.GetGUIObject("homeButton"));
 			GUIEd_Screen home = TestHost.Screen("CoolStuff_Home");
 			GUIEd_Object news = home.GetGUIObject("button2");
 			Assert.Equal("10,000", Shown(home.GetGUIObject("button2/incentiveLabel")));
@@ -42,8 +44,8 @@ namespace Tests
 			Assert.Equal("10,000", Shown(home.GetGUIObject("navBtnsHolder/studsTotal/label")));
 			Assert.False(home.GetGUIObject("button2/incentiveLabel").isActive);
 
-			TestHost.GoTo("Intro", "Intro");
-			TestHost.GoTo("CoolStuff_Home", "CoolStuff_Home");
+			TestHost.Click(home.GetGUIObject("backButton"));
+			TestHost.Click(bios.GetGUIObject("homeButton"));
 			Assert.False(home.GetGUIObject("button2/incentiveImage").isActive);
 			TestHost.Click(news);
 			Assert.Equal(10000, Facades<GameDataFacade>.Instance.GetStudsValue());
@@ -75,7 +77,8 @@ namespace Tests
 		public void AchievementsListsEveryAchievementAndScrolls()
 		{
 			TestHost.BootToIntro();
-			TestHost.GoTo("Achievements", "Achievements");
+			TestHost.Click(TestHost.Screen("Intro").GetGUIObject("coolStuffButton"));
+			TestHost.Click(TestHost.Screen("CoolStuff_Bio").GetGUIObject("achievementsButton"));
 			GUIEd_Screen list = TestHost.Screen("Achievements");
 			List<string> all = AchievementsFacade.GetInstance().AchievementLookup.Values.Select(a => a.NameId).ToList();
 			Assert.NotEmpty(all);
@@ -99,7 +102,9 @@ namespace Tests
 		public void CreditsAndLoginOpen()
 		{
 			TestHost.BootToIntro();
-			TestHost.GoTo("Credits", "Credits");
+			TestHost.Click(TestHost.Screen("Intro").GetGUIObject("coolStuffButton"));
+			TestHost.Click(TestHost.Screen("CoolStuff_Bio").GetGUIObject("creditsButton"));
+			Assert.True(BootScene.ScreenShows("Credits"));
 
 			TestHost.GoTo("Login", "Login");
 			Assert.False(BootScene.ScreenShows("Credits"));

@@ -70,6 +70,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BackButtonsRunTheirHandlerThenFollowTheirLink()
+		{
+			TestHost.BootToIntro();
+			GUIEd_Screen tournament = TestHost.Screen("TournamentSelect");
+			TestHost.Click(TestHost.Screen("Intro").GetGUIObject("startButton"));
+			TestHost.Click(TestHost.Screen("CharacterShop").GetGUIObject("doneButton"));
+			TestHost.Click(TestHost.Screen("SpeedorShop").GetGUIObject("doneButton"));
+			Assert.True(BootScene.ScreenShows("TournamentSelect"));
+			Assert.NotEqual(0, GlobalInGameData._pCompletedStage);
+
+			TestHost.Click(tournament.GetGUIObject("backButton"));
+			Assert.Equal(0, GlobalInGameData._pCompletedStage);
+			Assert.Contains(SoundManager.Instance.GetComponentsInChildren<AudioSource>(), s => s.clip != null && s.clip.name == "Menu_Back_02");
+			Assert.True(BootScene.ScreenShows("Intro"));
+
+			// a later play: Start goes to the cups, a cup to its routes, and back twice to the Intro
+			TestHost.Click(TestHost.Screen("Intro").GetGUIObject("startButton"));
+			TestHost.Click(tournament.GetGUIObject("characters1"));
+			TestHost.Click(TestHost.Screen("LevelSelect").GetGUIObject("backButton"));
+			Assert.True(BootScene.ScreenShows("TournamentSelect"));
+			TestHost.Click(tournament.GetGUIObject("backButton"));
+			Assert.True(BootScene.ScreenShows("Intro"));
+		}
+
+		[Fact]
 		public void LoadingShowsATipAndTheNextOneNextTime()
 		{
 			TestHost.BootToIntro();

@@ -222,7 +222,7 @@ namespace Tests
 				UnityHost.LogWritten += onLog;
 				try
 				{
-					TestHost.GoTo("Friends", "Friends");
+					TestHost.Click(TestHost.Screen("Intro").GetGUIObject("friendsButton"));
 
 					Assert.True(TestHost.RunUntilReplied(() => { lock (listed) { return listed.Count > 0; } }), "no friends list came back");
 					Assert.Contains("<Neuron name=\"friends\"><Neuron name=\"0\" value=\"Bob\" /></Neuron>", listed[0]);

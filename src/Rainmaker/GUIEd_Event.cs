@@ -4,7 +4,7 @@ using System.Text;
 using UnityEngine;
 
 // One event of a button (over, leave, press, held or release): the handler's name, the object it is sent to (none:
-// the screen's object) and what it is sent with.
+// the screen's object), what it is sent with, and the flow link that the button follows after the handler (none: no link).
 [Serializable]
 public class GUIEd_Event
 {
@@ -21,6 +21,7 @@ public class GUIEd_Event
 	public string method;
 	public GameObject target;
 	public Argument argument = Argument.None;
+	public string link;
 	#endregion
 
 	#region Public Methods
@@ -47,8 +48,17 @@ public class GUIEd_Event
 		return builder.ToString();
 	}
 
-	// Sends the handler's name, by SendMessage, to the target, or to the screen's object when there is none.
+	// Sends the handler's name, by SendMessage, to the target, or to the screen's object when there is none; then follows the link.
 	public void Send(GUIEd_Object sender, GameObject screenObject)
+	{
+		SendMethod(sender, screenObject);
+		if (!string.IsNullOrEmpty(link) && Facades<FlowFacade>.Instance != null)
+		{
+			Facades<FlowFacade>.Instance.FollowLink(link);
+		}
+	}
+
+	private void SendMethod(GUIEd_Object sender, GameObject screenObject)
 	{
 		if (string.IsNullOrEmpty(method))
 		{
