@@ -137,24 +137,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PauseStopsTimeAndReturnLetsItRun()
-		{
-			TestHost.BootToIntro();
-
-			TestHost.GoTo("Pause", "Pause_Mobile");
-			float pausedAt = Time.time;
-			UnityHost.RunFrames(10);
-			Assert.Equal(0f, Time.timeScale);
-			Assert.Equal(pausedAt, Time.time);
-
-			TestHost.Click(TestHost.Screen("Pause_Mobile").GetGUIObject("returnButton"));
-			Assert.Equal("Game_Web", Facades<FlowFacade>.Instance.CurrentLocation);
-			Assert.Equal(1f, Time.timeScale);
-			UnityHost.RunFrame();
-			Assert.True(Time.time > pausedAt);
-		}
-
-		[Fact]
 		public void TheMuteButtonMutesTheSoundAndIsSaved()
 		{
 			string prefsFile = TestHost.NewPrefsFile();

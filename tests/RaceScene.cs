@@ -3,21 +3,23 @@ using System.Collections.Generic;
 using System.Reflection;
 using DeepThought;
 using UnityEngine;
+using Xunit;
 
 namespace Tests
 {
 	// Plays the host's part for a race: Unity would load the race scene; here its objects are put in place in code, with
-	// the inspector's values set on their components. The track runs along +z from the origin.
+	// the inspector's values set on their components, when the game loads the route's scene. The track runs along +z from
+	// the origin.
 	public static class RaceScene
 	{
 		#region Public Variables
 		public static readonly List<string> errors = new List<string>();
 		#endregion
 
-		// boots the services, as the game has them when a race loads, and keeps the errors and exceptions the scripts log
+		// boots the game to its Intro and keeps the errors and exceptions the scripts log
 		public static void Boot()
 		{
-			TestHost.Boot();
+			TestHost.BootToIntro();
 			errors.Clear();
 			UnityHost.LogWritten = (text, type) =>
 			{
@@ -102,17 +104,54 @@ namespace Tests
 			return go;
 		}
 
-		// the HUD's boost button, which the player presses to pull the cord and to boost (the button's object sits out of the
-		// frames: the controller reads only its active flag)
-		public static BoostController BoostButton()
+		// the scene of a route, built as the game loads it: the vehicle on the grid behind the start's rip point (a one second
+		// count down), the racing line, the race's clock, the finish at finishZ with its DuelController, and what the test adds
+		public static void OnLoad(int route, float finishZ, Action more = null)
 		{
-			GameObject button = new GameObject("Boost");
-			button.SetActive(false);
-			GUIEd_Object edObject = button.AddComponent<GUIEd_Object>();
-			edObject._object = new GUIObject(null, new CreationParameters { param = edObject });
-			BoostController boost = new GameObject("Hud").AddComponent<BoostController>();
-			boost.button = edObject;
-			return boost;
+			UnityHost.Scenes[GlobalDefines._cRoutePrefabNameBase + route] = () =>
+			{
+				Vehicle(new Vector3(0.0f, 0.0f, -1.0f));
+				Line(new Vector3(0, 0, -50), new Vector3(0, 0, 0), new Vector3(0, 0, 100), new Vector3(0, 0, 200), new Vector3(0, 0, 300), new Vector3(0, 0, 400));
+				Across<RipPoint>("StartRipPoint", 0.0f)._countDownLength = 1.0f;
+				new GameObject("GameTimer").AddComponent<GameTimer>();
+				GameObject cutscene = new GameObject("WinCutscene");
+				cutscene.AddComponent<CutsceneHandler>();
+				DuelController duel = Across<CheckPoint>("Finish", finishZ).gameObject.AddComponent<DuelController>();
+				duel._winCutscenePrefabs = duel._looseCutscenePrefabs = new[] { cutscene };
+				if (more != null)
+				{
+					more();
+				}
+			};
+		}
+
+		// the race has loaded: a stationary start holds the vehicle still, so the host puts it over the start's rip point,
+		// which begins the count down
+		public static VehicleEngine OnTheGrid()
+		{
+			VehicleEngine engine = VehicleEngine.Instance;
+			engine.transform.position = new Vector3(0.0f, 0.0f, 1.0f);
+			UnityHost.RunFrame();
+			return engine;
+		}
+
+		// the player presses the HUD's boost button on "go", which pulls the cord
+		public static void Go()
+		{
+			Assert.True(UnityHost.RunUntil(() => GlobalInGameData._pRipCordProportion <= 0.05f, 60));
+			TestHost.Click(TestHost.Screen("Game_Web").GetGUIObject("boostButton"));
+		}
+
+		// the race from the grid to its end: the pull on "go", the drive to the finish, and a key that skips the cutscene
+		public static void Race()
+		{
+			OnTheGrid();
+			Go();
+			Assert.True(UnityHost.RunUntil(() => !GlobalInGameData._pRaceStarted, 300));
+			UnityHost.RunFrames(80);
+			UnityHost.SetButton("space", true);
+			UnityHost.RunFrame();
+			UnityHost.SetButton("space", false);
 		}
 
 		private static GameObject Child(GameObject parent, string name, Vector3 localPosition)

@@ -8,14 +8,14 @@ namespace Tests
 		[Fact]
 		public void TheHudShowsRaceTimeStudsAndChiDuringARace()
 		{
-			TestHost.BootToIntro();
+			RaceScene.Boot();
 
 			// the race scene has loaded (its clock, the count down): the Loading screen follows Game; the clock runs from "go"
-			new GameObject("GameTimer").AddComponent<GameTimer>();
-			GlobalInGameData._pRaceStarted = false;
-			TestHost.GoTo("Game", "Game_Web");
+			RaceScene.OnLoad(1, 1000.0f);
+			TestHost.GoTo("Loading", "Game_Web");
 			GUIEd_Screen hud = Facades<GUILayoutFacade>.Instance.GetDock("Game_Web").MonoScreen;
-			GlobalInGameData._pRaceStarted = true;
+			RaceScene.OnTheGrid();
+			RaceScene.Go();
 			Assert.True(UnityHost.RunUntil(() => Shown(hud, "timer") == "00:02", 90));
 			Assert.True(GlobalInGameData._pHudShown);
 
@@ -85,6 +85,72 @@ namespace Tests
 			TestHost.Click(endRace.GetGUIObject("continueButton"));
 			Assert.Equal("SpeedorSaleScreen", Facades<FlowFacade>.Instance.CurrentLocation);
 			Assert.False(GlobalInGameData._pReplayPressed);
+		}
+
+		// a first play, by clicks: Start, the shops' Done, the first cup, then the race on the route that LevelSelect shows
+		private static void ClickToTheRace(params string[] routeButton)
+		{
+			TestHost.Click("Intro/startButton", "CharacterShop/doneButton", "SpeedorShop/doneButton", "TournamentSelect/characters1");
+			TestHost.Click(routeButton);
+			TestHost.Click("LevelSelect/raceButton");
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Game_Web"), 30));
+		}
+
+		private static float Saved(string path)
+		{
+			return Facades<GameDataFacade>.Instance.getNumber("gameDataSaved/" + path);
+		}
+
+		[Fact]
+		public void EachRaceLoadsItsRouteAndIsRecordedUnderItWithItsOwnAchievements()
+		{
+			RaceScene.Boot();
+			RaceScene.OnLoad(1, 100.0f);
+			RaceScene.OnLoad(2, 100.0f);
+			ClickToTheRace();
+			RaceScene.Race();
+			Assert.True(BootScene.ScreenShows("EndOfRace"));
+			float first = GlobalInGameData._pRaceTime;
+			Assert.Equal(first, Saved("progression/routes/route1/bestTime"));
+			Assert.NotEmpty(Facades<GameDataFacade>.Instance.GetAchievementsCompletedThisRace());
+
+			// Laval's speedor, unlocked, is shown on the way back to LevelSelect; then route 2
+			TestHost.Click("EndOfRace/continueButton", "SpeedorSaleScreen/doneButton", "LevelSelect/route2", "LevelSelect/raceButton");
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Game_Web"), 30));
+			RaceScene.Race();
+			Assert.True(BootScene.ScreenShows("EndOfRace"));
+			Assert.Equal(GlobalInGameData._pRaceTime, Saved("progression/routes/route2/bestTime"));
+			Assert.Equal(first, Saved("progression/routes/route1/bestTime"));
+			Assert.Empty(Facades<GameDataFacade>.Instance.GetAchievementsCompletedThisRace());
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void ReplayingTheCupWinningRouteNeitherShowsNorPaysTheCupAgain()
+		{
+			RaceScene.Boot();
+			GameDataFacade gameData = Facades<GameDataFacade>.Instance;
+			for (int route = 1; route <= 6; route++)	// a saved game: routes 1 to 5 won, route 6 open
+			{
+				GlobalDefines._globalDummyValue.setNumber(1f);
+				gameData.ManageSavedRouteData(true, GameDataFacade.DATA_PARAM.UNLOCKED, ref GlobalDefines._globalDummyValue, route);
+				GlobalDefines._globalDummyValue.setNumber(route < 6 ? 2f : 0f);
+				gameData.ManageSavedRouteData(true, GameDataFacade.DATA_PARAM.STARS_EARNED, ref GlobalDefines._globalDummyValue, route);
+			}
+			RaceScene.OnLoad(6, 100.0f);
+			ClickToTheRace("LevelSelect/route6");
+			RaceScene.Race();
+			Assert.True(BootScene.ScreenShows("cupWin"));
+			int studs = gameData.GetStudsValue();
+			Assert.Equal(250000, studs);
+
+			// the replay goes by the notice of the speedor that the win unlocked
+			TestHost.Click("cupWin/doneButton", "EndOfRace/replayButton", "SpeedorSaleScreen/doneButton");
+			Assert.True(UnityHost.RunUntil(() => BootScene.ScreenShows("Game_Web"), 30));
+			RaceScene.Race();
+			Assert.True(BootScene.ScreenShows("EndOfRace"));
+			Assert.Equal(studs, gameData.GetStudsValue());
+			Assert.Empty(RaceScene.errors);
 		}
 
 		private static string Shown(GUIEd_Screen screen, string path)

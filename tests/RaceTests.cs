@@ -23,31 +23,16 @@ namespace Tests
 
 		#region Private Variables
 		private VehicleEngine _engine;
-		private BoostController _boost;
 		#endregion
 
-		// the start: the vehicle on the grid, over the start's rip point (a stationary start holds the vehicle still, so it
-		// is put over it), which begins a one second count down
-		private void Grid()
+		// the start: the game goes from Loading into the race on route 1, its finish at finishZ; the vehicle on the grid, over
+		// the start's rip point, which begins a one second count down
+		private void Grid(float finishZ = 1000.0f)
 		{
 			RaceScene.Boot();
-			_engine = RaceScene.Vehicle(new Vector3(0.0f, 0.0f, -1.0f));
-			RaceScene.Line(new Vector3(0, 0, -50), new Vector3(0, 0, 0), new Vector3(0, 0, 100), new Vector3(0, 0, 200), new Vector3(0, 0, 300), new Vector3(0, 0, 400));
-			RaceScene.Across<RipPoint>("StartRipPoint", 0.0f)._countDownLength = 1.0f;
-			new GameObject("GameTimer").AddComponent<GameTimer>();
-			_boost = RaceScene.BoostButton();
-			UnityHost.RunFrame();
-			_engine.transform.position = new Vector3(0.0f, 0.0f, 1.0f);
-			UnityHost.RunFrame();
-		}
-
-		// the player pulls the cord on "go", with the HUD's boost button
-		private void Go()
-		{
-			Assert.True(UnityHost.RunUntil(() => GlobalInGameData._pRipCordProportion <= 0.05f, 60));
-			_boost.SendMessage("OnButtonPress");
-			UnityHost.RunFrame();
-			_boost.SendMessage("OnButtonRelease");
+			RaceScene.OnLoad(1, finishZ);
+			TestHost.GoTo("Loading", "Game_Web");
+			_engine = RaceScene.OnTheGrid();
 		}
 
 		[Fact]
@@ -58,7 +43,7 @@ namespace Tests
 			Assert.False(GlobalInGameData._pRaceStarted);
 			Assert.Equal(1.0f, _engine.transform.position.z);
 
-			Go();
+			RaceScene.Go();
 
 			Assert.True(GlobalInGameData._pRaceStarted);
 			Assert.True(_engine._pIsBoosting);
@@ -73,7 +58,7 @@ namespace Tests
 		public void TheVehicleDrivesUnderThrottleAndTurnsWithSteering()
 		{
 			Grid();
-			Go();
+			RaceScene.Go();
 			UnityHost.SetAxis("Vertical", 1.0f);
 			UnityHost.RunFrames(90);
 			Assert.InRange(_engine._pCurrentSpeed, _engine._bottomSpeed, _engine._topSpeedBoost);
@@ -93,7 +78,7 @@ namespace Tests
 		public void BoostSpendsChiAndSpeedsTheVehicleUp()
 		{
 			Grid();
-			Go();
+			RaceScene.Go();
 			UnityHost.RunFrames(120);
 			float cruising = _engine._pCurrentSpeed;
 			Assert.False(_engine._pIsBoosting);
@@ -113,18 +98,51 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CrossingACheckpointOrARipPointIsRegistered()
+		public void CrossingACheckpointOrARipPointForwardsIsRegistered()
 		{
 			Grid();
 			EntryRecorder checkpoint = RaceScene.Across<CheckPoint>("CheckPoint", 40.0f).gameObject.AddComponent<EntryRecorder>();
+			RestartTrigger restart = RaceScene.Box("RestartTrigger", "Default", new Vector3(0.0f, 0.0f, 80.0f), new Vector3(20.0f, 10.0f, 2.0f), true).AddComponent<RestartTrigger>();
+			restart._restartPoint = new GameObject("RestartPoint").transform;
+			restart._restartPoint.position = new Vector3(0.0f, 0.0f, 20.0f);
 			UnityHost.RunFrames(6);
 
 			Assert.True(_engine._pRip._waitingForRip);
 			Assert.InRange(GlobalInGameData._pRipCordProportion, 0.5f, 0.9f);
-			Go();
+			RaceScene.Go();
 			Assert.True(UnityHost.RunUntil(() => _engine.transform.position.z > 60.0f, 150));
-
 			Assert.Equal(1, checkpoint.entries);
+
+			// the restart trigger puts the vehicle back behind the checkpoint: going back across it is no entry, going on again is
+			Assert.True(UnityHost.RunUntil(() => _engine.transform.position.z < 30.0f, 60));
+			UnityHost.RunFrame();
+			Assert.Equal(1, checkpoint.entries);
+			Assert.True(UnityHost.RunUntil(() => _engine.transform.position.z > 60.0f, 150));
+			Assert.Equal(2, checkpoint.entries);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void ThePauseButtonStopsTheRaceAndReturnLetsItGoOn()
+		{
+			Grid();
+			RaceScene.Go();
+			UnityHost.RunFrames(30);
+
+			TestHost.Click(TestHost.Screen("Game_Web").GetGUIObject("pauseButton"));
+			Assert.True(BootScene.ScreenShows("Pause_Mobile"));
+			float pausedAt = Time.time;
+			float z = _engine.transform.position.z;
+			UnityHost.RunFrames(10);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(pausedAt, Time.time);
+			Assert.Equal(z, _engine.transform.position.z);
+
+			TestHost.Click(TestHost.Screen("Pause_Mobile").GetGUIObject("returnButton"));
+			Assert.True(BootScene.ScreenShows("Game_Web"));
+			Assert.Equal(1f, Time.timeScale);
+			UnityHost.RunFrames(10);
+			Assert.True(_engine.transform.position.z > z + 1.0f);
 			Assert.Empty(RaceScene.errors);
 		}
 
@@ -133,7 +151,7 @@ namespace Tests
 		{
 			Grid();
 			RaceScene.Box("Wall", "InvisibleWalls", new Vector3(3.5f, 1.0f, 200.0f), new Vector3(4.0f, 4.0f, 400.0f), false);
-			Go();
+			RaceScene.Go();
 			UnityHost.RunFrames(75);	// no studs are dropped for two seconds after a boost
 			GlobalInGameData._pStudsCurrent = 1500;	// picked up on the way
 			UnityHost.SetAxis("Horizontal", 1.0f);	// into the wall on the right
@@ -156,7 +174,7 @@ namespace Tests
 			Grid();
 			RaceScene.Box("TopCameraVolume", "Default", new Vector3(0.0f, 0.0f, 150.0f), new Vector3(20.0f, 10.0f, 40.0f), true).AddComponent<CameraVolume>()._typeToChangeTo = BaseCamera.eCameraType.TOP;
 			Transform camera = _engine.GetComponentInChildren<Camera>().transform;
-			Go();
+			RaceScene.Go();
 			UnityHost.RunFrames(60);
 
 			Vector3 behind = _engine.transform.InverseTransformPoint(camera.position);
@@ -174,13 +192,8 @@ namespace Tests
 		[Fact]
 		public void ReachingTheFinishEndsTheRaceAndRecordsTheResult()
 		{
-			Grid();
-			CheckPoint finish = RaceScene.Across<CheckPoint>("Finish", 100.0f);
-			GameObject cutscene = new GameObject("WinCutscene");
-			cutscene.AddComponent<CutsceneHandler>();
-			DuelController duel = finish.gameObject.AddComponent<DuelController>();
-			duel._winCutscenePrefabs = duel._looseCutscenePrefabs = new[] { cutscene };
-			Go();
+			Grid(100.0f);
+			RaceScene.Go();
 
 			Assert.True(UnityHost.RunUntil(() => !GlobalInGameData._pRaceStarted, 300));
 			float raceTime = GlobalInGameData._pRaceTime;

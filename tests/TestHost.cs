@@ -95,5 +95,15 @@ namespace Tests
 			UnityHost.SetButton("mouse 0", false);
 			UnityHost.RunFrame();
 		}
+
+		// clicks on the buttons at these paths, each on the screen of its location: "Intro/startButton"
+		public static void Click(params string[] buttons)
+		{
+			foreach (string button in buttons)
+			{
+				int slash = button.IndexOf('/');
+				Click(Screen(button.Substring(0, slash)).GetGUIObject(button.Substring(slash + 1)));
+			}
+		}
 	}
 }

@@ -41,6 +41,12 @@ public class GUIEd_Screen : MonoBehaviour
 	#endregion
 
 	#region Unity Methods
+	// the dock lives in the application tree, which outlives a level load: so does the screen
+	private void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	private void Start()
 	{
 		CreateDock();

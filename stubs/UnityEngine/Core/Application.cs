@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Application (Unity engine): a standalone player; there is no web page and no scene file to load.
+// Stand-in for UnityEngine.Application (Unity engine): a standalone player; there is no web page and no scene file: the host
+// builds the objects of the scenes it was told of (UnityHost.Scenes).
 namespace UnityEngine
 {
 	public static class Application
@@ -34,6 +35,12 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(string name)
 		{
 			Debug.Log("Application::LoadLevelAdditive - no scene data for " + name);
+		}
+
+		// at the end of the frame the scene's objects go, but for those kept by DontDestroyOnLoad, and the host builds the level's
+		public static AsyncOperation LoadLevelAsync(string levelName)
+		{
+			return UnityHost.LoadLevel(levelName);
 		}
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)

@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true;
 		internal bool _inScene;
+		internal bool _keptOnLoad;
 		private Transform _transform;
 		public string tag = "Untagged";
 		public int layer;

@@ -99,9 +99,14 @@ namespace UnityEngine
 			UnityHost.DestroyImmediate(obj);
 		}
 
+		// a level load destroys the objects of the scene but for those kept here
 		public static void DontDestroyOnLoad(Object target)
 		{
-			// there is one scene and it is never unloaded, so every object outlives a load
+			GameObject go = target is Component c ? c.gameObject : target as GameObject;
+			if (go != null)
+			{
+				go._keptOnLoad = true;
+			}
 		}
 
 		public static Object Instantiate(Object original)

@@ -31,6 +31,8 @@ namespace UnityEngine
 		private static readonly HashSet<Component> _started = new HashSet<Component>();
 		private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
 		private static bool _inLogCallback;
+		private static string _levelToLoad;
+		private static AsyncOperation _levelLoad;
 		internal static int _suspendAwake;
 
 		// the length of one frame, in seconds of unscaled time
@@ -38,6 +40,9 @@ namespace UnityEngine
 
 		// every line the Debug class writes passes through here, after the console
 		public static Action<string, LogType> LogWritten;
+
+		// how to build each scene that the game loads by name, as Unity would load the scene file
+		public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
 		#endregion
 
 		#region -settings
@@ -93,6 +98,8 @@ namespace UnityEngine
 			_awoken.Clear();
 			_enabledCalled.Clear();
 			_started.Clear();
+			Scenes.Clear();
+			_levelLoad = null;
 			Time.Reset();
 			Input.ResetInputAxes();
 			Input._mousePosition = Vector3.zero;
@@ -148,6 +155,7 @@ namespace UnityEngine
 			CallAll("LateUpdate");
 			RunRoutines(true);
 			DestroyDue();
+			LoadDueLevel();
 			Input._pressedThisFrame.Clear();
 		}
 
@@ -212,6 +220,42 @@ namespace UnityEngine
 		#endregion
 
 		#region -lifecycle
+		internal static AsyncOperation LoadLevel(string name)
+		{
+			_levelToLoad = name;
+			_levelLoad = new AsyncOperation();
+			return _levelLoad;
+		}
+
+		// the level asked for replaces the scene: its objects go, but for those that DontDestroyOnLoad keeps, and the host builds
+		// the level's own; with nothing to build the scene is left empty
+		private static void LoadDueLevel()
+		{
+			AsyncOperation load = _levelLoad;
+			if (load == null)
+			{
+				return;
+			}
+			_levelLoad = null;
+			foreach (GameObject go in RootGameObjects())
+			{
+				if (!go._keptOnLoad)
+				{
+					DestroyImmediate(go);
+				}
+			}
+			Action build;
+			if (Scenes.TryGetValue(_levelToLoad, out build))
+			{
+				build();
+			}
+			else
+			{
+				Debug.Log("Application::LoadLevelAsync - no scene data for " + _levelToLoad);
+			}
+			load._isDone = true;
+		}
+
 		internal static void Register(GameObject go)
 		{
 			go._inScene = true;

@@ -64,6 +64,20 @@ public class ScreenControllerLoading : ScreenController
         // Save the tutorials here (triggers on the
         // loading screen) for the most robust event
         _gameData.Save("tutorials");
+
+        // a race starts here (LevelSelect's Race, EndOfRace's Replay, Pause's Restart): its own state, then its scene
+        GlobalInGameData.ResetGameData();
+        _gameData.ResetRaceAchievments();
+        GlobalInGameData._pCompletedStage = 0;
+        StartCoroutine(LoadRace());
+    }
+
+    //==================================================================
+    // loads the scene of the race's route and goes into the race once it has loaded
+    private System.Collections.IEnumerator LoadRace()
+    {
+        yield return Application.LoadLevelAsync(GlobalDefines._cRoutePrefabNameBase + GlobalInGameData._pRouteNum);
+        Facades<FlowFacade>.Instance.FollowLink("Game");
     }
 
     //==================================================================

@@ -284,10 +284,13 @@ public class VehicleEngine : MonoBehaviour
 		_pCanUpdate = true;
 	}
 
-	// a checkpoint we cross hears of us, the finish's DuelController among them
+	// a checkpoint we cross going forwards hears of us, the finish's DuelController among them
 	void CrossedCheckpoint( CheckPoint.CheckpointCrossInfo info )
 	{
-		info._checkpoint.BroadcastMessage( "OnPlayerEnter", SendMessageOptions.DontRequireReceiver );
+		if( info._direction == CheckPoint.ECheckpointCrossDirection.FORWARDS )
+		{
+			info._checkpoint.BroadcastMessage( "OnPlayerEnter", SendMessageOptions.DontRequireReceiver );
+		}
 	}
 
 	void OnDisable()
