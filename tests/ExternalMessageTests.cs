@@ -14,7 +14,12 @@ namespace Tests
 		{
 			_server.Start();
 			_deepThought = TestHost.BootToIntro();
-			Facades<LEGOIDFacade>.Instance.tryGetNeuron("UserAccountFacade/url").Text = _server.StateUrl;
+			StateUrl(_server.StateUrl);
+		}
+
+		private static void StateUrl(string url)
+		{
+			Facades<LEGOIDFacade>.Instance.tryGetNeuron("UserAccountFacade/url").Text = url;
 		}
 
 		public void Dispose()
@@ -40,10 +45,30 @@ namespace Tests
 		{
 			_deepThought.SendMessage("UserSignedIn", 1);
 			Assert.Equal("Login", Facades<FlowFacade>.Instance.CurrentLocation);
+			Assert.True(BootScene.ScreenShows("Login"));
 
 			// nobody signed in at the stand-in: the game goes back and loads the local save
 			Assert.True(TestHost.RunUntilReplied(() => Facades<FlowFacade>.Instance.CurrentLocation != "Login"));
 			Assert.Equal("Intro", Facades<FlowFacade>.Instance.CurrentLocation);
+		}
+
+		[Fact]
+		public void AFailedSignInCheckClosesLoginAndLoadsTheLocalSave()
+		{
+			// an empty url fails as the call starts; a path the stand-in doesn't serve answers 404
+			string[] urls = new string[] { string.Empty, _server.BaseUrl + "missing" };
+			for (int i = 0; i < urls.Length; ++i)
+			{
+				StateUrl(urls[i]);
+				PlayerPrefs.SetString(SaveDataFacade.TITLE_SAVE_KEY, "<node name=\"gameDataSaved\"><node name=\"STUD_POINTS\" value=\"" + (i + 1) + "\"/></node>");
+
+				_deepThought.SendMessage("UserSignedIn", 1);
+
+				Assert.True(TestHost.RunUntilReplied(() => Facades<GameDataFacade>.Instance.GetStudsValue() == i + 1), "the local save was not loaded: " + urls[i]);
+				Assert.Equal("Login", Facades<FlowFacade>.Instance.PreviousLocation);
+				Assert.True(BootScene.ScreenShows("Intro"));
+				Assert.False(Facades<UserAccountFacade>.Instance.isOnline);
+			}
 		}
 	}
 }

@@ -96,13 +96,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CreditsAndLoginOpen()
+		public void CreditsOpens()
 		{
 			TestHost.BootToIntro();
 			TestHost.GoTo("Credits", "Credits");
-
-			TestHost.GoTo("Login", "Login");
-			Assert.False(BootScene.ScreenShows("Credits"));
 		}
 	}
 }

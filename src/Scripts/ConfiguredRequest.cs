@@ -55,6 +55,7 @@ public class ConfiguredRequest : AStateServiceRequest
     {
 		Debug.LogError(_callMethod + ".ResponseFailure" + eData.serialize());
         base.ResponseFailure(eData);
+        this._callbackItem.message(Neuron.generate("<node name=\"" + _callMethod + "\"/>", null));
     }
 
 }

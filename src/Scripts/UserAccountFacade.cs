@@ -6,7 +6,8 @@ using UnityEngine;
 // The session token in PlayerPrefs (the stand-in for the browser's sign-in cookie) names the player to the services; the page
 // signs that session in, then opens the Login location. There the facade asks the sign-in service about the session and
 // tells ChimaUserAccountFacade: USER_SIGNED_IN or USER_NOT_SIGNED_IN, and for LoadState LOAD_STATE_SUCCESS (with the
-// online save as child "savedata", when there is one) or LOAD_STATE_FAIL. Its calls are configured in LEGOIDFacade.
+// online save as child "savedata", when there is one) or LOAD_STATE_FAIL. A call that fails comes back without its reply's
+// data. Its calls are configured in LEGOIDFacade.
 public class UserAccountFacade : Neuron
 {
 	#region -variables
