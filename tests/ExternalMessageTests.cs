@@ -1,4 +1,5 @@
 using System;
+using DeepThought;
 using UnityEngine;
 using Xunit;
 
@@ -13,8 +14,15 @@ namespace Tests
 		public ExternalMessageTests()
 		{
 			_server.Start();
-			_deepThought = TestHost.BootToIntro();
+			_deepThought = BootWithStandIn(null);
+		}
+
+		// to the Intro, with the state service setting pointed at the stand-in
+		private GameObject BootWithStandIn(string prefsFile)
+		{
+			GameObject deepThought = TestHost.BootToIntro(prefsFile);
 			StateUrl(_server.StateUrl);
+			return deepThought;
 		}
 
 		private static void StateUrl(string url)
@@ -50,6 +58,36 @@ namespace Tests
 			// nobody signed in at the stand-in: the game goes back and loads the local save
 			Assert.True(TestHost.RunUntilReplied(() => Facades<FlowFacade>.Instance.CurrentLocation != "Login"));
 			Assert.Equal("Intro", Facades<FlowFacade>.Instance.CurrentLocation);
+		}
+
+		[Fact]
+		public void ASignedInPlayersBuyIsSavedOnlineAndARestartLoadsIt()
+		{
+			// the page's sign-in of this player's session
+			PlayerPrefs.SetString("LEGOID_SessionToken", "token-alice");
+			_server.SignIn("token-alice", "Alice");
+			_deepThought.SendMessage("UserSignedIn", 1);
+			Assert.True(TestHost.RunUntilReplied(() => BootScene.ScreenShows("Intro")));
+			_deepThought.SendMessage("AddSomePoints");
+			// the speedor that a race won
+			int unlocked = 1;
+			Facades<GameDataFacade>.Instance.ManageShopItem(GameDataFacade.SHOP_ITEM.SPEEDOR, GlobalDefines.CHARACTERS.CROC_CRUG, true, true, ref unlocked);
+			TestHost.GoTo("SpeedorShop", "SpeedorShop");
+			TestHost.Click(TestHost.Screen("SpeedorShop").GetGUIObject("cycleRight"));
+
+			TestHost.Click(TestHost.Screen("SpeedorShop").GetGUIObject("buyButton"));
+
+			Assert.True(TestHost.RunUntilReplied(() => _server.LoadState("Alice") != null
+				&& Neuron.generate(_server.LoadState("Alice"), null).getText("STUD_POINTS") == "9900000"), "the buy was not saved online");
+
+			// the local save cleared, a restart with the same session gets the buy from the state service
+			_deepThought.SendMessage("ClearAllSaves");
+			GameObject restarted = BootWithStandIn(UnityHost.PlayerPrefsFile);
+			Assert.Equal(0, Facades<GameDataFacade>.Instance.GetStudsValue());
+			restarted.SendMessage("UserSignedIn", 1);
+
+			Assert.True(TestHost.RunUntilReplied(() => Facades<GameDataFacade>.Instance.GetStudsValue() == 9900000), "the online save was not loaded");
+			Assert.Equal("NAME_CRUG", Facades<SaveDataFacade>.Instance.getText("gameDataSaved/speedor"));
 		}
 
 		[Fact]

@@ -18,6 +18,12 @@ public class ConfiguredRequest : AStateServiceRequest
     ****************************/
 	
 	public ConfiguredRequest(Neuron callbackItem, string callMethod, params string[] args)
+		: this(callbackItem, callMethod, string.Empty, args)
+	{
+	}
+
+	// data: what the call sends (saveState's saved tree)
+	public ConfiguredRequest(Neuron callbackItem, string callMethod, string data, string[] args)
 	{
         this._callMethod = callMethod;
         Debug.LogWarning("ConfiguredRequest: " + _callMethod);
@@ -39,7 +45,7 @@ public class ConfiguredRequest : AStateServiceRequest
 		
 		_callbackItem = callbackItem;
 		
-		create(config, fullUrl, null, string.Empty, _callNode);
+		create(config, fullUrl, null, data, _callNode);
 	}
     
     protected override void ResponseSuccess(Neuron eData)

@@ -5,9 +5,9 @@ using UnityEngine;
 // The player's LEGO ID account as the services see it: signed in or not, the online save, the friends.
 // The session token in PlayerPrefs (the stand-in for the browser's sign-in cookie) names the player to the services; the page
 // signs that session in, then opens the Login location. There the facade asks the sign-in service about the session and
-// tells ChimaUserAccountFacade: USER_SIGNED_IN or USER_NOT_SIGNED_IN, and for LoadState LOAD_STATE_SUCCESS (with the
-// online save as child "savedata", when there is one) or LOAD_STATE_FAIL. A call that fails comes back without its reply's
-// data. Its calls are configured in LEGOIDFacade.
+// tells ChimaUserAccountFacade: USER_SIGNED_IN or USER_NOT_SIGNED_IN, for LoadState LOAD_STATE_SUCCESS (with the
+// online save as child "savedata", when there is one) or LOAD_STATE_FAIL, and for SaveState SAVE_STATE_SUCCESS or
+// SAVE_STATE_FAIL. A call that fails comes back without its reply's data. Its calls are configured in LEGOIDFacade.
 public class UserAccountFacade : Neuron
 {
 	#region -variables
@@ -16,10 +16,12 @@ public class UserAccountFacade : Neuron
 	private const string _cMessage_LocationChange = "onLocationChange";
 	private const string _cCall_CheckSignIn = "checkSignIn";
 	private const string _cCall_LoadState = "loadState";
+	private const string _cCall_SaveState = "saveState";
 	private const string _cCall_ListFriends = "getFriendshipList";
 	private const string _cCall_AddFriend = "requestFriendship";
 	private const string _cNodeName_SignedIn = "signedIn";
 	private const string _cNodeName_SaveData = "savedata";
+	private const string _cNodeName_Saved = "saved";
 
 	private bool _signedIn = false;
 	private bool _online = false;
@@ -50,6 +52,15 @@ public class UserAccountFacade : Neuron
 	public void LoadState()
 	{
 		new ConfiguredRequest(this, _cCall_LoadState, SessionToken());
+	}
+
+	// SaveDataFacade's saved tree, sent when the player is signed in
+	public void SaveState(Neuron saved)
+	{
+		if (_signedIn)
+		{
+			new ConfiguredRequest(this, _cCall_SaveState, saved.serialize(), new string[] { SessionToken() });
+		}
 	}
 
 	// ChimaFriendshipFacade gets the reply
@@ -89,6 +100,9 @@ public class UserAccountFacade : Neuron
 				break;
 			case _cCall_LoadState:
 				HandleStateLoaded(messageItem.tryGetChild(_cNodeName_SaveData));
+				break;
+			case _cCall_SaveState:
+				TellAccount(Extensions.CreateMessage(messageItem.tryGetChild(_cNodeName_Saved) != null ? "SAVE_STATE_SUCCESS" : "SAVE_STATE_FAIL", null));
 				break;
 		}
 	}

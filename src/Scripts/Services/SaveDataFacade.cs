@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using DeepThought;
 using UnityEngine;
 
-// Keeps the game's progress: a mirror of GameDataFacade's gameDataSaved, written to PlayerPrefs under the title's save key.
+// Keeps the game's progress: a mirror of GameDataFacade's gameDataSaved, written to PlayerPrefs under the title's save key,
+// and sent online by UserAccountFacade when the player is signed in.
 // Each save target names the parts of gameDataSaved that it writes.
 public class SaveDataFacade : Neuron
 {
@@ -80,6 +81,7 @@ public class SaveDataFacade : Neuron
 			copy.merge(source);
 		}
 		WriteLocal();
+		Facades<UserAccountFacade>.Instance.SaveState(mirror);
 	}
 
 	public void LoadAll()
