@@ -1,8 +1,8 @@
 // Stand-in for the game's web services, which can't be had here: LEGO ID sign-in, the state service (online saves), code
 // validation and friends. One small HTTP server on 127.0.0.1 at a free port, started by the tests, with real state. Nobody is
 // signed in until the caller's own SignIn. It answers the calls as the game sends them and as its LUFConfigs set them:
-//   {StateUrl}           form POST: Input = XOR(<root method="PATH">...<data>DATA</data></root>), GameId   (or GET/POST {StateUrl}/PATH)
-//   {FriendsUrl}/PATH    POST, body AES(DATA)                                                              (or GET)
+//   {StateUrl}           form POST: Input = XOR(<root method="PATH">...<data>DATA</data></root>), GameId
+//   {FriendsUrl}/PATH    POST, body AES(DATA)
 //   {CodeValidationUrl}CODE   GET, plain
 // State service replies are <root method="PATH"><data>...</data></root> (or method="error"), friends replies JSON with Status;
 // both coded like the request and wrapped as <?xml ...?><response>CODED</response>. Code validation replies
@@ -135,14 +135,6 @@ public class ServiceStandIn : IDisposable
 		}
 	}
 
-	public void SignOut(string userToken)
-	{
-		lock (_lock)
-		{
-			_sessions.Remove(userToken);
-		}
-	}
-
 	// the online save of a LEGO ID: a DeepThought XML fragment, or null when there is none
 	public string LoadState(string legoId)
 	{
@@ -240,10 +232,10 @@ public class ServiceStandIn : IDisposable
 			switch (path[0])
 			{
 				case _cService_State:
-					reply = Serve(new StandInCodec("XOR", StateKey, null), rest, body, StateCall, ErrorReply);
+					reply = Serve(new StandInCodec("XOR", StateKey, null), true, rest, body, StateCall, ErrorReply);
 					break;
 				case _cService_Friends:
-					reply = Serve(new StandInCodec("AES", FriendsKey, FriendsIv), rest, body, FriendsCall, message => JsonReply(_cStatus_Failure, message));
+					reply = Serve(new StandInCodec("AES", FriendsKey, FriendsIv), false, rest, body, FriendsCall, message => JsonReply(_cStatus_Failure, message));
 					break;
 				case _cService_Validate:
 					reply = ValidateCode(Uri.UnescapeDataString(rest));
@@ -269,14 +261,14 @@ public class ServiceStandIn : IDisposable
 		context.Response.Close();
 	}
 
-	// decodes the call (a form post to the service, or its path with an optional coded body), answers it, codes the reply
-	private string Serve(StandInCodec codec, string rest, string body, Func<string, string, string> call, Func<string, string> error)
+	// decodes the call (a form post to the service, or its path with a coded body), answers it, codes the reply
+	private string Serve(StandInCodec codec, bool formPost, string rest, string body, Func<string, string, string> call, Func<string, string> error)
 	{
 		string method = rest;
-		string data = string.Empty;
+		string data;
 		try
 		{
-			if (rest.Length == 0)
+			if (formPost)
 			{
 				XmlDocument form = new XmlDocument();
 				form.XmlResolver = null;
@@ -285,7 +277,7 @@ public class ServiceStandIn : IDisposable
 				XmlNode dataNode = form.DocumentElement["data"];
 				data = dataNode == null ? string.Empty : dataNode.InnerXml.Trim();
 			}
-			else if (body.Length > 0)
+			else
 			{
 				data = codec.Decode(body);
 			}
