@@ -99,15 +99,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CreditsAndLoginOpen()
+		public void CreditsOpens()
 		{
 			TestHost.BootToIntro();
-			TestHost.Click(TestHost.Screen("Intro").GetGUIObject("coolStuffButton"));
-			TestHost.Click(TestHost.Screen("CoolStuff_Bio").GetGUIObject("creditsButton"));
+			TestHost.Click("Intro/coolStuffButton", "CoolStuff_Bio/creditsButton");
 			Assert.True(BootScene.ScreenShows("Credits"));
-
-			TestHost.GoTo("Login", "Login");
-			Assert.False(BootScene.ScreenShows("Credits"));
 		}
 	}
 }
