@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using DeepThought;
 using UnityEngine;
@@ -24,12 +26,36 @@ namespace Tests
 		{
 			UnityHost.Reset();
 			UnityHost.PlayerPrefsFile = prefsFile ?? NewPrefsFile();
-			GlobalInGameData.ResetGameData();
-			GlobalInGameData._firstTimePLay = true;
-			GlobalInGameData._pCompletedStage = GlobalDefines._cInvalidInt;
-			GlobalInGameData._pRaceTime = 0.0f;
-			GlobalInGameData.setTournamentNum(0);
+			foreach (Type type in typeof(GlobalInGameData).Assembly.GetTypes())
+			{
+				if (!type.ContainsGenericParameters)
+				{
+					NewProcessStatics(type);
+					if (typeof(Neuron).IsAssignableFrom(type))
+					{
+						NewProcessStatics(typeof(Facades<>).MakeGenericType(type));
+					}
+				}
+			}
 			SaveDataFacade.TITLE_SAVE_KEY = "chima2012";
+		}
+
+		// the statics of a type as a new process starts them: each at its default, then the type's initialiser run again
+		// (reflection's Invoke of it does nothing once it has run; the generic Facades<T> initialises only to defaults)
+		private static unsafe void NewProcessStatics(Type type)
+		{
+			RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral && !field.IsInitOnly)
+				{
+					field.SetValue(null, null);
+				}
+			}
+			if (type.TypeInitializer != null && !type.IsGenericType)
+			{
+				((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
+			}
 		}
 
 		public static GameObject Boot(string prefsFile = null)
