@@ -130,7 +130,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheMuteButtonMutesTheSoundAndIsSaved()
+		public void TheMuteButtonMutesTheSoundAndARestartKeepsIt()
 		{
 			string prefsFile = TestHost.NewPrefsFile();
 			TestHost.BootToIntro(prefsFile);
@@ -145,8 +145,18 @@ namespace Tests
 			Assert.False(intro.GetGUIObject("navBtnsHolder/audioBtnOff").isActive);
 
 			TestHost.BootToIntro(prefsFile);
-			Facades<GameDataFacade>.Instance.ManageGameData(false, GameDataFacade.DATA_PARAM.SOUND, ref GlobalDefines._globalDummyValue);
-			Assert.Equal(0, (int)GlobalDefines._globalDummyValue.getNumber());
+			intro = TestHost.Screen("Intro");
+			UnityHost.RunFrame();
+			Assert.True(SoundManager.Instance.transform.Find("Music").GetComponent<AudioSource>().mute);
+			Assert.True(intro.GetGUIObject("navBtnsHolder/audioBtn").isActive);
+			Assert.False(intro.GetGUIObject("navBtnsHolder/audioBtnOff").isActive);
+
+			TestHost.Click(intro.GetGUIObject("navBtnsHolder/audioBtn"));
+			TestHost.BootToIntro(prefsFile);
+			intro = TestHost.Screen("Intro");
+			UnityHost.RunFrame();
+			Assert.False(SoundManager.Instance.transform.Find("Music").GetComponent<AudioSource>().mute);
+			Assert.True(intro.GetGUIObject("navBtnsHolder/audioBtnOff").isActive);
 		}
 	}
 }

@@ -131,6 +131,11 @@ public class SaveDataFacade : Neuron
 		if (gameData != null && Facades<GameDataFacade>.Instance.GetSaveNodeToMerge(out fromSave))
 		{
 			gameData.merge(fromSave);
+			// the saved sound setting (1 = on) is the SoundManager's mute
+			if (SoundManager.Instance != null && Facades<GameDataFacade>.Instance.ManageGameData(false, GameDataFacade.DATA_PARAM.SOUND, ref GlobalDefines._globalDummyValue))
+			{
+				SoundManager.Instance.Mute = GlobalDefines._globalDummyValue.getNumber() == 0.0f;
+			}
 		}
 	}
 
