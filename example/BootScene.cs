@@ -3,7 +3,8 @@ using System.IO;
 using DeepThought;
 using UnityEngine;
 
-// The boot scene that Unity would load, built by the host: the DeepThought object, the SoundManager object and the screens.
+// The boot scene that Unity would load, built by the host: the DeepThought object, the SoundManager and AchievementNotification
+// objects and the screens.
 public static class BootScene
 {
 	public static GameObject Build()
@@ -18,6 +19,7 @@ public static class BootScene
 		deepThought.SetActive(true);
 
 		UnityEngine.Object.Instantiate(Resources.Load("SoundManager"));
+		UnityEngine.Object.Instantiate(Resources.Load("AchievementNotification"));
 		foreach (string view in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "*.view"))
 		{
 			GameObject prefab = Resources.Load(Path.GetFileNameWithoutExtension(view)) as GameObject;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -30,6 +31,25 @@ namespace Tests
 			Assert.Contains(firstWin, Facades<GameDataFacade>.Instance.GetAchievementsCompletedThisRace());
 			Assert.True(achievements.GetAchievementByKey("wins.VAULT_FIRST_WIN").ValueNode.Boolean);
 			Assert.False(achievements.GetAchievementByKey("wins.WIN_10").ValueNode.Boolean);
+		}
+
+		[Fact]
+		public void TheBootScenesNotificationLogsAnAchievementMet()
+		{
+			TestHost.BootToIntro();
+			List<string> logged = new List<string>();
+			Action<string, LogType> onLog = (text, type) => logged.Add(text);
+			UnityHost.LogWritten += onLog;
+			try
+			{
+				RaiseStat("racesWon");	// a first race won, as the finish counts it
+			}
+			finally
+			{
+				UnityHost.LogWritten -= onLog;
+			}
+
+			Assert.Contains("ACHI Met: FIRST_WIN", logged);
 		}
 
 		[Fact]
