@@ -3,7 +3,7 @@ using DeepThought;
 using UnityEngine;
 
 // Keeps the game's progress: a mirror of GameDataFacade's gameDataSaved, written to PlayerPrefs under the title's save key.
-// Each save target names the parts of gameDataSaved that it writes.
+// Each save target names the parts of gameDataSaved that it writes; "statistics" writes the statistics that GameDataFacade names.
 public class SaveDataFacade : Neuron
 {
 	#region -variables
@@ -21,10 +21,8 @@ public class SaveDataFacade : Neuron
 		{ "routes", new string[] { "progression/routes", "route", "lastRoute", "lastRaceTime", "wonLastRace", "help" } },
 		{ "vaultCodes", new string[] { "vaultCodes" } },
 		{ "extraData", new string[] { "extraData1", "extraData2", "extraData3", "extraData4", "extraData5", "extraData6" } },
-		{ "statistics", new string[] { "racesWon", "starsGained", "speedorzBought", "stagesComplete", "studsCollected", "chiCollected", "signedIn",
-			"friendsAdded", "friendChallengesWon", "characterChanged", "perfectBoulder", "perfectTower", "perfectGates", "perfectHoops",
-			"perfectCrows", "perfectHammers", "perfectRip", "perfectGatesVault", "perfectHoopsVault" } },
 	};
+	private static readonly string _cTarget_Statistics = "statistics";
 	#endregion
 
 	#region -construction
@@ -50,16 +48,20 @@ public class SaveDataFacade : Neuron
 	#region -save and load
 	public void Save(string target)
 	{
-		string[] paths;
-		if (!_cTargets.TryGetValue(target, out paths))
-		{
-			Debug.LogWarning("SaveDataFacade::Save - unknown save target: " + target);
-			return;
-		}
-
 		Neuron gameData = GameDataSaved();
 		if (gameData == null)
 		{
+			return;
+		}
+
+		string[] paths;
+		if (target == _cTarget_Statistics)
+		{
+			paths = StatisticNames();
+		}
+		else if (!_cTargets.TryGetValue(target, out paths))
+		{
+			Debug.LogWarning("SaveDataFacade::Save - unknown save target: " + target);
 			return;
 		}
 
@@ -137,6 +139,17 @@ public class SaveDataFacade : Neuron
 				SoundManager.Instance.Mute = GlobalDefines._globalDummyValue.getNumber() == 0.0f;
 			}
 		}
+	}
+
+	// the statistics' copies in the game data, by GameDataFacade's names for them
+	private static string[] StatisticNames()
+	{
+		List<string> names = new List<string>();
+		for (GameDataFacade.DATA_PARAM param = GameDataFacade.DATA_PARAM.STATISTICS_DATA_FIRST; param <= GameDataFacade.DATA_PARAM.STATISTICS_DATA_LAST; param++)
+		{
+			names.Add(Facades<GameDataFacade>.Instance.GetDataParamNameFromId(param));
+		}
+		return names.ToArray();
 	}
 
 	private void WriteLocal()
