@@ -4,7 +4,7 @@ using UnityEngine;
 
 // Keeps the game's progress: a mirror of GameDataFacade's gameDataSaved, written to PlayerPrefs under the title's save key,
 // and sent online by UserAccountFacade when the player is signed in.
-// Each save target names the parts of gameDataSaved that it writes.
+// Each save target names the parts of gameDataSaved that it writes; "statistics" writes the statistics that GameDataFacade names.
 public class SaveDataFacade : Neuron
 {
 	#region -variables
@@ -22,10 +22,8 @@ public class SaveDataFacade : Neuron
 		{ "routes", new string[] { "progression/routes", "route", "lastRoute", "lastRaceTime", "wonLastRace", "help" } },
 		{ "vaultCodes", new string[] { "vaultCodes" } },
 		{ "extraData", new string[] { "extraData1", "extraData2", "extraData3", "extraData4", "extraData5", "extraData6" } },
-		{ "statistics", new string[] { "racesWon", "starsGained", "speedorzBought", "stagesComplete", "studsCollected", "chiCollected", "signedIn",
-			"friendsAdded", "friendChallengesWon", "characterChanged", "perfectBoulder", "perfectTower", "perfectGates", "perfectHoops",
-			"perfectCrows", "perfectHammers", "perfectRip", "perfectGatesVault", "perfectHoopsVault" } },
 	};
+	private static readonly string _cTarget_Statistics = "statistics";
 	#endregion
 
 	#region -construction
@@ -51,16 +49,20 @@ public class SaveDataFacade : Neuron
 	#region -save and load
 	public void Save(string target)
 	{
-		string[] paths;
-		if (!_cTargets.TryGetValue(target, out paths))
-		{
-			Debug.LogWarning("SaveDataFacade::Save - unknown save target: " + target);
-			return;
-		}
-
 		Neuron gameData = GameDataSaved();
 		if (gameData == null)
 		{
+			return;
+		}
+
+		string[] paths;
+		if (target == _cTarget_Statistics)
+		{
+			paths = StatisticNames();
+		}
+		else if (!_cTargets.TryGetValue(target, out paths))
+		{
+			Debug.LogWarning("SaveDataFacade::Save - unknown save target: " + target);
 			return;
 		}
 
@@ -133,7 +135,23 @@ public class SaveDataFacade : Neuron
 		if (gameData != null && Facades<GameDataFacade>.Instance.GetSaveNodeToMerge(out fromSave))
 		{
 			gameData.merge(fromSave);
+			// the saved sound setting (1 = on) is the SoundManager's mute
+			if (SoundManager.Instance != null && Facades<GameDataFacade>.Instance.ManageGameData(false, GameDataFacade.DATA_PARAM.SOUND, ref GlobalDefines._globalDummyValue))
+			{
+				SoundManager.Instance.Mute = GlobalDefines._globalDummyValue.getNumber() == 0.0f;
+			}
 		}
+	}
+
+	// the statistics' copies in the game data, by GameDataFacade's names for them
+	private static string[] StatisticNames()
+	{
+		List<string> names = new List<string>();
+		for (GameDataFacade.DATA_PARAM param = GameDataFacade.DATA_PARAM.STATISTICS_DATA_FIRST; param <= GameDataFacade.DATA_PARAM.STATISTICS_DATA_LAST; param++)
+		{
+			names.Add(Facades<GameDataFacade>.Instance.GetDataParamNameFromId(param));
+		}
+		return names.ToArray();
 	}
 
 	private void WriteLocal()
