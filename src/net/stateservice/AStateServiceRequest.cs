@@ -4,14 +4,15 @@ using UnityEngine;
 
 namespace LUFAPI.net.stateservice
 {
-	// One call to a configured service: puts a StateServiceHTTPRequest on a new object, starts it with the config's coding,
-	// and hears how it ends (the request object destroys itself then).
+	// One call to a configured service: puts a StateServiceHTTPRequest on a new object, which outlives a level load, starts it
+	// with the config's coding, and hears how it ends (the request object destroys itself then).
 	public abstract class AStateServiceRequest
 	{
 		#region -request
 		protected void create(LUFConfig config, string method, Dictionary<string, string> header, string data, Neuron methodConfig)
 		{
 			GameObject go = new GameObject("StateServiceHTTPRequest " + method);
+			Object.DontDestroyOnLoad(go);
 			StateServiceHTTPRequest request = go.AddComponent<StateServiceHTTPRequest>();
 			request.config = config;
 			request.method = method;
