@@ -105,8 +105,8 @@ namespace Tests
 		}
 
 		// the scene of a route, built as the game loads it: the vehicle on the grid behind the start's rip point (a one second
-		// count down), the racing line, the race's clock, the finish at finishZ with its DuelController, and what the test adds
-		public static void OnLoad(int route, float finishZ, Action more = null)
+		// count down), the racing line, the race's clock, and the finish at finishZ with its DuelController
+		public static void OnLoad(int route, float finishZ)
 		{
 			UnityHost.Scenes[GlobalDefines._cRoutePrefabNameBase + route] = () =>
 			{
@@ -118,11 +118,16 @@ namespace Tests
 				cutscene.AddComponent<CutsceneHandler>();
 				DuelController duel = Across<CheckPoint>("Finish", finishZ).gameObject.AddComponent<DuelController>();
 				duel._winCutscenePrefabs = duel._looseCutscenePrefabs = new[] { cutscene };
-				if (more != null)
-				{
-					more();
-				}
 			};
+		}
+
+		// the game from its boot into the race on route 1 (its finish at finishZ) through the Loading screen, the vehicle on the grid
+		public static VehicleEngine Grid(float finishZ)
+		{
+			Boot();
+			OnLoad(1, finishZ);
+			TestHost.GoTo("Loading", "Game_Web");
+			return OnTheGrid();
 		}
 
 		// the race has loaded: a stationary start holds the vehicle still, so the host puts it over the start's rip point,

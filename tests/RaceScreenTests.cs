@@ -8,13 +8,9 @@ namespace Tests
 		[Fact]
 		public void TheHudShowsRaceTimeStudsAndChiDuringARace()
 		{
-			RaceScene.Boot();
-
 			// the race scene has loaded (its clock, the count down): the Loading screen follows Game; the clock runs from "go"
-			RaceScene.OnLoad(1, 1000.0f);
-			TestHost.GoTo("Loading", "Game_Web");
+			RaceScene.Grid(1000.0f);
 			GUIEd_Screen hud = Facades<GUILayoutFacade>.Instance.GetDock("Game_Web").MonoScreen;
-			RaceScene.OnTheGrid();
 			RaceScene.Go();
 			Assert.True(UnityHost.RunUntil(() => Shown(hud, "timer") == "00:02", 90));
 			Assert.True(GlobalInGameData._pHudShown);

@@ -25,14 +25,11 @@ namespace Tests
 		private VehicleEngine _engine;
 		#endregion
 
-		// the start: the game goes from Loading into the race on route 1, its finish at finishZ; the vehicle on the grid, over
-		// the start's rip point, which begins a one second count down
+		// the start: the race on route 1, its finish at finishZ; the vehicle on the grid, over the start's rip point, which begins
+		// a one second count down
 		private void Grid(float finishZ = 1000.0f)
 		{
-			RaceScene.Boot();
-			RaceScene.OnLoad(1, finishZ);
-			TestHost.GoTo("Loading", "Game_Web");
-			_engine = RaceScene.OnTheGrid();
+			_engine = RaceScene.Grid(finishZ);
 		}
 
 		[Fact]
