@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using DeepThought;
 using UnityEngine;
 using Xunit;
@@ -75,10 +76,29 @@ namespace Tests
 			TestHost.GoTo("SpeedorShop", "SpeedorShop");
 			TestHost.Click(TestHost.Screen("SpeedorShop").GetGUIObject("cycleRight"));
 
-			TestHost.Click(TestHost.Screen("SpeedorShop").GetGUIObject("buyButton"));
+			// the buy's saves and the equip's, in one click: a save is sent only once the one before it is answered
+			List<string> calls = new List<string>();
+			Action<string, LogType> onLog = (text, type) =>
+			{
+				if (text.StartsWith("ConfiguredRequest: saveState") || text.StartsWith("saveState.Response"))
+				{
+					calls.Add(text.StartsWith("saveState") ? "answered" : "sent");
+				}
+			};
+			UnityHost.LogWritten += onLog;
+			try
+			{
+				TestHost.Click(TestHost.Screen("SpeedorShop").GetGUIObject("buyButton"));
+				Assert.True(TestHost.RunUntilReplied(() => calls.Count > 0 && calls[calls.Count - 1] == "answered"), "the save was not answered");
+			}
+			finally
+			{
+				UnityHost.LogWritten -= onLog;
+			}
 
-			Assert.True(TestHost.RunUntilReplied(() => _server.LoadState("Alice") != null
-				&& Neuron.generate(_server.LoadState("Alice"), null).getText("STUD_POINTS") == "9900000"), "the buy was not saved online");
+			Assert.DoesNotContain("sent sent", string.Join(" ", calls));
+			Neuron stored = Neuron.generate(_server.LoadState("Alice"), null);
+			Assert.Equal(Facades<SaveDataFacade>.Instance.getChild("gameDataSaved").serialize(), stored.serialize());
 
 			// the local save cleared, a restart with the same session gets the buy from the state service
 			_deepThought.SendMessage("ClearAllSaves");

@@ -25,6 +25,9 @@ public class UserAccountFacade : Neuron
 
 	private bool _signedIn = false;
 	private bool _online = false;
+	// one saveState call is out at a time; a save asked for meanwhile waits, only the latest tree kept
+	private bool _saveOut = false;
+	private string _saveWaiting = null;
 	#endregion
 
 	#region -construction
@@ -59,8 +62,21 @@ public class UserAccountFacade : Neuron
 	{
 		if (_signedIn)
 		{
-			new ConfiguredRequest(this, _cCall_SaveState, saved.serialize(), new string[] { SessionToken() });
+			_saveWaiting = saved.serialize();
+			SendWaitingSave();
 		}
+	}
+
+	private void SendWaitingSave()
+	{
+		if (_saveOut || _saveWaiting == null)
+		{
+			return;
+		}
+		string data = _saveWaiting;
+		_saveWaiting = null;
+		_saveOut = true;
+		new ConfiguredRequest(this, _cCall_SaveState, data, new string[] { SessionToken() });
 	}
 
 	// ChimaFriendshipFacade gets the reply
@@ -102,7 +118,9 @@ public class UserAccountFacade : Neuron
 				HandleStateLoaded(messageItem.tryGetChild(_cNodeName_SaveData));
 				break;
 			case _cCall_SaveState:
+				_saveOut = false;
 				TellAccount(Extensions.CreateMessage(messageItem.tryGetChild(_cNodeName_Saved) != null ? "SAVE_STATE_SUCCESS" : "SAVE_STATE_FAIL", null));
+				SendWaitingSave();
 				break;
 		}
 	}

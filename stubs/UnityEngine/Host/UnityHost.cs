@@ -438,9 +438,9 @@ namespace UnityEngine
 				{
 					go.transform.parent._children.Remove(go.transform);
 				}
+				_scene.Remove(go);
 				go.transform._destroyed = true;
 				go._destroyed = true;
-				_scene.Remove(go);
 				return;
 			}
 			Component component = obj as Component;
