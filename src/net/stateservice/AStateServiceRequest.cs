@@ -5,7 +5,7 @@ using UnityEngine;
 namespace LUFAPI.net.stateservice
 {
 	// One call to a configured service: puts a StateServiceHTTPRequest on a new object, which outlives a level load, starts it
-	// with the config's coding, and hears how it ends (the request object destroys itself then).
+	// with the config's coding, and hears how it ends.
 	public abstract class AStateServiceRequest
 	{
 		#region -request
