@@ -138,16 +138,23 @@ namespace Tests
 			_server.AddCode("CHIMA-2012");
 			ValidateCode valid = new ValidateCode("CHIMA-2012");
 			ValidateCode unknown = new ValidateCode("NOT-A-CODE");
+			// a path the stand-in doesn't serve answers 404: the call fails
+			ValidateCode.ServiceUrl = _server.BaseUrl + "missing/";
+			ValidateCode lost = new ValidateCode("CHIMA-2012");
 			int answered = 0;
+			string lostError = null;
 			valid.setListeners(eData => ++answered, eData => Assert.Fail("the valid code's call failed"));
 			unknown.setListeners(eData => ++answered, eData => Assert.Fail("the unknown code's call failed"));
+			lost.setListeners(eData => Assert.Fail("the 404 was taken as a reply"), eData => lostError = (eData as StateServiceEventData).ErrorText);
 
 			valid.execute();
 			unknown.execute();
+			lost.execute();
 
-			Assert.True(TestHost.RunUntilReplied(() => answered == 2), "the validation replies did not come");
+			Assert.True(TestHost.RunUntilReplied(() => answered == 2 && lostError != null), "the validation replies did not come");
 			Assert.Equal(1, valid.ValidationResult);
 			Assert.Equal(0, unknown.ValidationResult);
+			Assert.Contains("404", lostError);
 		}
 	}
 }

@@ -69,7 +69,11 @@ public abstract class UnityUrlRequest : MonoBehaviour, IUrlRequest
         
         if (LEGOIDFacade.DO_DEBUG) Debug.Log("LoadFromURL POST YIELD " + UnityEngine.Time.realtimeSinceStartup);
         
-        if (!ProcessResponse())
+        if (!string.IsNullOrEmpty(currentDownload.error))
+        {
+            raiseError("LoadFromURL Download: " + currentDownload.error);
+        }
+        else if (!ProcessResponse())
         {
             raiseError("LoadFromURL ProcessResponse Error!");
         }
