@@ -131,7 +131,7 @@ public class FriendsHTTPRequest : MonoBehaviour, IUrlRequest
 		}
 		
 	
-        if (this.currentDownload.isDone)
+        if (this.currentDownload.isDone && string.IsNullOrEmpty(this.currentDownload.error))
         {
             this.raiseSuccess(returnText);
         }
