@@ -110,6 +110,7 @@ public class FriendsHTTPRequest : MonoBehaviour, IUrlRequest
         catch (Exception ex)
         {
             raiseError(ex.Message + " While creating URL/WWWForm.");
+            yield break;
         }
        
         yield return this.currentDownload;
