@@ -171,7 +171,8 @@ public class FriendsHTTPRequest : MonoBehaviour, IUrlRequest
 			}
 			else
 			{
-				ResponseText = encryptionEx.Message + " While attempting to decrypt [" + text + "].";
+				raiseError(encryptionEx.Message + " While attempting to decrypt [" + text + "].");
+				return;
 			}
 			
 			if (this.CallSuccess != null)
