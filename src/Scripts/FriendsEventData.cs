@@ -40,7 +40,7 @@ public class FriendsEventData : IEventData
 		}
 		else
 		{
-			rootNode = xmlDoc.FirstChild;
+			rootNode = xmlDoc.DocumentElement;
 		}
 		
 		if (ApplicationSettings.DO_DEBUG) UnityEngine.Debug.Log(" + + +  Still STILL ok..." + rootNode.Name);
