@@ -126,6 +126,11 @@ public class FriendsHTTPRequest : MonoBehaviour, IUrlRequest
 			{
 				int startIdx = returnText.IndexOf(">") + 1;
 				int responselength = returnText.IndexOf("<", startIdx) - startIdx;
+				if (responselength < 0)
+				{
+					raiseError("CurrentDownload error - no closing tag in [" + returnText + "]");
+					yield break;
+				}
 				
 				returnText = returnText.Substring(startIdx, responselength);
 			}

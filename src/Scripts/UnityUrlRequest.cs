@@ -138,6 +138,10 @@ public abstract class UnityUrlRequest : MonoBehaviour, IUrlRequest
 			{
 				int startIdx = returnText.IndexOf(">") + 1;
 				int responselength = returnText.IndexOf("<", startIdx) - startIdx;
+				if (responselength < 0)
+				{
+					return false;
+				}
 			
 				returnText = returnText.Substring(startIdx, responselength);
 			}
