@@ -90,6 +90,7 @@ public class ScreenControllerPause : ScreenController
     //==================================================================
     void OnButtonReleaseReturn()
     {
+        OnScreenLeave();
         Facades<FlowFacade>.Instance.FollowLink("Game");
     }
 
