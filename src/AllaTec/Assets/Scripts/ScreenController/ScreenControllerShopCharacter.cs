@@ -562,14 +562,14 @@ public class ScreenControllerShopCharacter : ScreenController
 	// 		for the given player characters that don't match the user's character
 	private void WeedOutUnusedPlayerCharacters()
 	{
-		for(int i=17; i >= 0; --i)
+		for(int i=_imagesHead.Count-1; i >= 0; --i)
 		{
-			if(!GlobalDefines.IsPlayerStartCharacter(i))
+			if(!GlobalDefines.IsPlayerStartCharacter(_imagesHead[i]._actualCharId))
 			{
 				// skip not player start characters
 				continue;
 			}
-			if(i == (int)GlobalInGameData._pVariablePlayerCharacter)
+			if(_imagesHead[i]._actualCharId == (int)GlobalInGameData._pVariablePlayerCharacter)
 			{
 				// skip player's character (we need to show that)
 				continue;

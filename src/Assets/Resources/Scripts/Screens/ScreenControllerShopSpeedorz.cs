@@ -393,14 +393,14 @@ public class ScreenControllerShopSpeedorz : ScreenController
 
 	private void WeedOutUnusedSpeedorz()
 	{
-		for (int i = 17; i >= 0 ; i--)
+		for (int i = _speedorImages.Count - 1; i >= 0 ; i--)
 		{
-			if (!GlobalDefines.IsPlayerStartCharacter(i))
+			if (!GlobalDefines.IsPlayerStartCharacter(_speedorImages[i]._actualCharId))
 			{
 				continue;
 			}
 			
-			if (i == (int)GlobalInGameData._pVariablePlayerCharacter)
+			if (_speedorImages[i]._actualCharId == (int)GlobalInGameData._pVariablePlayerCharacter)
 			{
 				continue;
 			}
