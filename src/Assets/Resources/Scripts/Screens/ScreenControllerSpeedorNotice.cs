@@ -34,6 +34,7 @@ public class ScreenControllerSpeedorNotice : ScreenController
 		if (!GlobalInGameData._pSpeedorUnlocked)
 		{
 			OnDonePressed();
+			return;
 		}
 		LookUpInitialSpeedor();
 		
