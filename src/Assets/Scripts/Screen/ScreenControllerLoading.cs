@@ -104,6 +104,7 @@ public class ScreenControllerLoading : ScreenController
             {
                 _currentScreenElement = UnityEngine.Random.Range(0, screenCount);
             }
+            hintNumber = UnityEngine.Random.Range(0, 2);
         }
         else
         {
