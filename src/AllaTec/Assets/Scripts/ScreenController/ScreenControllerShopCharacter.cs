@@ -376,7 +376,7 @@ public class ScreenControllerShopCharacter : ScreenController
 	private void OnRandom()
 	{
 		int pStartChar = _pHeadCentreIndex;
-		_pHeadCentreIndex = Random.Range(0, 16);
+		_pHeadCentreIndex = Random.Range(0, _charIdMax + 1);
 		for(int i = 1; _headLocked[_pHeadCentreIndex] && i <= 17 ; ++i)
 		{
 			++_pHeadCentreIndex;
@@ -385,7 +385,7 @@ public class ScreenControllerShopCharacter : ScreenController
 		bool headHasChanged = pStartChar != _pHeadCentreIndex;
 		
 		pStartChar = _pTorsoCentreIndex;
-		_pTorsoCentreIndex = Random.Range(0, 16);
+		_pTorsoCentreIndex = Random.Range(0, _charIdMax + 1);
 		for(int i = 1; _torsoLocked[_pTorsoCentreIndex] && i <= 17 ; ++i)
 		{
 			++_pTorsoCentreIndex;
@@ -394,7 +394,7 @@ public class ScreenControllerShopCharacter : ScreenController
 		bool torsoHasChanged = pStartChar != _pTorsoCentreIndex;
 		
 		pStartChar = _pLegsCentreIndex;
-		_pLegsCentreIndex = Random.Range(0, 16);
+		_pLegsCentreIndex = Random.Range(0, _charIdMax + 1);
 		for(int i = 1; _legsLocked[_pLegsCentreIndex] && i <= 17 ; ++i)
 		{
 			++_pLegsCentreIndex;
