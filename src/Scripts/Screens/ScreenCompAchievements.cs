@@ -128,6 +128,7 @@ public class ScreenControllerAchievements : ScreenController
 	// Event Sinks
 	private void OnUpPressed()
 	{
+		if (_allAchievements == null || _allAchievements.Count == 0) return;
 		_pIndexTop--;
 		
 		LookUpData();
@@ -136,6 +137,7 @@ public class ScreenControllerAchievements : ScreenController
 	
 	private void OnDownPressed()
 	{
+		if (_allAchievements == null || _allAchievements.Count == 0) return;
 		_pIndexTop++;
 		
 		LookUpData();
@@ -147,6 +149,7 @@ public class ScreenControllerAchievements : ScreenController
 	#region - real data funcs
 	private void LookUpData()
 	{
+		if (_allAchievements.Count == 0) return;
 		_lookUpIndexes[0] 		= _pIndexTop;
 		_lookUpIndexes[1] 	= _pIndexMiddle;
 		_lookUpIndexes[2] 		= _pIndexBottom;
