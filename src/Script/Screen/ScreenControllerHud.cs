@@ -537,6 +537,7 @@ public class ScreenControllerHud : ScreenController
         {
             _ripWheelFx._pAlpha = 0f;
             _ripWheelFx._speed = 0f;
+            _ripWheelFx._dummyFloat = 0f;
             _ripWheelFx.Stop();
         }
         else if (autoThrottleProp < _cRipWheelFxMin)
@@ -546,6 +547,7 @@ public class ScreenControllerHud : ScreenController
                 _ripWheelFx.Stop();
                 _ripWheelFx._pAlpha = 0f;
                 _ripWheelFx._speed = 0f;
+                _ripWheelFx._dummyFloat = 0f;
             }
         }
         else
