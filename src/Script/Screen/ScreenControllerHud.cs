@@ -774,6 +774,7 @@ public class ScreenControllerHud : ScreenController
 
 	if (_chiMoverEndPos_Ed != null)
 	{
+	    _chiMoverEndPos = _chiMoverEndPos_Ed.transform.position;
 	}
 
     }
@@ -794,8 +795,8 @@ public class ScreenControllerHud : ScreenController
         if (_chiMover_Ed != null)
         {
             Vector3 _moverPos = _chiMover_Ed.transform.position;
-            _moverPos.x += 60f;
-            _moverPos.y += 23.5f;
+            _moverPos.x = Mathf.Lerp(_chiMoverInitialPos.x, _chiMoverEndPos.x, 1f - (_challengeRewardCountDown / _cChallengeDisplayTime));
+            _moverPos.y = Mathf.Lerp(_chiMoverInitialPos.y, _chiMoverEndPos.y, 1f - (_challengeRewardCountDown / _cChallengeDisplayTime));
             _chiMover_Ed.transform.position = _moverPos;
         }
     }
