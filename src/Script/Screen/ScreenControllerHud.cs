@@ -537,6 +537,7 @@ public class ScreenControllerHud : ScreenController
         {
             _ripWheelFx._pAlpha = 0f;
             _ripWheelFx._speed = 0f;
+            _ripWheelFx._dummyFloat = 0f;
             _ripWheelFx.Stop();
         }
         else if (autoThrottleProp < _cRipWheelFxMin)
@@ -546,6 +547,7 @@ public class ScreenControllerHud : ScreenController
                 _ripWheelFx.Stop();
                 _ripWheelFx._pAlpha = 0f;
                 _ripWheelFx._speed = 0f;
+                _ripWheelFx._dummyFloat = 0f;
             }
         }
         else
@@ -772,6 +774,7 @@ public class ScreenControllerHud : ScreenController
 
 	if (_chiMoverEndPos_Ed != null)
 	{
+	    _chiMoverEndPos = _chiMoverEndPos_Ed.transform.position;
 	}
 
     }
@@ -792,8 +795,8 @@ public class ScreenControllerHud : ScreenController
         if (_chiMover_Ed != null)
         {
             Vector3 _moverPos = _chiMover_Ed.transform.position;
-            _moverPos.x += 60f;
-            _moverPos.y += 23.5f;
+            _moverPos.x = Mathf.Lerp(_chiMoverInitialPos.x, _chiMoverEndPos.x, 1f - (_challengeRewardCountDown / _cChallengeDisplayTime));
+            _moverPos.y = Mathf.Lerp(_chiMoverInitialPos.y, _chiMoverEndPos.y, 1f - (_challengeRewardCountDown / _cChallengeDisplayTime));
             _chiMover_Ed.transform.position = _moverPos;
         }
     }
