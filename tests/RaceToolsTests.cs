@@ -197,6 +197,65 @@ namespace Tests
 			Assert.False(crate, "the crate bursts and is gone, for no chi");
 		}
 
+		// the chooser's pool holds a slalom, which a location takes as it starts and gets back when the player clears it, all
+		// session long; a location that starts before the chooser has woken places none
+		[Fact]
+		public void ALocationTakesItsChallengeFromThePoolAndClearingItGivesItBack()
+		{
+			TestHost.Boot();
+			List<string> errors = new List<string>();
+			UnityHost.LogWritten = (text, type) =>
+			{
+				if (type == LogType.Error || type == LogType.Exception)
+				{
+					errors.Add(text);
+				}
+			};
+			Func<ChallengeLocation> location = () =>
+			{
+				ChallengeLocation placed = new GameObject("ChallengeLocation").AddComponent<ChallengeLocation>();
+				UnityHost.RunFrame();
+				return placed;
+			};
+			location();
+
+			GameObject slalom = new GameObject("Slalom");
+			slalom.SetActive(false);
+			ChallengeManagerSlalom manager = Add<ChallengeManagerSlalom>(slalom, ("_possibleNumberOfChi", 4f));
+			BoxCollider exit = slalom.GetComponent<BoxCollider>();
+			exit.isTrigger = true;
+			exit.center = new Vector3(0f, 0f, 40f);
+			exit.size = new Vector3(10f, 4f, 2f);
+			Add<ChallengeStarterSlalom>(Box("Starter", new Vector3(0f, 0f, 4f), new Vector3(10f, 4f, 1f), true, slalom.transform), ("_manager", manager));
+			for (int i = 0; i < 4; ++i)
+			{
+				Piece(GlobalDefines.CHALLENGES.SLALOM_GATES, manager, new Vector3(0f, 0f, 10f + 4f * i));
+			}
+			slalom.SetActive(true);
+			GameObject pool = new GameObject("ChallengeChooser");
+			pool.SetActive(false);
+			pool.AddComponent<ChallengeChooser>()._childList.Add(new ChallengeChooser.ChallengeChild { _useThis = true, _gameObject = slalom });
+			pool.SetActive(true);
+			Assert.False(slalom.activeSelf, "the slalom waits in the pool");
+
+			GameObject player = Player(new Vector3(0f, 0f, -10f), new Vector3(0f, 0f, 30f));
+			ChallengeLocation placed = location();
+			Assert.True(slalom.activeSelf);
+			Assert.True(UnityHost.RunUntil(() => !placed, 90), "clearing the slalom finishes its location");
+			Assert.True(slalom && !slalom.activeSelf, "the slalom is back in the pool");
+
+			player.rigidbody.velocity = Vector3.zero;
+			for (int cleared = 1; cleared <= 100; ++cleared)
+			{
+				player.transform.position = new Vector3(0f, 0f, -10f);
+				location();
+				Assert.True(slalom.activeSelf, "placed again after " + cleared + " clearings");
+				player.transform.position = new Vector3(0f, 0f, 40f);
+				UnityHost.RunFrame();
+			}
+			Assert.Empty(errors);
+		}
+
 		#endregion
 
 		#region AI

@@ -12,7 +12,7 @@ public class ChallengeChooser : MonoBehaviour
         {
             if (_instance == null)
             {
-                _instance = new ChallengeChooser();
+                _instance = (ChallengeChooser)FindObjectOfType(typeof(ChallengeChooser));
 
             }
             return _instance;
@@ -111,7 +111,7 @@ public class ChallengeChooser : MonoBehaviour
         
         int checkCount = 0;
         int indexUse = -1;
-        int challengeUseCount = 100; // completely arbitrary.
+        int challengeUseCount = int.MaxValue; // above any use count.
         while (checkCount != count)
         {
             int listIndex = _childrenToUse[index];

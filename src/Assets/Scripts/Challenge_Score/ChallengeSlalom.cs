@@ -35,7 +35,7 @@ public class ChallengeManagerSlalom : ChallengeManager
     {
         GlobalInGameData._inChallengeZone = false;
         BroadcastMessage("SlalomFinished", this, SendMessageOptions.DontRequireReceiver);
-        Destroy(gameObject);
+        base.Finished();
     }
 
 }
