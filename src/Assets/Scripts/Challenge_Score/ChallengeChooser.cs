@@ -107,7 +107,7 @@ public class ChallengeChooser : MonoBehaviour
     {
         int count = _childrenToUse.Count;
         
-        int index = Random.Range(0, count-1);
+        int index = Random.Range(0, count);
         
         int checkCount = 0;
         int indexUse = -1;
