@@ -311,7 +311,7 @@ namespace Tests
 			Assert.Equal(json, BaseRacingLine.ToJson(loaded));
 			Assert.True(Vector3.Distance(saved.GetNode(0.3f).position, loaded.GetNode(0.3f).position) < 0.001f);
 
-			// three checkpoints on the loaded line, the last on the start line; a 3 s lap, then a 2 s one
+			// three checkpoints on the loaded line, the last on the start line, where the start collider is; a 3 s lap, then a 2 s one
 			Rigidbody car = Box("Car", loaded.GetNode(0f).position, new Vector3(1f, 1f, 1f), false).AddComponent<Rigidbody>();
 			car.isKinematic = true;
 			List<Collider> checkpoints = new List<Collider>();
@@ -319,7 +319,8 @@ namespace Tests
 			{
 				checkpoints.Add(Box("Checkpoint", loaded.GetNode(t).position, new Vector3(4f, 4f, 4f), false).collider);
 			}
-			BaseCheckpointManager lapKit = Add<BaseCheckpointManager>(new GameObject("CheckpointManager"), ("vehicles", new List<Rigidbody> { car }), ("checkpoints", checkpoints));
+			BaseCheckpointManager lapKit = Add<BaseCheckpointManager>(new GameObject("CheckpointManager"), ("vehicles", new List<Rigidbody> { car }), ("checkpoints", checkpoints),
+				("startTimeCollider", Box("Start", loaded.GetNode(0f).position, new Vector3(4f, 4f, 4f), false).collider));
 			foreach (int frames in new[] { 90, 60 })
 			{
 				for (int frame = 0; frame < frames; ++frame)

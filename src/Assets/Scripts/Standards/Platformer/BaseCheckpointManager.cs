@@ -255,7 +255,7 @@ public class BaseCheckpointManager : MonoBehaviour
 	protected void SetStartTimeCollider ()
 	{
 		if (startTimeCollider != null) {
-			string startTimeColliderName = "Checkpoint";
+			string startTimeColliderName = "BaseStartTimeCollider";
 			BaseStartTimeCollider startTimeColliderComponent = startTimeCollider.gameObject.GetComponent (startTimeColliderName) as BaseStartTimeCollider;
 			if (startTimeColliderComponent == null) {
 				startTimeColliderComponent = (BaseStartTimeCollider)startTimeCollider.gameObject.AddComponent (startTimeColliderName);
