@@ -183,6 +183,7 @@ namespace Tests
 			Assert.Equal(3.0f, (camera.position - _engine.transform.position).y, 3);
 			Assert.True(UnityHost.RunUntil(() => _engine.transform.position.z > 175.0f, 150));
 			Assert.Equal(BaseCamera.eCameraType.FIRST, _engine.GetComponentInChildren<VehicleCamera>().CurrentCameraType);
+			Assert.True(Vector3.Distance(camera.position, _engine.transform.position) < 5.0f, "the chase camera takes over from where the top camera was");
 			Assert.Empty(RaceScene.errors);
 		}
 

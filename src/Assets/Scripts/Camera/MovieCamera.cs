@@ -117,8 +117,8 @@ public class MovieCamera : BaseCamera
 
 		fieldOfView = _currentFov;
 
-		_currentCamPosLocal = _pParent.transform.TransformPoint(cameraPosition);
-        _currentTargetPosLocal = _pParent.transform.TransformPoint(targetPosition);
+		_currentCamPosLocal = _pParent.transform.InverseTransformPoint(cameraPosition);
+        _currentTargetPosLocal = _pParent.transform.InverseTransformPoint(targetPosition);
 	}
 
     

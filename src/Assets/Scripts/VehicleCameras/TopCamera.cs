@@ -81,8 +81,8 @@ public class TopCamera : BaseCamera
 
         if (_pParent != null && _pTarget != null)
         {
-            posCamLocal = _pParent.transform.TransformPoint(_pTarget.position + (_pTarget.up * _height));
-            posTargetLocal = _pTarget.position;
+            posCamLocal = _pParent.transform.InverseTransformPoint(_pTarget.position + (_pTarget.up * _height));
+            posTargetLocal = _pParent.transform.InverseTransformPoint(_pTarget.position);
         }
     }
 
