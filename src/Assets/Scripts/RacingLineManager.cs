@@ -45,6 +45,7 @@ public class RacingLineManager
 	public void FindAllRacingLinesInScene()
 	{
 		racingLineInformation = new List<RacingLineManager.RacingLineInformation>();
+		racingLines = new List<BaseRacingLine>();
 		object[] objArray = Object.FindSceneObjectsOfType(typeof(GameObject));
 		foreach(GameObject go in objArray)
 		{
