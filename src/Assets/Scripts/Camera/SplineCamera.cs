@@ -232,10 +232,10 @@ public class SplineCamera : BaseCamera
             return ;
 
         _leanDesired  = _pParent._model.localEulerAngles.z;
-        _leanDesired *= _leanAngleMultiplier;
 
         if ( _leanDesired > 180.0f )
             _leanDesired -= 360.0f;
+        _leanDesired *= _leanAngleMultiplier;
     }
 
     public override void LateUpdate(	ref Vector3 cameraPosition,	ref Vector3 targetPosition,	ref Vector3 cameraRotationLocal,out float fieldOfView	)
@@ -250,7 +250,7 @@ public class SplineCamera : BaseCamera
         if ( _target == null )
             _pTarget = _pParent.transform;
 
-        float deltaTime = Time.deltaTime * Time.timeScale;
+        float deltaTime = Time.deltaTime;
 
 
         // Lerp the actuals towards desired values

@@ -63,7 +63,7 @@ public class TargetCrowMonitor : MonoBehaviour {
 				} else {
 					_rotationPiece.transform.RotateAround(_rotationPoint.position, 
 						this.transform.right, 
-						_cDefaultAngluarVel*(Time.deltaTime*Time.timeScale));
+						_cDefaultAngluarVel*Time.deltaTime);
 				}
 			}
 		}
@@ -78,7 +78,7 @@ public class TargetCrowMonitor : MonoBehaviour {
 				} else {
 					_rotationTarget.transform.RotateAround(_targetRotationPoint.position, 
 						_targetRotationPoint.right, 
-						_cDefaultAngluarVel*(Time.deltaTime*Time.timeScale)*1.5f);
+						_cDefaultAngluarVel*Time.deltaTime*1.5f);
 				}
 			}
 		}

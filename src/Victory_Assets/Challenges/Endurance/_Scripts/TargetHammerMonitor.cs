@@ -35,7 +35,7 @@ public class TargetHammerMonitor : MonoBehaviour {
 			} else {
 				_rotationPiece.transform.RotateAround(_rotationPoint.position, 
 					_rotationPiece.transform.right, 
-					_cDefaultAngluarVel*(Time.deltaTime*Time.timeScale));
+					_cDefaultAngluarVel*Time.deltaTime);
 			}
 		}
 	}
