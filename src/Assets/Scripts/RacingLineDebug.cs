@@ -94,7 +94,7 @@ public class RacingLineDebug
 			
 			float step = 1.0f/((numControlPoints-2)*20);
 			draw.SetColor(color);
-			for (float i = step; i <= 1.0f; i+= step)
+			for (float i = step; i <= 1.0f + step/2.0f; i+= step)
 			{
 				point1 = Vector3Spline.instance.Interpolate(controlPoints, closedPath, i);
 				draw.DrawLine(point1, point0);

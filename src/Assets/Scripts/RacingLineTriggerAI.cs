@@ -6,6 +6,9 @@ public class RacingLineTriggerAI : MonoBehaviour
 	
 	void OnTriggerEnter(Collider other)
 	{
+		if(other.gameObject.tag != "Vehicle")
+			return;
+		
 		int randomIndex = Random.Range(0, racingLineTrigger.routes.Count);
 		
 		if(Debug.isDebugBuild)

@@ -566,7 +566,7 @@ public class BaseRacingLine : MonoBehaviour {
             }
             newSector = new TrackSector();
             newSector.percentageEndOfSector = r.sectors[0].percentageEndOfSector / 2;
-            newSector.color = (r.sectors[r.sectors.Count - 1].color + r.sectors[0].color) / 3.0f;
+            newSector.color = (r.sectors[r.sectors.Count - 1].color + r.sectors[0].color) / 2.0f;
             r.sectors.Insert(0, newSector);
             newSector = new TrackSector();
             newSector.percentageEndOfSector = (r.sectors[r.sectors.Count - 2].percentageEndOfSector + 1) / 2;

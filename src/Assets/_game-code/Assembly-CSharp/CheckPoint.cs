@@ -163,7 +163,7 @@ public class CheckPoint : MonoBehaviour
 		_prevPos = base.transform.position;
 		_prevRotation = base.transform.rotation;
 		_prevDistAboveGround = _distAboveGround;
-		float num = _width / (float)_numPoints;
+		float num = _width / (float)(_numPoints - 1);
 		for (int i = 0; i < _numPoints; i++)
 		{
 			_linePoints[i] = ((i != 0) ? (_linePoints[i - 1] + base.transform.right * num) : (base.transform.position - base.transform.right * _width / 2f));

@@ -145,6 +145,12 @@ public class AdditiveSceneLoaderOnStart : MonoBehaviour {
 		int i = 0;
 		while(i < levelNames.Length)
 		{
+			if(levelNames[i] == string.Empty)
+			{
+				i ++;
+				continue;
+			}
+			
 			AsyncOperation levelLoader = Application.LoadLevelAdditiveAsync(levelNames[i]);
 			
 			//Load the scene
