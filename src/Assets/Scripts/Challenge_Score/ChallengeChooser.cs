@@ -12,7 +12,7 @@ public class ChallengeChooser : MonoBehaviour
         {
             if (_instance == null)
             {
-                _instance = new ChallengeChooser();
+                _instance = (ChallengeChooser)FindObjectOfType(typeof(ChallengeChooser));
 
             }
             return _instance;
@@ -107,11 +107,11 @@ public class ChallengeChooser : MonoBehaviour
     {
         int count = _childrenToUse.Count;
         
-        int index = Random.Range(0, count-1);
+        int index = Random.Range(0, count);
         
         int checkCount = 0;
         int indexUse = -1;
-        int challengeUseCount = 100; // completely arbitrary.
+        int challengeUseCount = int.MaxValue; // above any use count.
         while (checkCount != count)
         {
             int listIndex = _childrenToUse[index];
