@@ -162,6 +162,11 @@ namespace Tests
 			Assert.InRange(GlobalInGameData._pStudsCurrent, 1, 1499);
 			Assert.True(_engine._pJustCollided);
 			Assert.True(_engine._pMoveVector.x < intoWall - 0.1f);
+
+			// still steering into the wall past the two seconds: the one collision drops no more studs
+			int studs = GlobalInGameData._pStudsCurrent;
+			UnityHost.RunFrames(75);
+			Assert.Equal(studs, GlobalInGameData._pStudsCurrent);
 			Assert.Empty(RaceScene.errors);
 		}
 

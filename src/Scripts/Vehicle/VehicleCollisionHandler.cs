@@ -391,6 +391,7 @@ public class VehicleCollisionHandler : MonoBehaviour
             {
                 //did not find our object? create a new one, 
                 collisionData = new VehicleCollisionData();
+                collisionData.InitData();
 		        AddCollision(hitInfo.transform.gameObject.GetInstanceID(), collisionData);
             }
             else
