@@ -171,6 +171,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AWallBesideTheVehiclesTailIsACollision()
+		{
+			Grid();
+			RaceScene.Box("Wall", "InvisibleWalls", new Vector3(2.9f, 1.0f, -14.5f), new Vector3(4.0f, 4.0f, 31.0f), false);	// beside the grid, ending at the vehicle's middle: only its back half touches it
+			UnityHost.RunFrames(2);
+			Assert.True(_engine._pJustCollided);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
 		public void TheCamerasFollowTheVehicle()
 		{
 			Grid();

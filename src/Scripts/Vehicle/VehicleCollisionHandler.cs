@@ -106,6 +106,7 @@ public class VehicleCollisionHandler : MonoBehaviour
             _rayCastStartPosLocal2 = ourBC.center;
             _rayCastStartPosLocal2.z -= _rayCastLength * 0.5f;
             _rayCastStartPosLocal2.x += ourBC.size.x * 0.5f;
+            _rayCastStartPosLocal3 = _rayCastStartPosLocal1 + (_rayCastStartPosLocal2 - _rayCastStartPosLocal1) * 0.5f;
         }
         else
         {
