@@ -125,7 +125,7 @@ public class SoundManager : MonoBehaviour {
 		
 		foreach(AudioSource audio in _SFXLoopingSources)
 		{
-			if(audio.isPlaying)
+			if(audio != null && audio.isPlaying)
 			{
 				audio.Stop();
 				
