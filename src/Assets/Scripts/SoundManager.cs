@@ -77,7 +77,10 @@ public class SoundManager : MonoBehaviour {
 			for ( int i = _SFXSources.Count, j = 0; j < i; j++ )
 			{
 				_SFXSources[j].volume = value * _cSFXVolumeRatio;
-				_SFXLoopingSources[j].volume = value * _cSFXVolumeRatio;
+				if(_SFXLoopingSources[j] != null)
+				{
+					_SFXLoopingSources[j].volume = value * _cSFXVolumeRatio;
+				}
 			}
 		}
 	}
