@@ -146,6 +146,8 @@ public class SoundManager : MonoBehaviour {
 			audioSourceObject.AddComponent<AudioSource>();
 			audioSourceObject.transform.parent = transform;
 			_SFXLoopingSources[_currentLoopingSource] = audioSourceObject.audio;
+			_SFXLoopingSources[_currentLoopingSource].mute = _mute;
+			_SFXLoopingSources[_currentLoopingSource].volume = _volumeSFX * _cSFXVolumeRatio;
 		}
 	}
 	
