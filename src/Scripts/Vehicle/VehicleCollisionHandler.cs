@@ -298,9 +298,9 @@ public class VehicleCollisionHandler : MonoBehaviour
         float impactForce = 0f;
         Vector3 newPositiveDir = new Vector3();
         Vector3 newPositiveRot = new Vector3();
-        Vector3 newDeflectionDir = new Vector3();
         foreach (VehicleCollisionData collData in _collisionsToHandleThisFrame)
         {
+            Vector3 newDeflectionDir = new Vector3();
 			// If we're using splines modify the deflection direction so that we're always
 			// pushed towards the direction the spline is going
 			// The stronger our proximity to the looked ahead position, the stronger our
