@@ -6,7 +6,7 @@ public class DustParticleSpewer : MonoBehaviour {
 	public Transform particleAnchor;
 	
 	GameObject _PS;
-	ParticleSystem[] _PSList;
+	ParticleSystem[] _PSList = new ParticleSystem[0];
 
 	VehicleEngine _engine;
 	
