@@ -1062,7 +1062,7 @@ public class VehicleEngine : MonoBehaviour
 			//wheel steering, first we need to work out the current steering that the visual wheel is actually on
 			if( wheel._steerWheel && Time.timeScale > 0.0f )
 			{
-				float steerWheelAngle = Vector3.Angle( transform.forward, _moveVec ) * wheel._steerWheelVisualTurnReduction * Mathf.Deg2Rad;
+				float steerWheelAngle = Vector3.Angle( transform.forward, _moveVec ) * Mathf.Sign( Vector3.Dot( transform.right, _moveVec ) ) * wheel._steerWheelVisualTurnReduction * Mathf.Deg2Rad;
 
 				wheel._wheelGraphic.RotateAround( transform.up, -wheel._previousSteeringAngle ); //set it back to zero
 				wheel._wheelGraphic.RotateAround( transform.up, steerWheelAngle );
