@@ -162,6 +162,21 @@ namespace Tests
 			Assert.InRange(GlobalInGameData._pStudsCurrent, 1, 1499);
 			Assert.True(_engine._pJustCollided);
 			Assert.True(_engine._pMoveVector.x < intoWall - 0.1f);
+
+			// still steering into the wall past the two seconds: the one collision drops no more studs
+			int studs = GlobalInGameData._pStudsCurrent;
+			UnityHost.RunFrames(75);
+			Assert.Equal(studs, GlobalInGameData._pStudsCurrent);
+			Assert.Empty(RaceScene.errors);
+		}
+
+		[Fact]
+		public void AWallBesideTheVehiclesTailIsACollision()
+		{
+			Grid();
+			RaceScene.Box("Wall", "InvisibleWalls", new Vector3(2.9f, 1.0f, -14.5f), new Vector3(4.0f, 4.0f, 31.0f), false);	// beside the grid, ending at the vehicle's middle: only its back half touches it
+			UnityHost.RunFrames(2);
+			Assert.True(_engine._pJustCollided);
 			Assert.Empty(RaceScene.errors);
 		}
 

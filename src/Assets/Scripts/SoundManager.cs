@@ -77,7 +77,10 @@ public class SoundManager : MonoBehaviour {
 			for ( int i = _SFXSources.Count, j = 0; j < i; j++ )
 			{
 				_SFXSources[j].volume = value * _cSFXVolumeRatio;
-				_SFXLoopingSources[j].volume = value * _cSFXVolumeRatio;
+				if(_SFXLoopingSources[j] != null)
+				{
+					_SFXLoopingSources[j].volume = value * _cSFXVolumeRatio;
+				}
 			}
 		}
 	}
@@ -125,7 +128,7 @@ public class SoundManager : MonoBehaviour {
 		
 		foreach(AudioSource audio in _SFXLoopingSources)
 		{
-			if(audio.isPlaying)
+			if(audio != null && audio.isPlaying)
 			{
 				audio.Stop();
 				
@@ -143,6 +146,8 @@ public class SoundManager : MonoBehaviour {
 			audioSourceObject.AddComponent<AudioSource>();
 			audioSourceObject.transform.parent = transform;
 			_SFXLoopingSources[_currentLoopingSource] = audioSourceObject.audio;
+			_SFXLoopingSources[_currentLoopingSource].mute = _mute;
+			_SFXLoopingSources[_currentLoopingSource].volume = _volumeSFX * _cSFXVolumeRatio;
 		}
 	}
 	

@@ -106,6 +106,7 @@ public class VehicleCollisionHandler : MonoBehaviour
             _rayCastStartPosLocal2 = ourBC.center;
             _rayCastStartPosLocal2.z -= _rayCastLength * 0.5f;
             _rayCastStartPosLocal2.x += ourBC.size.x * 0.5f;
+            _rayCastStartPosLocal3 = _rayCastStartPosLocal1 + (_rayCastStartPosLocal2 - _rayCastStartPosLocal1) * 0.5f;
         }
         else
         {
@@ -297,9 +298,9 @@ public class VehicleCollisionHandler : MonoBehaviour
         float impactForce = 0f;
         Vector3 newPositiveDir = new Vector3();
         Vector3 newPositiveRot = new Vector3();
-        Vector3 newDeflectionDir = new Vector3();
         foreach (VehicleCollisionData collData in _collisionsToHandleThisFrame)
         {
+            Vector3 newDeflectionDir = new Vector3();
 			// If we're using splines modify the deflection direction so that we're always
 			// pushed towards the direction the spline is going
 			// The stronger our proximity to the looked ahead position, the stronger our
@@ -391,6 +392,7 @@ public class VehicleCollisionHandler : MonoBehaviour
             {
                 //did not find our object? create a new one, 
                 collisionData = new VehicleCollisionData();
+                collisionData.InitData();
 		        AddCollision(hitInfo.transform.gameObject.GetInstanceID(), collisionData);
             }
             else
