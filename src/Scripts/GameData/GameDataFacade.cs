@@ -447,7 +447,7 @@ public class GameDataFacade :  Neuron
 		}
 		else if(param >= DATA_PARAM.SPEEDOR_DATA_FIRST && param <= DATA_PARAM.SPEEDOR_DATA_LAST)
 		{
-			if(!ManageGameData(set, DATA_PARAM.SPEEDOR, ref _dummyValue))
+			if(!ManageGameData(false, DATA_PARAM.SPEEDOR, ref _dummyValue))
 			{
 				return false;
 			}
