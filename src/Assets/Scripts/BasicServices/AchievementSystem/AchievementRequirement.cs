@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using DeepThought;
 using UnityEngine;
 
@@ -236,29 +237,29 @@ public class AchievementRequirement
         }
         else if( _rule == ERequirementRule.GREATER_THAN )
         {
-            result = (float.Parse(value) > float.Parse(_comparisonValue));
-            if(float.Parse(_comparisonValue) > 0)
-                _requirementProgress = Mathf.Clamp01(float.Parse(value) / (float.Parse(_comparisonValue) + 1));
+            result = (valueNeuron.Number > float.Parse(_comparisonValue, CultureInfo.InvariantCulture));
+            if(float.Parse(_comparisonValue, CultureInfo.InvariantCulture) > 0)
+                _requirementProgress = Mathf.Clamp01(valueNeuron.Number / (float.Parse(_comparisonValue, CultureInfo.InvariantCulture) + 1));
             else if (result)
                 _requirementProgress = 1.0f;
         }
         else if( _rule == ERequirementRule.LESS_THAN )
         {
-            result = (float.Parse(value) < float.Parse(_comparisonValue));
+            result = (valueNeuron.Number < float.Parse(_comparisonValue, CultureInfo.InvariantCulture));
             if (result == true)
                 _requirementProgress = 1.0f;
         }
         else if( _rule == ERequirementRule.GREATER_THAN_OR_EQUALS )
         {
-            result = (float.Parse(value) >= float.Parse(_comparisonValue));
-            if (float.Parse(_comparisonValue) != 0)
-                _requirementProgress = Mathf.Clamp01(float.Parse(value) / float.Parse(_comparisonValue));
+            result = (valueNeuron.Number >= float.Parse(_comparisonValue, CultureInfo.InvariantCulture));
+            if (float.Parse(_comparisonValue, CultureInfo.InvariantCulture) != 0)
+                _requirementProgress = Mathf.Clamp01(valueNeuron.Number / float.Parse(_comparisonValue, CultureInfo.InvariantCulture));
             else if (result)
                 _requirementProgress = 1.0f;
         }
         else if( _rule == ERequirementRule.LESS_THAN_OR_EQUALS )
         {
-            result = (float.Parse(value) <= float.Parse(_comparisonValue));
+            result = (valueNeuron.Number <= float.Parse(_comparisonValue, CultureInfo.InvariantCulture));
             if (result == true)
                 _requirementProgress = 1.0f;
         }
