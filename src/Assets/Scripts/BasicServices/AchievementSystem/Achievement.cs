@@ -293,18 +293,20 @@ public class Achievement
         }
         if( bComplete )
         {
+            bool completedBefore = HasCompleted;
             _valueNode.Boolean = true;
             if( AchievementsFacade.GetInstance() != null )
             {
                 AchievementsFacade.GetInstance().NotifyObjectsOfAchievement( this, true, fromSave );
             }
-            if (AchievementsFacade.UsesTimestamps)
+            if (AchievementsFacade.UsesTimestamps && !completedBefore)
             {
                 _valueNode.getChild("completedTimestamp", true).Text = DateTime.Now.ToBinary().ToString();
             }
             foreach( AchievementReward reward in _rewards )
             {
-                reward.IssueReward();
+                if (!completedBefore)
+                    reward.IssueReward();
             }
         }
         else
