@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using DeepThought;
 
@@ -79,7 +80,7 @@ public class AchievementReward
                 _targetNeuron.Text = _rewardValue;
                 break;
             case AchievementReward.ERewardRule.ADD:
-                _targetNeuron.Number += float.Parse(_rewardValue);
+                _targetNeuron.Number += float.Parse(_rewardValue, CultureInfo.InvariantCulture);
                 break;
         }
     }
