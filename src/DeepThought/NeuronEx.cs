@@ -17,7 +17,7 @@ namespace DeepThought
 		#endregion
 
 		#region Public Methods
-		// listener.onChange("name.Kind") is called whenever this neuron's value changes; property names the value view (Number, Text, Boolean).
+		// listener.onChange("name.Kind") is called once whenever this neuron's value changes, in any kind; property names the value view (Number, Text, Boolean).
 		public void AddChangeRef(string property, Neuron listener)
 		{
 			if (listener == null)
@@ -74,9 +74,13 @@ namespace DeepThought
 				return;
 			}
 			_changeRefs.RemoveAll(changeRef => !changeRef.Value.Alive);
+			HashSet<Neuron> notified = new HashSet<Neuron>();
 			foreach (KeyValuePair<string, Neuron> changeRef in _changeRefs.ToArray())
 			{
-				changeRef.Value.onChange(getName() + "." + kind);
+				if (notified.Add(changeRef.Value))
+				{
+					changeRef.Value.onChange(getName() + "." + kind);
+				}
 			}
 		}
 		#endregion
