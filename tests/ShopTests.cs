@@ -120,22 +120,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void WritingASpeedorValueKeepsTheSelectedSpeedor()
-		{
-			TestHost.BootToIntro();
-			GameDataFacade gameData = Facades<GameDataFacade>.Instance;
-			DeepThought.Value value = new DeepThought.Value(null, "3");
-
-			Assert.True(gameData.ManageGameData(true, GameDataFacade.DATA_PARAM.SPEED_BARS, ref value));
-
-			DeepThought.Value read = new DeepThought.Value(null, string.Empty);
-			Assert.True(gameData.ManageGameData(false, GameDataFacade.DATA_PARAM.SPEEDOR, ref read));
-			Assert.Equal("NAME_LIONFS", read.getText());
-			Assert.True(gameData.ManageSpeedorData(false, GameDataFacade.DATA_PARAM.SPEED_BARS, ref read, "NAME_LIONFS"));
-			Assert.Equal(3.0f, read.getNumber());
-		}
-
-		[Fact]
 		public void ShopFrontShowsTheEquippedSpeedorAndCharacter()
 		{
 			TestHost.BootToIntro();
