@@ -95,6 +95,8 @@ namespace Tests
 			GUIEd_Object start = AddElement(intro.gameObject, "startBtn", 100f, 200f, 150f, 50f);
 			start.onPressEvents = new GUIEd_Event[] { new GUIEd_Event { method = "OnStartPressed" } };
 			start.onReleaseEvents = new GUIEd_Event[] { new GUIEd_Event { method = "OnStartReleased" } };
+			start.onPressAnimation = new AnimationClip { name = "pulse" };
+			start.gameObject.AddComponent<Animation>();	// as an editor's clip preview leaves one on a prefab
 			UnityHost.RunFrame();
 			ChangeLocation("", "Intro", "Intro");
 
@@ -106,6 +108,7 @@ namespace Tests
 			UnityHost.SetButton("mouse 0", true);
 			UnityHost.RunFrame();
 			Assert.Equal(1, intro.presses);
+			Assert.NotNull(start.animation["pulse_startBtn"]);
 			Assert.Equal(0, intro.releases);
 			UnityHost.SetButton("mouse 0", false);
 			UnityHost.RunFrame();

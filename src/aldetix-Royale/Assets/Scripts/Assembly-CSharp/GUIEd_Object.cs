@@ -563,9 +563,10 @@ public class GUIEd_Object : MonoBehaviour {
 
 	private void StartAnimation( string animName, StartAnimationType startType, float clipLength = -1, float speed = 1.0f )
 	{
-		if( animation == null )
+		if( animation == null || animation[animName] == null )
 		{
 			ConfigureAnimation();
+			if( animation == null || animation[animName] == null ) return;
 		}
 
 		_currentAnimation = animName;
@@ -1079,7 +1080,7 @@ public class GUIEd_Object : MonoBehaviour {
 
 		if( animation != null )
 		{
-			Destroy( animation ); // This is to clean up animation components added in editor (i.e. 'AnimationClip Preview'
+			DestroyImmediate( animation ); // This is to clean up animation components added in editor (i.e. 'AnimationClip Preview'
 		}
 		gameObject.AddComponent<Animation>();
 
