@@ -124,6 +124,7 @@ namespace Tests
 			panel.heightunit = MeasurementUnit.Percent;
 			GUIEd_Object result = AddElement(panel.gameObject, "result", 10f, 10f, 200f, 40f);
 			result.textid = "WIN";
+			GUIEd_Object note = AddElement(panel.gameObject, "note", 10f, 60f, 200f, 40f);
 			UnityHost.RunFrame();
 			ChangeLocation("", "EndOfRace", "EndOfRace");
 
@@ -136,6 +137,11 @@ namespace Tests
 			UnityHost.RunFrame();
 			Assert.Equal("1:02.50", label.textData.GetLocalisedText());
 			Assert.Equal("1:02.50".Length, label.textLength);
+
+			// a label with no text at first
+			note._object.guiText = "WIN";
+			UnityHost.RunFrame();
+			Assert.Equal("You win!", note._object.textData.GetLocalisedText());
 		}
 
 		#region Helpers

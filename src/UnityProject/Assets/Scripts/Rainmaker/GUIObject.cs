@@ -908,6 +908,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             case "packimage":
             case "pack":
             case "texturePackIndex":
+                _initialised = false;   // Look for text or image data again
                 CheckForTextAndImage();
                 break;
 
