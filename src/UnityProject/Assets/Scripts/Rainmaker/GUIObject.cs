@@ -757,6 +757,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
         }
 
         // No need to cache our bounds in this instance
+        _screenBoundsDirty = true;
         return rect;
     }
 
