@@ -807,7 +807,8 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             screenHeight = UnityEngine.Screen.height;
         }
 
-        Rect rect = GetNormalizedScreenRect(ScreenSpace.TLOrigin);
+        Rect rect = GetScreenBounds();
+        rect.Set(rect.x / screenWidth, rect.y / screenHeight, rect.width / screenWidth, rect.height / screenHeight);
 
         Vector2 centreOffset = new Vector2(-(screenWidth / 2f), screenHeight / 2f);
 
