@@ -94,7 +94,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             }
             else
             {
-                return _imageData.alphaInShader;
+                return HasImageData() ? _imageData.alphaInShader : 1.0f;
             }
         }
         set
