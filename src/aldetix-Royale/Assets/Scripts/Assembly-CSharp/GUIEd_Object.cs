@@ -1038,7 +1038,7 @@ public class GUIEd_Object : MonoBehaviour {
 		if( (int)old == (int)curr ) return false;
 		
 		_object.setValue( neuronPath, curr );
-		if( texturePack != null )
+		if( texturePackRef != null )
 		{
 			string[] names = texturePackRef.GetNames();
 			if( _object.getText( "packimage" ) != names[(int)curr] )
