@@ -52,9 +52,11 @@ public class GUIFont : NeuronEx
 		Initialise();
 	}
 
-	// Reads the glyphs of the loaded description again (after the localisation, and so the font set, changed).
+	// Looks up the description of the current font set and reads its glyphs again (after the localisation, and so the
+	// font set, changed).
 	public void Initialise()
 	{
+		_fontAsset = FindFontAsset();
 		_cashedData.ClearCashedData();
 		if (_fontAsset == null)
 		{
