@@ -97,6 +97,7 @@ public class GUIObjectImageData
 	{
 		if (_imageGameObject != null)
 		{
+			Object.Destroy(_imageGameObject.renderer.material);
 			Object.Destroy(_imageGameObject);
 			_imageGameObject = null;
 		}
