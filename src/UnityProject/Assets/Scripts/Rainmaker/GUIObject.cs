@@ -94,7 +94,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             }
             else
             {
-                return _imageData.alphaInShader;
+                return HasImageData() ? _imageData.alphaInShader : 1.0f;
             }
         }
         set
@@ -757,6 +757,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
         }
 
         // No need to cache our bounds in this instance
+        _screenBoundsDirty = true;
         return rect;
     }
 
@@ -806,7 +807,8 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             screenHeight = UnityEngine.Screen.height;
         }
 
-        Rect rect = GetNormalizedScreenRect(ScreenSpace.TLOrigin);
+        Rect rect = GetScreenBounds();
+        rect.Set(rect.x / screenWidth, rect.y / screenHeight, rect.width / screenWidth, rect.height / screenHeight);
 
         Vector2 centreOffset = new Vector2(-(screenWidth / 2f), screenHeight / 2f);
 
@@ -908,6 +910,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             case "packimage":
             case "pack":
             case "texturePackIndex":
+                _initialised = false;   // Look for text or image data again
                 CheckForTextAndImage();
                 break;
 
