@@ -48,7 +48,6 @@ public class GUIFont : NeuronEx
 
 	public void LoadAndInitialise()
 	{
-		_fontAsset = FindFontAsset();
 		Initialise();
 	}
 
