@@ -30,7 +30,7 @@ namespace DeepThought
 			}
 			foreach (KeyValuePair<string, Neuron> changeRef in _changeRefs)
 			{
-				if (changeRef.Key == property && changeRef.Value == listener)
+				if (changeRef.Value == listener)
 				{
 					return;
 				}
@@ -74,13 +74,9 @@ namespace DeepThought
 				return;
 			}
 			_changeRefs.RemoveAll(changeRef => !changeRef.Value.Alive);
-			HashSet<Neuron> notified = new HashSet<Neuron>();
 			foreach (KeyValuePair<string, Neuron> changeRef in _changeRefs.ToArray())
 			{
-				if (notified.Add(changeRef.Value))
-				{
-					changeRef.Value.onChange(getName() + "." + kind);
-				}
+				changeRef.Value.onChange(getName() + "." + kind);
 			}
 		}
 		#endregion
