@@ -248,7 +248,7 @@ public class GameDataFacade :  Neuron
 		switch (msgName)
 		{
 		case Neuron.INITIALISE_STRING:
-			Intialise();
+			Initialise();
 			break;
 		case "onAchievementComplete":
 			DeepThought.Neuron name = messageItem.getNeuron("achievementName");
@@ -274,7 +274,7 @@ public class GameDataFacade :  Neuron
 
 
 	#region My Private Methods
-	private void Intialise()
+	private void Initialise()
 	{
 		if (AchievementsFacade.GetInstance() != null)
 		{
