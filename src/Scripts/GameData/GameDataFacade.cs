@@ -702,8 +702,8 @@ public class GameDataFacade :  Neuron
 
 		if (ManageGameData(false, DATA_PARAM.BESTTIME, ref GlobalDefines._globalDummyValue))
 		{
-			float previuosBest = GlobalDefines._globalDummyValue.getNumber();
-			if (previuosBest > raceTime)
+			float previousBest = GlobalDefines._globalDummyValue.getNumber();
+			if (previousBest > raceTime)
 			{
 				GlobalDefines._globalDummyValue.setNumber(raceTime);
 				ManageGameData(true, DATA_PARAM.BESTTIME, ref GlobalDefines._globalDummyValue);
