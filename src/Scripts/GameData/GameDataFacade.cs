@@ -222,8 +222,6 @@ public class GameDataFacade :  Neuron
 	
 	private readonly string[] _cShopItemNodeNames = new string[] {"speedorTypes", "headTypes", "torsoTypes", "legTypes"};
 
-	private static Dictionary<string, int> bb;
-
 	#endregion
 
 	
