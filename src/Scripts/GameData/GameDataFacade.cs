@@ -690,7 +690,7 @@ public class GameDataFacade :  Neuron
 		SaveTutorialsDisplayed();
 
 		// TIME
-		float raceTime = (float)GlobalInGameData._pRaceTime;
+		float raceTime = GlobalInGameData._pRaceTime;
 		GlobalDefines._globalDummyValue.setNumber(Mathf.Floor(raceTime));
 		ManageGameData(true, DATA_PARAM.LASTRACETIME, ref GlobalDefines._globalDummyValue);
 
