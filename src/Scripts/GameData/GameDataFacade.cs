@@ -967,7 +967,7 @@ public class GameDataFacade :  Neuron
 			return;
 		}
 		
-		for(int i = 0; i < 11; i++)
+		for(int i = 0; i < (int)GlobalDefines.TUTORIALS.NUM_TUTORIALS; i++)
 		{
 			_dummyNeuron = GlobalDefines._globalDummyNeuron.tryGetChild(i.ToString());
 			if(_dummyNeuron != null && _dummyNeuron.Value != null)
@@ -992,7 +992,7 @@ public class GameDataFacade :  Neuron
 			return;
 		}
 		
-		for(int i = 0; i < 11; i++)
+		for(int i = 0; i < (int)GlobalDefines.TUTORIALS.NUM_TUTORIALS; i++)
 		{
 			_dummyNeuron = GlobalDefines._globalDummyNeuron.tryGetChild(i.ToString());
 			if(_dummyNeuron != null && _dummyNeuron.Value != null)
