@@ -711,7 +711,7 @@ public class GameDataFacade :  Neuron
 
 		// ROUTE
 
-		GlobalInGameData._pUnlockedRoute = 9898989;
+		GlobalInGameData._pUnlockedRoute = GlobalDefines._cInvalidInt;
 
 		int newGlobalRouteNum	= GlobalInGameData._pRouteNum;
 		int newTournament		= newGlobalRouteNum / 6;
