@@ -714,12 +714,12 @@ public class GameDataFacade :  Neuron
 		GlobalInGameData._pUnlockedRoute = GlobalDefines._cInvalidInt;
 
 		int newGlobalRouteNum	= GlobalInGameData._pRouteNum;
-		int newTournament		= newGlobalRouteNum / 6;
+		int newTournament		= newGlobalRouteNum / GlobalDefines._cNumberOfRoutes;
 
 		if(won == 1) // WE WON
 		{
 			newGlobalRouteNum++;
-			if(newGlobalRouteNum > 12)
+			if(newGlobalRouteNum > GlobalDefines._cMaxNumberOfRoutes)
 			{
 				newGlobalRouteNum = 1;
 				newTournament = 1;
@@ -1011,8 +1011,8 @@ public class GameDataFacade :  Neuron
 
 	private bool HasCompletedCurrentStage()
 	{
-		int routeOffset = GlobalInGameData._pTournamentNum * 6;
-		for(int routeNum = 1; routeNum <= 6; routeNum++)
+		int routeOffset = GlobalInGameData._pTournamentNum * GlobalDefines._cNumberOfRoutes;
+		for(int routeNum = 1; routeNum <= GlobalDefines._cNumberOfRoutes; routeNum++)
 		{
 			ManageSavedRouteData(false, DATA_PARAM.STARS_EARNED, ref GlobalDefines._globalDummyValue, routeNum + routeOffset);
 			if((int)GlobalDefines._globalDummyValue.getNumber() <= 0)
