@@ -250,10 +250,10 @@ public class GameDataFacade :  Neuron
 			break;
 		case "onAchievementComplete":
 			DeepThought.Neuron name = messageItem.getNeuron("achievementName");
-			string[] category = name.Text.Split('.');
+			string[] categoryAndKey = name.Text.Split('.');
 			messageItem.setName("oldMessage");
 			messageItem.Dispose();
-			AchievementComplete(category[1], category[0]);
+			AchievementComplete(categoryAndKey[1], categoryAndKey[0]);
 			break;
 		case "setRoute":
 			Debug.Log("GameDataFacade::onMessage - set route: " + messageItem.getNumber(_cChangeRouteMessageRouteNumKey).ToString());
