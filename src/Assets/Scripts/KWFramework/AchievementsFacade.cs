@@ -310,8 +310,8 @@ public class AchievementsFacade : Neuron
                         Neuron rule = rIter.tryGetChild("rule");
                         string ruleValue = rIter.Text;
 
-                        bool ignore = location == null && rule != null && AchievementRequirement.StringToRule(rule.Text) != AchievementRequirement.ERequirementRule.IGNORE;
-                        if ( ignore || rule == null || ruleValue == null)
+                        bool missingLocation = location == null && rule != null && AchievementRequirement.StringToRule(rule.Text) != AchievementRequirement.ERequirementRule.IGNORE;
+                        if ( missingLocation || rule == null || ruleValue == null)
                         {
                             string missingValues = string.Empty;
                             if (location == null)
