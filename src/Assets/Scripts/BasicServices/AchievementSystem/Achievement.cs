@@ -234,7 +234,7 @@ public class Achievement
                 total += req.Progress;
             }
             if (_requirements.Count > 0)
-                _completedScalar = total / (float)_requirements.Count;
+                _completedScalar = total / _requirements.Count;
         }
         else
         {
@@ -261,7 +261,7 @@ public class Achievement
             {
                 bComplete = (reqsMet > MasterRuleValue);
                 if (MasterRuleValue > 0)
-                    _completedScalar = Mathf.Clamp01((float)reqsMet / (MasterRuleValue + 1));
+                    _completedScalar = Mathf.Clamp01(reqsMet / (MasterRuleValue + 1));
                 else if (bComplete)
                     _completedScalar = 1.0f;
             }
@@ -275,7 +275,7 @@ public class Achievement
             {
                 bComplete = (reqsMet >= MasterRuleValue);
                 if (MasterRuleValue != 0)
-                    _completedScalar = Mathf.Clamp01((float)reqsMet / MasterRuleValue);
+                    _completedScalar = Mathf.Clamp01(reqsMet / MasterRuleValue);
                 else if (bComplete)
                     _completedScalar = 1.0f;
             }
