@@ -222,7 +222,6 @@ public class AchievementRequirement
     {
         bool result = false;
         var value = valueNeuron.Text;
-        if (valueNeuron.getType() == "Neuron") value = valueNeuron.Text;
         if( _rule == ERequirementRule.EQUALS )
         {
             result = ( value == _comparisonValue );
