@@ -53,7 +53,7 @@ public class AchievementUI : Neuron
 			
 		if(achi.HasTag("showSubRequirements"))			
 		{			
-			refeshSubRequirement(obj, achi);
+			refreshSubRequirement(obj, achi);
 		}		
 	}
 	
@@ -77,11 +77,11 @@ public class AchievementUI : Neuron
 						
 		if(achi.HasTag("showSubRequirements"))			
 		{			
-			refeshSubRequirement(obj, achi);
+			refreshSubRequirement(obj, achi);
 		}
 	}
 
-	void refeshSubRequirement(Neuron guiObj, Achievement achi)
+	void refreshSubRequirement(Neuron guiObj, Achievement achi)
 	{
 		foreach(AchievementRequirement item in achi.Requirements)
 		{
