@@ -141,7 +141,7 @@ public class AchievementUI : Neuron
 						AchievementNode node = (AchievementNode)subNode;
 						string key = node.AchievementReference.Key;
 						
-						string tmpStr = (float)(10 + spacing) + "";
+						string tmpStr = (10 + spacing) + "";
 						newLayout = newLayout + "<uiobj name=\"" + key + "\" zdepth=\"15.0\" textid=\"" + key + "[ ]\" textfont=\"Arial_32\" textalign=\"left\" textanchor=\"top\" textscale=\"1\"><anchor name=\"anchor\" left=\"true\" top=\"true\" right=\"false\" bottom=\"false\" anchorModeH=\"center\" anchorModeV=\"center\"/><rect name=\"bounds\" xoffset=\"" + tmpStr + "\" yoffset=\"" + 30 + "\" width=\"502\" height=\"32\"/></uiobj>";
 						spacing = spacing + 200;
 					}
