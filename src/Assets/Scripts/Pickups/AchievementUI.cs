@@ -141,8 +141,8 @@ public class AchievementUI : Neuron
 						AchievementNode node = (AchievementNode)subNode;
 						string key = node.AchievementReference.Key;
 						
-						string tmpStr = (10 + spacing) + "";
-						newLayout = newLayout + "<uiobj name=\"" + key + "\" zdepth=\"15.0\" textid=\"" + key + "[ ]\" textfont=\"Arial_32\" textalign=\"left\" textanchor=\"top\" textscale=\"1\"><anchor name=\"anchor\" left=\"true\" top=\"true\" right=\"false\" bottom=\"false\" anchorModeH=\"center\" anchorModeV=\"center\"/><rect name=\"bounds\" xoffset=\"" + tmpStr + "\" yoffset=\"" + 30 + "\" width=\"502\" height=\"32\"/></uiobj>";
+						string xOffset = (10 + spacing) + "";
+						newLayout = newLayout + "<uiobj name=\"" + key + "\" zdepth=\"15.0\" textid=\"" + key + "[ ]\" textfont=\"Arial_32\" textalign=\"left\" textanchor=\"top\" textscale=\"1\"><anchor name=\"anchor\" left=\"true\" top=\"true\" right=\"false\" bottom=\"false\" anchorModeH=\"center\" anchorModeV=\"center\"/><rect name=\"bounds\" xoffset=\"" + xOffset + "\" yoffset=\"" + 30 + "\" width=\"502\" height=\"32\"/></uiobj>";
 						spacing = spacing + 200;
 					}
 				}
