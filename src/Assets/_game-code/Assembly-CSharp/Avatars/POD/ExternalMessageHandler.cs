@@ -107,8 +107,7 @@ public class ExternalMessageHandler : MonoBehaviour
 		string[] titleSaveKeys = SaveDataFacade.GetTitleSaveKeys();
 		if (titleSaveKeys != null)
 		{
-			string[] array = titleSaveKeys;
-			foreach (string text in array)
+			foreach (string text in titleSaveKeys)
 			{
 				if (PlayerPrefs.HasKey(text))
 				{
