@@ -107,12 +107,12 @@ public class ExternalMessageHandler : MonoBehaviour
 		string[] titleSaveKeys = SaveDataFacade.GetTitleSaveKeys();
 		if (titleSaveKeys != null)
 		{
-			foreach (string text in titleSaveKeys)
+			foreach (string saveKey in titleSaveKeys)
 			{
-				if (PlayerPrefs.HasKey(text))
+				if (PlayerPrefs.HasKey(saveKey))
 				{
-					Debug.Log("Clearing " + text);
-					SaveDataFacade.ClearLocalSaveData(text);
+					Debug.Log("Clearing " + saveKey);
+					SaveDataFacade.ClearLocalSaveData(saveKey);
 				}
 			}
 		}
