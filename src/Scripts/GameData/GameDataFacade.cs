@@ -222,8 +222,6 @@ public class GameDataFacade :  Neuron
 	
 	private readonly string[] _cShopItemNodeNames = new string[] {"speedorTypes", "headTypes", "torsoTypes", "legTypes"};
 
-	private static Dictionary<string, int> bb;
-
 	#endregion
 
 	
@@ -248,14 +246,14 @@ public class GameDataFacade :  Neuron
 		switch (msgName)
 		{
 		case Neuron.INITIALISE_STRING:
-			Intialise();
+			Initialise();
 			break;
 		case "onAchievementComplete":
 			DeepThought.Neuron name = messageItem.getNeuron("achievementName");
-			string[] category = name.Text.Split('.');
+			string[] categoryAndKey = name.Text.Split('.');
 			messageItem.setName("oldMessage");
 			messageItem.Dispose();
-			AchievementComplete(category[1], category[0]);
+			AchievementComplete(categoryAndKey[1], categoryAndKey[0]);
 			break;
 		case "setRoute":
 			Debug.Log("GameDataFacade::onMessage - set route: " + messageItem.getNumber(_cChangeRouteMessageRouteNumKey).ToString());
@@ -274,7 +272,7 @@ public class GameDataFacade :  Neuron
 
 
 	#region My Private Methods
-	private void Intialise()
+	private void Initialise()
 	{
 		if (AchievementsFacade.GetInstance() != null)
 		{
@@ -692,7 +690,7 @@ public class GameDataFacade :  Neuron
 		SaveTutorialsDisplayed();
 
 		// TIME
-		float raceTime = (float)GlobalInGameData._pRaceTime;
+		float raceTime = GlobalInGameData._pRaceTime;
 		GlobalDefines._globalDummyValue.setNumber(Mathf.Floor(raceTime));
 		ManageGameData(true, DATA_PARAM.LASTRACETIME, ref GlobalDefines._globalDummyValue);
 
@@ -702,8 +700,8 @@ public class GameDataFacade :  Neuron
 
 		if (ManageGameData(false, DATA_PARAM.BESTTIME, ref GlobalDefines._globalDummyValue))
 		{
-			float previuosBest = GlobalDefines._globalDummyValue.getNumber();
-			if (previuosBest > raceTime)
+			float previousBest = GlobalDefines._globalDummyValue.getNumber();
+			if (previousBest > raceTime)
 			{
 				GlobalDefines._globalDummyValue.setNumber(raceTime);
 				ManageGameData(true, DATA_PARAM.BESTTIME, ref GlobalDefines._globalDummyValue);
@@ -713,15 +711,15 @@ public class GameDataFacade :  Neuron
 
 		// ROUTE
 
-		GlobalInGameData._pUnlockedRoute = 9898989;
+		GlobalInGameData._pUnlockedRoute = GlobalDefines._cInvalidInt;
 
 		int newGlobalRouteNum	= GlobalInGameData._pRouteNum;
-		int newTournament		= newGlobalRouteNum / 6;
+		int newTournament		= newGlobalRouteNum / GlobalDefines._cNumberOfRoutes;
 
 		if(won == 1) // WE WON
 		{
 			newGlobalRouteNum++;
-			if(newGlobalRouteNum > 12)
+			if(newGlobalRouteNum > GlobalDefines._cMaxNumberOfRoutes)
 			{
 				newGlobalRouteNum = 1;
 				newTournament = 1;
@@ -969,7 +967,7 @@ public class GameDataFacade :  Neuron
 			return;
 		}
 		
-		for(int i = 0; i < 11; i++)
+		for(int i = 0; i < (int)GlobalDefines.TUTORIALS.NUM_TUTORIALS; i++)
 		{
 			_dummyNeuron = GlobalDefines._globalDummyNeuron.tryGetChild(i.ToString());
 			if(_dummyNeuron != null && _dummyNeuron.Value != null)
@@ -994,7 +992,7 @@ public class GameDataFacade :  Neuron
 			return;
 		}
 		
-		for(int i = 0; i < 11; i++)
+		for(int i = 0; i < (int)GlobalDefines.TUTORIALS.NUM_TUTORIALS; i++)
 		{
 			_dummyNeuron = GlobalDefines._globalDummyNeuron.tryGetChild(i.ToString());
 			if(_dummyNeuron != null && _dummyNeuron.Value != null)
@@ -1013,8 +1011,8 @@ public class GameDataFacade :  Neuron
 
 	private bool HasCompletedCurrentStage()
 	{
-		int routeOffset = GlobalInGameData._pTournamentNum * 6;
-		for(int routeNum = 1; routeNum <= 6; routeNum++)
+		int routeOffset = GlobalInGameData._pTournamentNum * GlobalDefines._cNumberOfRoutes;
+		for(int routeNum = 1; routeNum <= GlobalDefines._cNumberOfRoutes; routeNum++)
 		{
 			ManageSavedRouteData(false, DATA_PARAM.STARS_EARNED, ref GlobalDefines._globalDummyValue, routeNum + routeOffset);
 			if((int)GlobalDefines._globalDummyValue.getNumber() <= 0)
