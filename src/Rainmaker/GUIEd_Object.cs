@@ -208,7 +208,6 @@ public class GUIEd_Object : MonoBehaviour {
 	private Camera						_guiCamera;
 
 	public string						_xml;
-	private static Dictionary<string, int> df;
 	private string						_currentAnimation;
 	private bool						_refreshed;
 	private bool						_animating;

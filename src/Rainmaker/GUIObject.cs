@@ -1084,9 +1084,6 @@ public sealed class GUIObject : NeuronEx, IGUIObject
         return SearchAndAssign(objectName, ref objToAssignTo, objectName2, ref objToAssignTo2, objectName3, ref objToAssignTo3, screenName) && SearchAndAssign(objectName4, ref objToAssignTo4, screenName);
     }
 
-    static Dictionary<string, int> di;
-    static Dictionary<string, int> dj;
-
     public void OnDrawGizmos(Camera guiCamera, Color gizmoColor)
     {
         GUIEd_Screen.EditorDrawStyle buttonMaskType;
