@@ -53,7 +53,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
         RefreshVertexColors();
     }
 
-    internal static readonly float _ppos = 0.5f;
+    internal static readonly float _centreRatio = 0.5f;
 
     public GUIEd_Object monoObject
     {
@@ -634,7 +634,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             switch (_anchor.anchorModeH)
             {
                 case AnchorMode.Center:	// Centering is based on initial rect size, and removes offsets
-                    rect.x = groupRect.width * _ppos - rect.width * _ppos;
+                    rect.x = groupRect.width * _centreRatio - rect.width * _centreRatio;
                     break;
                 case AnchorMode.Dock:
                     rect.xMin = 0f;
@@ -651,7 +651,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             switch (_anchor.anchorModeV)
             {
                 case AnchorMode.Center:	// Centering is based on initial rect size, and removes offsets
-                    rect.y = groupRect.height * _ppos - rect.height * _ppos;
+                    rect.y = groupRect.height * _centreRatio - rect.height * _centreRatio;
                     break;
                 case AnchorMode.Dock:
                     rect.yMin = 0f;
