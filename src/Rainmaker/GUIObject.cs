@@ -766,10 +766,10 @@ public sealed class GUIObject : NeuronEx, IGUIObject
     /// </summary>
     public static void NormalizeRect(Rect rect, ref Rect normalizedRect, ScreenSpace screenSpace)
     {
-        normalizedRect.xMin = (float)(rect.xMin / Facades<GUILayoutFacade>.Instance.ScreenWidth);
-        normalizedRect.yMin = (float)(rect.yMin / Facades<GUILayoutFacade>.Instance.ScreenHeight);
-        normalizedRect.xMax = (float)(rect.xMax / Facades<GUILayoutFacade>.Instance.ScreenWidth);
-        normalizedRect.yMax = (float)(rect.yMax / Facades<GUILayoutFacade>.Instance.ScreenHeight);
+        normalizedRect.xMin = rect.xMin / Facades<GUILayoutFacade>.Instance.ScreenWidth;
+        normalizedRect.yMin = rect.yMin / Facades<GUILayoutFacade>.Instance.ScreenHeight;
+        normalizedRect.xMax = rect.xMax / Facades<GUILayoutFacade>.Instance.ScreenWidth;
+        normalizedRect.yMax = rect.yMax / Facades<GUILayoutFacade>.Instance.ScreenHeight;
 
         if (screenSpace == ScreenSpace.BLOrigin)
         {
