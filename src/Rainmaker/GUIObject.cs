@@ -830,8 +830,8 @@ public sealed class GUIObject : NeuronEx, IGUIObject
         screenColors[3] = vertexColours.bottomRight;
 
 
-        UInt32 screeColorsCount = (UInt32)screenColors.GetLength(0);
-        if (screeColorsCount == 0)
+        UInt32 screenColorsCount = (UInt32)screenColors.GetLength(0);
+        if (screenColorsCount == 0)
         {
             return retColor;
         }
