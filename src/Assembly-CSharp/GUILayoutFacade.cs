@@ -358,8 +358,8 @@ public class GUILayoutFacade : Neuron
 			return null;
 		}
 
-		string _path = "root/" + name;
-		Neuron neuron = tryGetNeuron(_path);
+		string path = "root/" + name;
+		Neuron neuron = tryGetNeuron(path);
 		return neuron as GUIScreenDock;
 	}
 
