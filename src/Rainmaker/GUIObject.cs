@@ -53,7 +53,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
         RefreshVertexColors();
     }
 
-    internal static readonly float _ppos = 0.5f;
+    internal static readonly float _centreRatio = 0.5f;
 
     public GUIEd_Object monoObject
     {
@@ -634,7 +634,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             switch (_anchor.anchorModeH)
             {
                 case AnchorMode.Center:	// Centering is based on initial rect size, and removes offsets
-                    rect.x = groupRect.width * _ppos - rect.width * _ppos;
+                    rect.x = groupRect.width * _centreRatio - rect.width * _centreRatio;
                     break;
                 case AnchorMode.Dock:
                     rect.xMin = 0f;
@@ -651,7 +651,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
             switch (_anchor.anchorModeV)
             {
                 case AnchorMode.Center:	// Centering is based on initial rect size, and removes offsets
-                    rect.y = groupRect.height * _ppos - rect.height * _ppos;
+                    rect.y = groupRect.height * _centreRatio - rect.height * _centreRatio;
                     break;
                 case AnchorMode.Dock:
                     rect.yMin = 0f;
@@ -766,10 +766,10 @@ public sealed class GUIObject : NeuronEx, IGUIObject
     /// </summary>
     public static void NormalizeRect(Rect rect, ref Rect normalizedRect, ScreenSpace screenSpace)
     {
-        normalizedRect.xMin = (float)(rect.xMin / Facades<GUILayoutFacade>.Instance.ScreenWidth);
-        normalizedRect.yMin = (float)(rect.yMin / Facades<GUILayoutFacade>.Instance.ScreenHeight);
-        normalizedRect.xMax = (float)(rect.xMax / Facades<GUILayoutFacade>.Instance.ScreenWidth);
-        normalizedRect.yMax = (float)(rect.yMax / Facades<GUILayoutFacade>.Instance.ScreenHeight);
+        normalizedRect.xMin = rect.xMin / Facades<GUILayoutFacade>.Instance.ScreenWidth;
+        normalizedRect.yMin = rect.yMin / Facades<GUILayoutFacade>.Instance.ScreenHeight;
+        normalizedRect.xMax = rect.xMax / Facades<GUILayoutFacade>.Instance.ScreenWidth;
+        normalizedRect.yMax = rect.yMax / Facades<GUILayoutFacade>.Instance.ScreenHeight;
 
         if (screenSpace == ScreenSpace.BLOrigin)
         {
@@ -830,8 +830,8 @@ public sealed class GUIObject : NeuronEx, IGUIObject
         screenColors[3] = vertexColours.bottomRight;
 
 
-        UInt32 screeColorsCount = (UInt32)screenColors.GetLength(0);
-        if (screeColorsCount == 0)
+        UInt32 screenColorsCount = (UInt32)screenColors.GetLength(0);
+        if (screenColorsCount == 0)
         {
             return retColor;
         }
@@ -1083,9 +1083,6 @@ public sealed class GUIObject : NeuronEx, IGUIObject
     {
         return SearchAndAssign(objectName, ref objToAssignTo, objectName2, ref objToAssignTo2, objectName3, ref objToAssignTo3, screenName) && SearchAndAssign(objectName4, ref objToAssignTo4, screenName);
     }
-
-    static Dictionary<string, int> di;
-    static Dictionary<string, int> dj;
 
     public void OnDrawGizmos(Camera guiCamera, Color gizmoColor)
     {
