@@ -72,12 +72,12 @@ public class FriendsEventData : IEventData
 	
 	public string getVal(string key)
 	{
-		return (this.Data.ContainsKey(key))?(string)Data[key]:string.Empty;
+		return (this.Data.ContainsKey(key))?Data[key]:string.Empty;
 	}
 	
 	public int getValAsInt(string key)
 	{
-		return (this.Data.ContainsKey(key))?int.Parse((string)this.Data[key]):0;
+		return (this.Data.ContainsKey(key))?int.Parse(this.Data[key]):0;
 	}
 	
 	#region Properties
