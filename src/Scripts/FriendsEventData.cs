@@ -153,13 +153,13 @@ public class StateServiceEventData : Neuron
 		}
 		
         Debug.LogWarning("RESPONSE DUMP: "+responseText);
-        Neuron lufConfig = config == null? null : config.tryGetChild("response");
-		if (lufConfig == null)  // assume old XML by default if no response config is supplied
+        Neuron responseFormat = config == null? null : config.tryGetChild("response");
+		if (responseFormat == null)  // assume old XML by default if no response config is supplied
 		{
             ParseXMLResponse();
 		}
 		else {
-			switch (lufConfig.Text)
+			switch (responseFormat.Text)
 			{
 				case "JSON":
                     ParseJSONResponse();
