@@ -242,8 +242,7 @@ public class StateServiceEventData : Neuron
 						UnityEngine.Debug.Log(subNode.Name);	
 						UnityEngine.Debug.Log(subNode.InnerXml);
 					}
-                    Neuron newN = this.addChild(subNode.Name);
-                    newN.Text = subNode.InnerXml;	
+                    this.addChild(subNode.Name).Text = subNode.InnerXml;	
 				}
 			}
 
