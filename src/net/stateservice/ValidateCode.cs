@@ -42,9 +42,8 @@ namespace LUFAPI.net.stateservice
 		
 		protected void ResponseSuccess(DeepThought.Neuron eData)
 		{
-            StateServiceEventData sed = eData as StateServiceEventData;
 			int val = 0;
-			if (int.TryParse(sed.ValidationResult, out val))
+			if (int.TryParse((eData as StateServiceEventData).ValidationResult, out val))
 			{
 				ValidationResult = val;
 			}
