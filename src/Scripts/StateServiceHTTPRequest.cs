@@ -77,8 +77,8 @@ public class StateServiceHTTPRequest : UnityUrlRequest
 		}
 	}
 	
-	private void onCompleteBodyEncryptionRequest(string eString) {
-		_encryptedContent = eString;
+	private void onCompleteBodyEncryptionRequest(string encrypted) {
+		_encryptedContent = encrypted;
 		base.startRequest(_encryptionType);
 	}
 
@@ -117,13 +117,13 @@ public class StateServiceHTTPRequest : UnityUrlRequest
 		}
 	}
 
-    private void onCompleteFormEncryptionRequest(string eString)
+    private void onCompleteFormEncryptionRequest(string encrypted)
     {
 		if (config.call == "url")
 			Debug.LogWarning("Unknown why encryption is being used for a straight URL call");
 		
 		UrlParams = new Dictionary<string, string>();
-        UrlParams.Add("Input", eString);
+        UrlParams.Add("Input", encrypted);
         UrlParams.Add("GameId", config.iv_ID);
         
 		if (LEGOIDFacade.DO_DEBUG) Debug.Log(" +_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_+_");
