@@ -34,7 +34,7 @@ public class XORCoroutine : MonoBehaviour
 	// done gets the coded text, at once for a short text, frames later for a long one
 	public void encrypt(string plain, string key, Action<string> done)
 	{
-		StartCoroutine(Encrypt(Encoding.UTF8.GetBytes(plain ?? string.Empty), KeyBytes(key), done));
+		StartCoroutine(EncryptOverFrames(Encoding.UTF8.GetBytes(plain ?? string.Empty), KeyBytes(key), done));
 	}
 
 	public static string decrypt(string coded, string key)
@@ -44,7 +44,7 @@ public class XORCoroutine : MonoBehaviour
 		return Encoding.UTF8.GetString(bytes);
 	}
 
-	private IEnumerator Encrypt(byte[] bytes, byte[] key, Action<string> done)
+	private IEnumerator EncryptOverFrames(byte[] bytes, byte[] key, Action<string> done)
 	{
 		for (int start = 0; start < bytes.Length; start += _cBytesPerFrame)
 		{
