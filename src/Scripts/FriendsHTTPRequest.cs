@@ -212,8 +212,7 @@ public class FriendsHTTPRequest : MonoBehaviour, IUrlRequest
 		
         if (this.CallFailed != null)
         {
-            FriendsEventData eData = new FriendsEventData(this.ErrorText, String.Empty);
-            this.CallFailed(eData);
+            this.CallFailed(new FriendsEventData(this.ErrorText, String.Empty));
         }
     }
     #region Properties

@@ -155,8 +155,7 @@ public abstract class UnityUrlRequest : MonoBehaviour, IUrlRequest
 		ErrorText = msg;
         if (this.CallFailed != null)
         {
-            StateServiceEventData eData = this.CreateServiceEventData(this.ErrorText, String.Empty);
-            this.CallFailed(eData);
+            this.CallFailed(this.CreateServiceEventData(this.ErrorText, String.Empty));
         }
         Destroy(this.gameObject);
     }
