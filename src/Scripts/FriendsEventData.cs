@@ -72,12 +72,12 @@ public class FriendsEventData : IEventData
 	
 	public string getVal(string key)
 	{
-		return (this.Data.ContainsKey(key))?(string)Data[key]:string.Empty;
+		return (this.Data.ContainsKey(key))?Data[key]:string.Empty;
 	}
 	
 	public int getValAsInt(string key)
 	{
-		return (this.Data.ContainsKey(key))?int.Parse((string)this.Data[key]):0;
+		return (this.Data.ContainsKey(key))?int.Parse(this.Data[key]):0;
 	}
 	
 	#region Properties
@@ -153,13 +153,13 @@ public class StateServiceEventData : Neuron
 		}
 		
         Debug.LogWarning("RESPONSE DUMP: "+responseText);
-        Neuron lufConfig = config == null? null : config.tryGetChild("response");
-		if (lufConfig == null)  // assume old XML by default if no response config is supplied
+        Neuron responseFormat = config == null? null : config.tryGetChild("response");
+		if (responseFormat == null)  // assume old XML by default if no response config is supplied
 		{
             ParseXMLResponse();
 		}
 		else {
-			switch (lufConfig.Text)
+			switch (responseFormat.Text)
 			{
 				case "JSON":
                     ParseJSONResponse();
@@ -242,8 +242,7 @@ public class StateServiceEventData : Neuron
 						UnityEngine.Debug.Log(subNode.Name);	
 						UnityEngine.Debug.Log(subNode.InnerXml);
 					}
-                    Neuron newN = this.addChild(subNode.Name);
-                    newN.Text = subNode.InnerXml;	
+                    this.addChild(subNode.Name).Text = subNode.InnerXml;	
 				}
 			}
 
