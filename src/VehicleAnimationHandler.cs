@@ -224,10 +224,10 @@ public class VehicleAnimationHandler : MonoBehaviour
 			animation[Name(ANIMS.IDLE_FAST)].AddMixingTransform( _idleAnimTransform );
 		}
 		
-		animation[Name(ANIMS.FIRST_ANIM)].enabled = true;
-		animation[Name(ANIMS.FIRST_ANIM)].speed = 0f;
-		animation[Name(ANIMS.FIRST_ANIM)].weight = 1f;
-		animation[Name(ANIMS.FIRST_ANIM)].normalizedTime = 0.5f;
+		animation[Name(ANIMS.FORWARD_TO_BACK)].enabled = true;
+		animation[Name(ANIMS.FORWARD_TO_BACK)].speed = 0f;
+		animation[Name(ANIMS.FORWARD_TO_BACK)].weight = 1f;
+		animation[Name(ANIMS.FORWARD_TO_BACK)].normalizedTime = 0.5f;
 		
 		animation[Name(ANIMS.LEFT_TO_RIGHT)].enabled = true;
 		animation[Name(ANIMS.LEFT_TO_RIGHT)].speed = 0f;
@@ -335,16 +335,16 @@ public class VehicleAnimationHandler : MonoBehaviour
 			_desiredForwardBackData.x *= 0.5f;
 		}
 		
-		animation[Name(ANIMS.FIRST_ANIM)].normalizedTime = Mathf.MoveTowards( animation[Name(ANIMS.FIRST_ANIM)].normalizedTime, _desiredForwardBackData.x, ( _cLeanSpeedMaxForwardBack.x * _pTimeStep ) );
+		animation[Name(ANIMS.FORWARD_TO_BACK)].normalizedTime = Mathf.MoveTowards( animation[Name(ANIMS.FORWARD_TO_BACK)].normalizedTime, _desiredForwardBackData.x, ( _cLeanSpeedMaxForwardBack.x * _pTimeStep ) );
 		
 		
 		_desiredForwardBackData.y = Mathf.Clamp( _desiredForwardBackData.y, _cWeightBounds.x, _cWeightBounds.y );
 		
-		animation[Name(ANIMS.FIRST_ANIM)].weight = _desiredForwardBackData.y;
+		animation[Name(ANIMS.FORWARD_TO_BACK)].weight = _desiredForwardBackData.y;
 
 		if( _vehiclaAnimationDebugRendering )
 		{		
-			Debug.LogWarning( "FRONTBACK - Para:" + animation[Name(ANIMS.FIRST_ANIM)].normalizedTime + " - Desired Para:" + _desiredForwardBackData.x + " - Weight:" + animation[Name(ANIMS.FIRST_ANIM)].weight );
+			Debug.LogWarning( "FRONTBACK - Para:" + animation[Name(ANIMS.FORWARD_TO_BACK)].normalizedTime + " - Desired Para:" + _desiredForwardBackData.x + " - Weight:" + animation[Name(ANIMS.FORWARD_TO_BACK)].weight );
 		}
 		
 		if( _additionalForwardBackData.x != 0.0f )
