@@ -71,7 +71,7 @@ public class CharacterHandler : MonoBehaviour {
 		
 		// get chosen head
 		if(_gameData.ManageGameData(false,
-			                  GameDataFacade.DATA_PARAM.CHAR_DATA_FIRST,
+			                  GameDataFacade.DATA_PARAM.HEAD,
 					          ref GlobalDefines._globalDummyValue))
 		{
 			_chosenHead = GlobalDefines.NameEnum(GlobalDefines._globalDummyValue.String);

@@ -350,7 +350,7 @@ public class VehicleEngine : MonoBehaviour
 			float speedor = 1;
 			float jumping = 1;
 			// gather data
-			if( Facades<GameDataFacade>.Instance.ManageGameData( false, GameDataFacade.DATA_PARAM.SPEEDOR_DATA_FIRST, ref GlobalDefines._globalDummyValue ) )
+			if( Facades<GameDataFacade>.Instance.ManageGameData( false, GameDataFacade.DATA_PARAM.SPEED, ref GlobalDefines._globalDummyValue ) )
 			{
 				speedor = GlobalDefines._globalDummyValue.getNumber();
 			}
