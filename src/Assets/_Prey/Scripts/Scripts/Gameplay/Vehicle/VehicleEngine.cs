@@ -348,7 +348,7 @@ public class VehicleEngine : MonoBehaviour
 		if( Facades<GameDataFacade>.Instance != null )
 		{
 			float speedor = 1;
-			float jumping = 1;
+			float handling = 1;
 			// gather data
 			if( Facades<GameDataFacade>.Instance.ManageGameData( false, GameDataFacade.DATA_PARAM.SPEED, ref GlobalDefines._globalDummyValue ) )
 			{
@@ -357,19 +357,19 @@ public class VehicleEngine : MonoBehaviour
 
 			if( Facades<GameDataFacade>.Instance.ManageGameData( false, GameDataFacade.DATA_PARAM.HANDLING, ref GlobalDefines._globalDummyValue ) )
 			{
-				jumping = GlobalDefines._globalDummyValue.getNumber( );
+				handling = GlobalDefines._globalDummyValue.getNumber( );
 			}
 
-			jumping *= _cNonDriveWheelInAirSlowDownRate;
+			handling *= _cNonDriveWheelInAirSlowDownRate;
 			speedor *= _cNonDriveWheelInAirSlowDownRate;
 
 			// multiply
 			_topSpeed *= speedor;
 			_topSpeedBoost *= speedor;
 			_bottomSpeed *= speedor;
-			_angVelInputVec *= jumping;
-			_angVelMove *= jumping;
-			_angVelOri *= jumping;
+			_angVelInputVec *= handling;
+			_angVelMove *= handling;
+			_angVelOri *= handling;
 		}
 	}
 
