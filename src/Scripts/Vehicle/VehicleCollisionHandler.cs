@@ -73,7 +73,7 @@ public class VehicleCollisionHandler : MonoBehaviour
 
     public void Awake()
     {
-        _engine = (VehicleEngine)GetComponent<VehicleEngine>();
+        _engine = GetComponent<VehicleEngine>();
         _rayCastRadius = _cRayCastRadiusDefault;
         _rayCastLength = _cRayCastLengthDefault;
         _rayCastStartPosLocal1 = new Vector3(-_cRayCastOffsetXDefault, _cRayCastOffsetYDefault, _rayCastLength * -0.5f);
@@ -485,7 +485,7 @@ public class VehicleCollisionHandler : MonoBehaviour
 
     private void LimitOrientVector(ref Vector3 unLimitedOri, VehicleCollisionData collData)
     {
-        _engine = (VehicleEngine)GetComponent<VehicleEngine>();
+        _engine = GetComponent<VehicleEngine>();
 
         if (_engine == null)
         {
