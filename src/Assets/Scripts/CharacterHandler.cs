@@ -136,10 +136,10 @@ public class CharacterHandler : MonoBehaviour {
 		
 		if(routeIndex == 0)
 		{			
-			_chosenHead = (GlobalDefines.CHARACTERS)Random.Range(0,17);
-			_chosenLegs = (GlobalDefines.CHARACTERS)Random.Range(0,17);
-			_chosenTorso = (GlobalDefines.CHARACTERS)Random.Range(0,17);
-			_chosenSpeedor = (GlobalDefines.CHARACTERS)Random.Range(0,17);
+			_chosenHead = (GlobalDefines.CHARACTERS)Random.Range(0,(int)GlobalDefines.CHARACTERS.NUM_CHARACTERS);
+			_chosenLegs = (GlobalDefines.CHARACTERS)Random.Range(0,(int)GlobalDefines.CHARACTERS.NUM_CHARACTERS);
+			_chosenTorso = (GlobalDefines.CHARACTERS)Random.Range(0,(int)GlobalDefines.CHARACTERS.NUM_CHARACTERS);
+			_chosenSpeedor = (GlobalDefines.CHARACTERS)Random.Range(0,(int)GlobalDefines.CHARACTERS.NUM_CHARACTERS);
 			
 			_speciesHead = GlobalDefines.Species(_chosenHead);
 			_speciesSpeedor = GlobalDefines.Species(_chosenSpeedor);
