@@ -30,7 +30,7 @@ public class RipPoint : CheckPoint
 
 	internal override void SendCrossMessage(Transform whoCrossed, ECheckpointCrossDirection whichDireciton)
 	{
-		if (!(whoCrossed == null))
+		if (whoCrossed != null)
 		{
 			whoCrossed.SendMessage("CrossedRipPoint", new CheckpointCrossInfo(this, whichDireciton), SendMessageOptions.DontRequireReceiver);
 		}
