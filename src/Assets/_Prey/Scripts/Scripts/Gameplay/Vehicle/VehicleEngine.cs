@@ -785,14 +785,14 @@ public class VehicleEngine : MonoBehaviour
 		{
 			float newForce = 0f;
 			
-			float f = _throttleInput;
-			if( f == 0.0f )
+			float throttle = _throttleInput;
+			if( throttle == 0.0f )
 			{
 				// when boosting you always add speed, when you let go of throttle but still boosting its BAD to add 0 speed, so we need to treat the throttle input = 1, input is polled in the update framerate so we can test here no prob
-				f = _pIsBoosting ? 1.0f : _throttleInput;
+				throttle = _pIsBoosting ? 1.0f : _throttleInput;
 			}
 
-			newForce = f * _currentEngineForce * rigidbody.mass;
+			newForce = throttle * _currentEngineForce * rigidbody.mass;
 
 			if( !_allowReverse && _reversing && newForce < 0.0f )
 			{
