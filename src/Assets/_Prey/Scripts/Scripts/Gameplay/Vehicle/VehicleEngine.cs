@@ -348,28 +348,28 @@ public class VehicleEngine : MonoBehaviour
 		if( Facades<GameDataFacade>.Instance != null )
 		{
 			float speedor = 1;
-			float jumping = 1;
+			float handling = 1;
 			// gather data
-			if( Facades<GameDataFacade>.Instance.ManageGameData( false, GameDataFacade.DATA_PARAM.SPEEDOR_DATA_FIRST, ref GlobalDefines._globalDummyValue ) )
+			if( Facades<GameDataFacade>.Instance.ManageGameData( false, GameDataFacade.DATA_PARAM.SPEED, ref GlobalDefines._globalDummyValue ) )
 			{
 				speedor = GlobalDefines._globalDummyValue.getNumber();
 			}
 
 			if( Facades<GameDataFacade>.Instance.ManageGameData( false, GameDataFacade.DATA_PARAM.HANDLING, ref GlobalDefines._globalDummyValue ) )
 			{
-				jumping = GlobalDefines._globalDummyValue.getNumber( );
+				handling = GlobalDefines._globalDummyValue.getNumber( );
 			}
 
-			jumping *= _cNonDriveWheelInAirSlowDownRate;
+			handling *= _cNonDriveWheelInAirSlowDownRate;
 			speedor *= _cNonDriveWheelInAirSlowDownRate;
 
 			// multiply
 			_topSpeed *= speedor;
 			_topSpeedBoost *= speedor;
 			_bottomSpeed *= speedor;
-			_angVelInputVec *= jumping;
-			_angVelMove *= jumping;
-			_angVelOri *= jumping;
+			_angVelInputVec *= handling;
+			_angVelMove *= handling;
+			_angVelOri *= handling;
 		}
 	}
 
@@ -785,14 +785,14 @@ public class VehicleEngine : MonoBehaviour
 		{
 			float newForce = 0f;
 			
-			float f = _throttleInput;
-			if( f == 0.0f )
+			float throttle = _throttleInput;
+			if( throttle == 0.0f )
 			{
 				// when boosting you always add speed, when you let go of throttle but still boosting its BAD to add 0 speed, so we need to treat the throttle input = 1, input is polled in the update framerate so we can test here no prob
-				f = _pIsBoosting ? 1.0f : _throttleInput;
+				throttle = _pIsBoosting ? 1.0f : _throttleInput;
 			}
 
-			newForce = f * _currentEngineForce * rigidbody.mass;
+			newForce = throttle * _currentEngineForce * rigidbody.mass;
 
 			if( !_allowReverse && _reversing && newForce < 0.0f )
 			{
