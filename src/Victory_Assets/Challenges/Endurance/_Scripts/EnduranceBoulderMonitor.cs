@@ -17,7 +17,7 @@ public class EnduranceBoulderMonitor : MonoBehaviour {
 	public float _numChis = 0.5f;
 	#endregion
 	public void Awake() {
-		_boxCollider = (BoxCollider)GetComponent<BoxCollider>();
+		_boxCollider = GetComponent<BoxCollider>();
 	}
 	// Use this for initialization
 	void Start () {
