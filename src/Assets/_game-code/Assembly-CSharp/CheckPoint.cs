@@ -118,13 +118,13 @@ public class CheckPoint : MonoBehaviour
 
 	private void Awake()
 	{
-		System.Collections.Generic.List<Transform> list = new System.Collections.Generic.List<Transform>();
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Vehicle");
-		foreach (GameObject gameObject in array)
+		System.Collections.Generic.List<Transform> targets = new System.Collections.Generic.List<Transform>();
+		GameObject[] vehicles = GameObject.FindGameObjectsWithTag("Vehicle");
+		foreach (GameObject vehicle in vehicles)
 		{
-			list.Add(gameObject.transform);
+			targets.Add(vehicle.transform);
 		}
-		_targets = list.ToArray();
+		_targets = targets.ToArray();
 	}
 
 	private void Update()
@@ -163,10 +163,10 @@ public class CheckPoint : MonoBehaviour
 		_prevPos = base.transform.position;
 		_prevRotation = base.transform.rotation;
 		_prevDistAboveGround = _distAboveGround;
-		float num = _width / (float)(_numPoints - 1);
+		float pointSpacing = _width / (float)(_numPoints - 1);
 		for (int i = 0; i < _numPoints; i++)
 		{
-			_linePoints[i] = ((i != 0) ? (_linePoints[i - 1] + base.transform.right * num) : (base.transform.position - base.transform.right * _width / 2f));
+			_linePoints[i] = ((i != 0) ? (_linePoints[i - 1] + base.transform.right * pointSpacing) : (base.transform.position - base.transform.right * _width / 2f));
 			RaycastHit hitInfo;
 			if (Physics.Raycast(_linePoints[i] + Vector3.up * 999f, Vector3.down, out hitInfo, 9999f) && (!hitInfo.collider.renderer || hitInfo.collider.renderer.enabled))
 			{
@@ -189,8 +189,8 @@ public class CheckPoint : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = _numPoints != _prevNumPoints || _width != _prevWidth || base.transform.position != _prevPos || base.transform.rotation != _prevRotation || _distAboveGround != _prevDistAboveGround;
-		if (flag || _linePoints.Length != _numPoints)
+		bool settingsChanged = _numPoints != _prevNumPoints || _width != _prevWidth || base.transform.position != _prevPos || base.transform.rotation != _prevRotation || _distAboveGround != _prevDistAboveGround;
+		if (settingsChanged || _linePoints.Length != _numPoints)
 		{
 			FindNewLinePoints();
 		}
