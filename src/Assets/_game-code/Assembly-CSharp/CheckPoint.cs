@@ -141,8 +141,7 @@ public class CheckPoint : MonoBehaviour
 				_prevTargetPositions[i] = new TargetPos(_targets[i], this);
 			}
 		}
-		TargetPos[] prevTargetPositions = _prevTargetPositions;
-		foreach (TargetPos targetPos in prevTargetPositions)
+		foreach (TargetPos targetPos in _prevTargetPositions)
 		{
 			if (targetPos != null)
 			{
@@ -163,7 +162,7 @@ public class CheckPoint : MonoBehaviour
 		_prevPos = base.transform.position;
 		_prevRotation = base.transform.rotation;
 		_prevDistAboveGround = _distAboveGround;
-		float pointSpacing = _width / (float)(_numPoints - 1);
+		float pointSpacing = _width / (_numPoints - 1);
 		for (int i = 0; i < _numPoints; i++)
 		{
 			_linePoints[i] = ((i != 0) ? (_linePoints[i - 1] + base.transform.right * pointSpacing) : (base.transform.position - base.transform.right * _width / 2f));
