@@ -308,7 +308,7 @@ public class RouteFollower
                 input.brake = 1.0f;
             }
          
-            if (Mathf.Abs (angle) > maxTurnAngle) { // e.g. 45Â°
+            if (Mathf.Abs (angle) > maxTurnAngle) { // e.g. 45°
                 input.steering = Mathf.Sign (angle);
             } else {
                 input.steering = angle / maxTurnAngle;
