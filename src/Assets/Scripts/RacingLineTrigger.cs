@@ -53,15 +53,15 @@ public class RacingLineTrigger : MonoBehaviour
 
 		int i = 0;
 		int numRamps = routes.Count - 1;
-		float rootbandwidth = 1.0f/routes.Count;
+		float routeBandWidth = 1.0f/routes.Count;
 		int routeIndex = -1;
 		if(aheadValue < 0)
 			routeIndex = 0;
 		
 		for(; i < numRamps; ++i)
 		{
-			float t = rootbandwidth*(i+1);
-			float rampValue = t + routes[i].deviance*rootbandwidth;
+			float t = routeBandWidth*(i+1);
+			float rampValue = t + routes[i].deviance*routeBandWidth;
 			float aheadMax = Mathf.Lerp(0, trackRoadWidth, rampValue);
 			if(aheadValue >= aheadLastMax && aheadValue <= aheadMax)
 			{
