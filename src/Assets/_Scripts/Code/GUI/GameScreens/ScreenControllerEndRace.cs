@@ -282,7 +282,7 @@ public class ScreenControllerEndRace : ScreenController
             GlobalInGameData._pReplayPressed = false;
             Facades<FlowFacade>.Instance.FollowLink("SpeedorSaleScreen");
         }
-        else if(GlobalInGameData._pCompletedStage == 1 || GlobalInGameData._pCompletedStage == 2)
+        else if(GlobalInGameData._pCompletedStage == LevelEndStage.kTournament1 || GlobalInGameData._pCompletedStage == LevelEndStage.kTournament2)
         {
             Facades<FlowFacade>.Instance.FollowLink("TournamentSelect");
         }
