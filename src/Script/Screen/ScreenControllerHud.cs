@@ -138,11 +138,6 @@ public class ScreenControllerHud : ScreenController
         {
             VehicleRipCordController.Instance.initialise();
         }
-
-        if(VehicleRipCordController.Instance != null)
-        {
-            VehicleRipCordController.Instance.initialise();
-        }
     }
 
 
