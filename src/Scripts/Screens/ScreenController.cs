@@ -255,7 +255,7 @@ public abstract class ScreenController : MonoBehaviour      // ancestor class th
 			{
 				return _element_Ed.OnGetAnimParametric();
 			}
-			return 98989896f;
+			return GlobalDefines._cInvalidFloat;
 		}
 		
 		internal bool GetAnimPlaying()

@@ -165,7 +165,7 @@ public class ScreenControllerLevelSelect : ScreenController
             SetGuiElements(true);
         }
 
-        if(_currentEffectId!=9898989)
+        if(_currentEffectId!=GlobalDefines._cInvalidInt)
         {
             if (_effectTimer >= _effectDelay)
             {
@@ -199,7 +199,7 @@ public class ScreenControllerLevelSelect : ScreenController
     //==================================================================
     private void UpdateEffects()
     {
-        if( _currentEffectId == 9898989 ) return;
+        if( _currentEffectId == GlobalDefines._cInvalidInt ) return;
 
         if (_routeGoldChiFx[_currentEffectId] == null )                     return;
         if (_routeUnlockFx[_currentEffectId] == null)                       return;
@@ -335,8 +335,8 @@ public class ScreenControllerLevelSelect : ScreenController
 
         if (showFxState!=0)
         {
-            _currentEffectId        = 9898989;
-            GlobalInGameData._pUnlockedRoute    = 9898989;
+            _currentEffectId        = GlobalDefines._cInvalidInt;
+            GlobalInGameData._pUnlockedRoute    = GlobalDefines._cInvalidInt;
         }
         else
         {
