@@ -224,7 +224,7 @@ public class ScreenControllerLevelSelect : ScreenController
 
         SoundManager.Instance.PlayOneShot3DSound("Menu_Select_02", Vector3.zero);
         SaveLevelData();
-        int offset = (GlobalInGameData._pTournamentNum * 6);
+        int offset = (GlobalInGameData._pTournamentNum * GlobalDefines._cNumberOfRoutes);
         GlobalDefines._globalDummyValue.setNumber( (float)(_currentRouteIndex+1+offset));                                               // load last route values
         _gameData.ManageGameData(true, GameDataFacade.DATA_PARAM.GENERAL_DATA_FIRST, ref GlobalDefines._globalDummyValue );
         
@@ -301,7 +301,7 @@ public class ScreenControllerLevelSelect : ScreenController
         
         int tourNum         = GlobalInGameData._pTournamentNum;
         int numRoutes       = _mapElements[tourNum]._maps.Length;
-        int tourOffset      = GlobalInGameData._pTournamentNum * 6;
+        int tourOffset      = GlobalInGameData._pTournamentNum * GlobalDefines._cNumberOfRoutes;
 
         for( int i = 0; i < numRoutes; i++ )
         {
@@ -541,7 +541,7 @@ public class ScreenControllerLevelSelect : ScreenController
             if (m != null)
             {
                 m.isVisible = false;
-                int numRoutes = 6;
+                int numRoutes = GlobalDefines._cNumberOfRoutes;
 
                 for (int i = 0; i < numRoutes; ++i)
                 {
@@ -650,7 +650,7 @@ public class ScreenControllerLevelSelect : ScreenController
     //==================================================================
     private void setupEffects()
     {
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < GlobalDefines._cNumberOfRoutes; i++)
         {
             if (_routeGoldChiFx[i] != null)
             {
@@ -700,7 +700,7 @@ public class ScreenControllerLevelSelect : ScreenController
     //==================================================================
     private void clearEffects()
     {
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < GlobalDefines._cNumberOfRoutes; i++)
         {
             if (_routeGoldChiFx[i] != null)
             {

@@ -98,7 +98,7 @@ public class ScreenControllerTournament : ScreenController
 				{
 					tournamentElements._raceButton.active = false;
 				}
-				for (int j = 0; j < 6; j++)
+				for (int j = 0; j < GlobalDefines._cNumberOfRoutes; j++)
 				{
 					tournamentElements._raceUnlocked[j] = false;
 				}
@@ -131,12 +131,12 @@ public class ScreenControllerTournament : ScreenController
 						tournamentElements._raceButtonNew.active = false;
 					}
 				}
-				for (int k = 0; k < 6; k++)
+				for (int k = 0; k < GlobalDefines._cNumberOfRoutes; k++)
 				{
 					this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, k + 1 + num2);
 					tournamentElements._raceUnlocked[k] = ((int)GlobalDefines._globalDummyValue.getNumber() == 1);
 				}
-				num2 += 6;
+				num2 += GlobalDefines._cNumberOfRoutes;
 				num++;
 			}
 		}
@@ -154,7 +154,7 @@ public class ScreenControllerTournament : ScreenController
 					tournamentElements._lockIcon.visible = false;
 				}
 			}
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < GlobalDefines._cNumberOfRoutes; i++)
 			{
 				if (tournamentElements._raceUnlockBlocks[i] != null)
 				{
@@ -187,7 +187,7 @@ public class ScreenControllerTournament : ScreenController
 				{
 					this.FindSingleGuiObject(ref tournamentElements._lockIcon_Ed, ref tournamentElements._lockIcon);
 				}
-				for (int j = 0; j < 6; j++)
+				for (int j = 0; j < GlobalDefines._cNumberOfRoutes; j++)
 				{
 					if (tournamentElements._raceUnlockBlocks[j] == null)
 					{
@@ -207,7 +207,7 @@ public class ScreenControllerTournament : ScreenController
 			tourneys += (int)GlobalDefines._globalDummyValue.getNumber();
 		}
 		Debug.Log("<<******* UNLOCKED ROUTES = " + tourneys + " ********>>");
-		if (tourneys == 6)
+		if (tourneys == GlobalDefines._cNumberOfRoutes)
 		{
 			this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.STARS_EARNED, ref GlobalDefines._globalDummyValue, 6);
 			if (GlobalDefines._globalDummyValue.getNumber() != 0f)
@@ -223,7 +223,7 @@ public class ScreenControllerTournament : ScreenController
 			tourneys--;
 		}
 		Debug.Log("<<******* UNLOCKED ROUTES = " + tourneys + " ********>>");
-		GlobalInGameData.setTournamentNum(tourneys / 6);
+		GlobalInGameData.setTournamentNum(tourneys / GlobalDefines._cNumberOfRoutes);
 	}
 
 	private void OnBackButtonRelease()
@@ -263,11 +263,11 @@ public class ScreenControllerTournament : ScreenController
 
 		internal GUIObject _raceButtonNew;
 
-		public GUIEd_Object[] _raceUnlockBlocks_Ed = new GUIEd_Object[6];
+		public GUIEd_Object[] _raceUnlockBlocks_Ed = new GUIEd_Object[GlobalDefines._cNumberOfRoutes];
 
-		internal bool[] _raceUnlocked = new bool[6];
+		internal bool[] _raceUnlocked = new bool[GlobalDefines._cNumberOfRoutes];
 
-		internal GUIObject[] _raceUnlockBlocks = new GUIObject[6];
+		internal GUIObject[] _raceUnlockBlocks = new GUIObject[GlobalDefines._cNumberOfRoutes];
 	}
 	#endregion
 }
