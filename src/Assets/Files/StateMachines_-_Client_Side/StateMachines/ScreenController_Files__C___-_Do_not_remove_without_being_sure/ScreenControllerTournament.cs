@@ -73,12 +73,12 @@ public class ScreenControllerTournament : ScreenController
 		{
 			return;
 		}
-		int num = 0;
-		int num2 = 0;
+		int tournamentIndex = 0;
+		int routeOffset = 0;
 
 		foreach (ScreenControllerTournament.TournamentElements tournamentElements in this._tournamentElements)
 		{
-			if (num <= GlobalInGameData._pTournamentNum)
+			if (tournamentIndex <= GlobalInGameData._pTournamentNum)
 			{
 				tournamentElements._unlocked = true;
 			}
@@ -133,11 +133,11 @@ public class ScreenControllerTournament : ScreenController
 				}
 				for (int k = 0; k < GlobalDefines._cNumberOfRoutes; k++)
 				{
-					this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, k + 1 + num2);
+					this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, k + 1 + routeOffset);
 					tournamentElements._raceUnlocked[k] = ((int)GlobalDefines._globalDummyValue.getNumber() == 1);
 				}
-				num2 += GlobalDefines._cNumberOfRoutes;
-				num++;
+				routeOffset += GlobalDefines._cNumberOfRoutes;
+				tournamentIndex++;
 			}
 		}
 	}
