@@ -200,14 +200,14 @@ public class ScreenControllerTournament : ScreenController
 
 	private void findUnlockedRoutes()
 	{
-		int tourneys = 0;
+		int unlockedRoutes = 0;
 		for (int i = 0; i < 12; i++)
 		{
 			this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, i + 1);
-			tourneys += (int)GlobalDefines._globalDummyValue.getNumber();
+			unlockedRoutes += (int)GlobalDefines._globalDummyValue.getNumber();
 		}
-		Debug.Log("<<******* UNLOCKED ROUTES = " + tourneys + " ********>>");
-		if (tourneys == GlobalDefines._cNumberOfRoutes)
+		Debug.Log("<<******* UNLOCKED ROUTES = " + unlockedRoutes + " ********>>");
+		if (unlockedRoutes == GlobalDefines._cNumberOfRoutes)
 		{
 			this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.STARS_EARNED, ref GlobalDefines._globalDummyValue, 6);
 			if (GlobalDefines._globalDummyValue.getNumber() != 0f)
@@ -215,15 +215,15 @@ public class ScreenControllerTournament : ScreenController
 				GlobalDefines._globalDummyValue.setNumber(1f);
 				this._gameData.ManageSavedRouteData(true, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, 7);
 				Debug.Log("AUTO OPENING TOURNAMENT 2");
-				tourneys++;
+				unlockedRoutes++;
 			}
 		}
-		if (tourneys > 0)
+		if (unlockedRoutes > 0)
 		{
-			tourneys--;
+			unlockedRoutes--;
 		}
-		Debug.Log("<<******* UNLOCKED ROUTES = " + tourneys + " ********>>");
-		GlobalInGameData.setTournamentNum(tourneys / GlobalDefines._cNumberOfRoutes);
+		Debug.Log("<<******* UNLOCKED ROUTES = " + unlockedRoutes + " ********>>");
+		GlobalInGameData.setTournamentNum(unlockedRoutes / GlobalDefines._cNumberOfRoutes);
 	}
 
 	private void OnBackButtonRelease()
