@@ -90,8 +90,7 @@ public class ScreenControllerTournament : ScreenController
 			{
 				if (tournamentElements._characters != null)
 				{
-					Color uniformColor = new Color(0.1f, 0.1f, 0.1f, 1f);
-					tournamentElements._characters.uniformColor = uniformColor;
+					tournamentElements._characters.uniformColor = new Color(0.1f, 0.1f, 0.1f, 1f);
 					tournamentElements._raceButtonNew.active = false;
 				}
 				if (tournamentElements._raceButton != null)
