@@ -126,7 +126,7 @@ public class ScreenControllerSplash : ScreenController
 			this.OnDone();
 			return;
 		}
-		bool flag = true;
+		bool isFirstScreen = true;
 		if (this._notSupportedMessage != null)
 		{
 			foreach (GUIObject guiobject in this._notSupportedMessage._objects)
@@ -153,7 +153,7 @@ public class ScreenControllerSplash : ScreenController
 				{
 					if (guiobject2 != null)
 					{
-						if (flag && this._allowAccessToGame)
+						if (isFirstScreen && this._allowAccessToGame)
 						{
 							guiobject2.alphaInShader = (splashElements._reverseAlpha ? 0f : 1f);
 						}
@@ -163,7 +163,7 @@ public class ScreenControllerSplash : ScreenController
 						}
 					}
 				}
-				flag = false;
+				isFirstScreen = false;
 			}
 		}
 	}
