@@ -88,13 +88,13 @@ public class ScreenControllerSplash : ScreenController
 				{
 					this._alpha = 0f;
 					this._alpha = ((!this._screens[this._currentScreen]._reverseAlpha) ? this._alpha : (1f - this._alpha));
-					foreach (GUIObject guiobject2 in this._screens[this._currentScreen]._objects)
+					foreach (GUIObject guiobject in this._screens[this._currentScreen]._objects)
 					{
-						if (guiobject2 != null)
+						if (guiobject != null)
 						{
-							if (guiobject2.alphaInShader != this._alpha)
+							if (guiobject.alphaInShader != this._alpha)
 							{
-								guiobject2.alphaInShader = this._alpha;
+								guiobject.alphaInShader = this._alpha;
 							}
 						}
 					}
@@ -149,17 +149,17 @@ public class ScreenControllerSplash : ScreenController
 		{
 			if (splashElements != null)
 			{
-				foreach (GUIObject guiobject2 in splashElements._objects)
+				foreach (GUIObject guiobject in splashElements._objects)
 				{
-					if (guiobject2 != null)
+					if (guiobject != null)
 					{
 						if (isFirstScreen && this._allowAccessToGame)
 						{
-							guiobject2.alphaInShader = (splashElements._reverseAlpha ? 0f : 1f);
+							guiobject.alphaInShader = (splashElements._reverseAlpha ? 0f : 1f);
 						}
 						else
 						{
-							guiobject2.alphaInShader = (splashElements._reverseAlpha ? 1f : 0f);
+							guiobject.alphaInShader = (splashElements._reverseAlpha ? 1f : 0f);
 						}
 					}
 				}
