@@ -47,8 +47,8 @@ public class ScreenControllerTutorials : ScreenController
 		this._originalTimeScale = Time.timeScale;
 		Time.timeScale = 0f;
 		this._exitPressed = false;
-		this._exitInteration = 3;
-		this._exitCount = 1f;
+		this._exitInteration = _cNumExitFlashes;
+		this._exitCount = _cExitFlash;
 		this._activeType = GlobalInGameData._pCurrentTutorial;
 		this.SetGuiElements();
 		this._waitingForInput = !Input.anyKey;
@@ -87,7 +87,7 @@ public class ScreenControllerTutorials : ScreenController
 		this._exitCount -= Time.realtimeSinceStartup - this._lastGlobaltime;
 		if (this._exitCount < 0f)
 		{
-			this._exitCount = 1f;
+			this._exitCount = _cExitFlash;
 			this._exitInteration--;
 		}
 		if (this._countText != null)
