@@ -171,7 +171,7 @@ public class ScreenControllerTutorials : ScreenController
 							GUIObject guiobject = null;
 							foreach (Neuron neuron in list)
 							{
-								if (!(neuron.getType() != "uiobj"))
+								if (neuron.getType() == "uiobj")
 								{
 									guiobject = (tutorialData._flashObject[j].tryGetChild(neuron.getName()) as GUIObject);
 									guiobject.visible = true;
