@@ -117,7 +117,7 @@ public class ScreenControllerAchievements : ScreenController
 			}				
 		}
 		
-		reOrderValutAchievements();
+		ReorderVaultAchievements();
 		
 		_currentIndex					= 0;
 		
@@ -259,7 +259,7 @@ public class ScreenControllerAchievements : ScreenController
 	#endregion
 	
 	#region - vault funcs
-	private void reOrderValutAchievements()
+	private void ReorderVaultAchievements()
 	{		
 		for(int i = 0; i < _allAchievements.Count; i++)
 		{
