@@ -225,7 +225,7 @@ public class ScreenControllerLevelSelect : ScreenController
         SoundManager.Instance.PlayOneShot3DSound("Menu_Select_02", Vector3.zero);
         SaveLevelData();
         int offset = (GlobalInGameData._pTournamentNum * GlobalDefines._cNumberOfRoutes);
-        GlobalDefines._globalDummyValue.setNumber( (float)(_currentRouteIndex+1+offset));                                               // load last route values
+        GlobalDefines._globalDummyValue.setNumber( _currentRouteIndex+1+offset);                                               // load last route values
         _gameData.ManageGameData(true, GameDataFacade.DATA_PARAM.GENERAL_DATA_FIRST, ref GlobalDefines._globalDummyValue );
         
         if (Facades<GameDataFacade>.Instance != null)
@@ -282,7 +282,7 @@ public class ScreenControllerLevelSelect : ScreenController
     {
         if( _gameData == null )                                             return;
 
-        GlobalDefines._globalDummyValue.setNumber( (float)(_currentRouteIndex+1) );                                               // load last route values
+        GlobalDefines._globalDummyValue.setNumber( _currentRouteIndex+1 );                                               // load last route values
         _gameData.ManageGameData(true, GameDataFacade.DATA_PARAM.LASTROUTE, ref GlobalDefines._globalDummyValue );
     }
 
