@@ -54,7 +54,6 @@ public class ScreenControllerDialog : ScreenController
 	
 	protected override void OnLocationChangeInherited (string[] info)
 	{
-		string targetLink 	= info[0];
 		string confirmState = info[1];
 		
 		ShowPopup (confirmState);
