@@ -51,16 +51,16 @@ public class ScreenControllerLevelSelect : ScreenController
     public class RouteMapElementList
     {
         public GUIEd_Object             tournamentTitle             = null;
-        public RouteMapElements[]       _maps                       = new RouteMapElements[6]{null,null,null,null,null,null};
+        public RouteMapElements[]       _maps                       = new RouteMapElements[GlobalDefines._cNumberOfRoutes]{null,null,null,null,null,null};
     }
 
     public GUIEd_Object[]               TournamentNames             = new GUIEd_Object[3];
     public GUIEd_Object[]               _map_Ed                     = null;
     public GUIEd_Object[]               _partnerSigns_Ed            = new GUIEd_Object[4]{ null, null, null, null };
 
-    public RouteGuiElements[]           _routeElements              = new RouteGuiElements[6]{null, null, null, null, null, null};
-    public ScreenController.ElementFxData[]           _routeUnlockFx             = new ScreenController.ElementFxData[6]{null, null, null, null, null, null};
-    public ScreenController.ElementFxData[]           _routeGoldChiFx            = new ScreenController.ElementFxData[6]{null, null, null, null, null, null};
+    public RouteGuiElements[]           _routeElements              = new RouteGuiElements[GlobalDefines._cNumberOfRoutes]{null, null, null, null, null, null};
+    public ScreenController.ElementFxData[]           _routeUnlockFx             = new ScreenController.ElementFxData[GlobalDefines._cNumberOfRoutes]{null, null, null, null, null, null};
+    public ScreenController.ElementFxData[]           _routeGoldChiFx            = new ScreenController.ElementFxData[GlobalDefines._cNumberOfRoutes]{null, null, null, null, null, null};
 
     public RouteMapElementList[]        _mapElements                = new RouteMapElementList[3];
     private GUIObject[]                 _partnerSigns               = new GUIObject[4]{null,null,null,null};
