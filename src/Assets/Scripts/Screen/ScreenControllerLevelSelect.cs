@@ -19,8 +19,8 @@ public class ScreenControllerLevelSelect : ScreenController
         public GUIEd_Object              _charName_Ed_T2             = null;
         public GUIEd_Object              _lockIcon_Ed                = null;
         public GUIEd_Object              _highlight_Ed               = null;
-        public GUIEd_Object[]            _starsOn_Ed                 = new GUIEd_Object[3]{null,null,null};
-        public GUIEd_Object[]            _starsOff_Ed                = new GUIEd_Object[3]{null,null,null};
+        public GUIEd_Object[]            _starsOn_Ed                 = new GUIEd_Object[_cNumStars]{null,null,null};
+        public GUIEd_Object[]            _starsOff_Ed                = new GUIEd_Object[_cNumStars]{null,null,null};
                        
         internal GUIObject              _charUnLocked               = null;
         internal GUIObject              _charLocked                 = null;
@@ -33,8 +33,8 @@ public class ScreenControllerLevelSelect : ScreenController
         internal GUIObject              _charName_T2                = null;
         internal GUIObject              _lockIcon                   = null;
         internal GUIObject              _highlight                  = null;
-        internal GUIObject[]            _starsOn                    = new GUIObject[3];
-        internal GUIObject[]            _starsOff                   = new GUIObject[3];
+        internal GUIObject[]            _starsOn                    = new GUIObject[_cNumStars];
+        internal GUIObject[]            _starsOff                   = new GUIObject[_cNumStars];
     }
 
     [System.Serializable]
