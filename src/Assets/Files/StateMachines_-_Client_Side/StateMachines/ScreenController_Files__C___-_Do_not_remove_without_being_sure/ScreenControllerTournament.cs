@@ -21,9 +21,9 @@ public class ScreenControllerTournament : ScreenController
 
 	protected override void OnUpdateInherited()
 	{
-		if (_TournamentRef != null)
+		if (_tournamentRef != null)
 		{
-			this._TournamentRef._characters.uniformColor = this._unLockedTournamentCol;
+			this._tournamentRef._characters.uniformColor = this._unLockedTournamentCol;
 			if (this._unLockedTournamentCol.r < 1f)
 			{
 				this._unLockedTournamentCol.r += 0.01f;
@@ -108,7 +108,7 @@ public class ScreenControllerTournament : ScreenController
 				{
 					if (GlobalInGameData._pCompletedStage == 1)
 					{
-						this._TournamentRef = tournamentElements;
+						this._tournamentRef = tournamentElements;
 						this._unLockedTournamentCol.r = 0.1f;
 						this._unLockedTournamentCol.g = 0.1f;
 						this._unLockedTournamentCol.b = 0.1f;
@@ -233,7 +233,7 @@ public class ScreenControllerTournament : ScreenController
 	#endregion
 
 	#region Private fields
-    private TournamentElements _TournamentRef;
+    private TournamentElements _tournamentRef;
     private Color _unLockedTournamentCol = new Color(0.1f, 0.1f, 0.1f, 1f);
 	public ScreenControllerTournament.TournamentElements[] _tournamentElements;
 	#endregion
