@@ -7,7 +7,7 @@ public class ScreenControllerTutorials : ScreenController
 	#region Standard calls
 	protected override void OnScreenActivatedInherited()
 	{
-		this.initialTime = Time.realtimeSinceStartup;
+		this._initialTime = Time.realtimeSinceStartup;
 		this.FindGuiObjects();
 	}
 
@@ -36,7 +36,7 @@ public class ScreenControllerTutorials : ScreenController
 			}
 		}
 		this._lastGlobaltime = Time.realtimeSinceStartup;
-		if (this._lastGlobaltime - this.initialTime > 3f)
+		if (this._lastGlobaltime - this._initialTime > 3f)
 		{
 			this.OnExitPressed();
 		}
@@ -211,7 +211,7 @@ public class ScreenControllerTutorials : ScreenController
 
 	private GlobalDefines.TUTORIALS _activeType;
 
-	private float initialTime;
+	private float _initialTime;
 
 	private GUIObject _titleText;
 
