@@ -47,7 +47,7 @@ public class ScreenControllerTutorials : ScreenController
 		this._originalTimeScale = Time.timeScale;
 		Time.timeScale = 0f;
 		this._exitPressed = false;
-		this._exitInteration = _cNumExitFlashes;
+		this._exitIteration = _cNumExitFlashes;
 		this._exitCount = _cExitFlash;
 		this._activeType = GlobalInGameData._pCurrentTutorial;
 		this.SetGuiElements();
@@ -88,14 +88,14 @@ public class ScreenControllerTutorials : ScreenController
 		if (this._exitCount < 0f)
 		{
 			this._exitCount = _cExitFlash;
-			this._exitInteration--;
+			this._exitIteration--;
 		}
 		if (this._countText != null)
 		{
-			this._countText.guiText = this._exitInteration.ToString();
+			this._countText.guiText = this._exitIteration.ToString();
 			this._countText.active = true;
 		}
-		if (this._exitInteration <= 0)
+		if (this._exitIteration <= 0)
 		{
 			this._activeData = null;
 			Time.timeScale = this._originalTimeScale;
@@ -197,7 +197,7 @@ public class ScreenControllerTutorials : ScreenController
 
 	public GUIEd_Object _countText_Ed;
 
-	private int _exitInteration;
+	private int _exitIteration;
 
 	private bool _waitingForInput;
 
