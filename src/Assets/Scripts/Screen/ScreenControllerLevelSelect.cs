@@ -19,8 +19,8 @@ public class ScreenControllerLevelSelect : ScreenController
         public GUIEd_Object              _charName_Ed_T2             = null;
         public GUIEd_Object              _lockIcon_Ed                = null;
         public GUIEd_Object              _highlight_Ed               = null;
-        public GUIEd_Object[]            _starsOn_Ed                 = new GUIEd_Object[3]{null,null,null};
-        public GUIEd_Object[]            _starsOff_Ed                = new GUIEd_Object[3]{null,null,null};
+        public GUIEd_Object[]            _starsOn_Ed                 = new GUIEd_Object[_cNumStars]{null,null,null};
+        public GUIEd_Object[]            _starsOff_Ed                = new GUIEd_Object[_cNumStars]{null,null,null};
                        
         internal GUIObject              _charUnLocked               = null;
         internal GUIObject              _charLocked                 = null;
@@ -33,8 +33,8 @@ public class ScreenControllerLevelSelect : ScreenController
         internal GUIObject              _charName_T2                = null;
         internal GUIObject              _lockIcon                   = null;
         internal GUIObject              _highlight                  = null;
-        internal GUIObject[]            _starsOn                    = new GUIObject[3];
-        internal GUIObject[]            _starsOff                   = new GUIObject[3];
+        internal GUIObject[]            _starsOn                    = new GUIObject[_cNumStars];
+        internal GUIObject[]            _starsOff                   = new GUIObject[_cNumStars];
     }
 
     [System.Serializable]
@@ -51,16 +51,16 @@ public class ScreenControllerLevelSelect : ScreenController
     public class RouteMapElementList
     {
         public GUIEd_Object             tournamentTitle             = null;
-        public RouteMapElements[]       _maps                       = new RouteMapElements[6]{null,null,null,null,null,null};
+        public RouteMapElements[]       _maps                       = new RouteMapElements[GlobalDefines._cNumberOfRoutes]{null,null,null,null,null,null};
     }
 
     public GUIEd_Object[]               TournamentNames             = new GUIEd_Object[3];
     public GUIEd_Object[]               _map_Ed                     = null;
     public GUIEd_Object[]               _partnerSigns_Ed            = new GUIEd_Object[4]{ null, null, null, null };
 
-    public RouteGuiElements[]           _routeElements              = new RouteGuiElements[6]{null, null, null, null, null, null};
-    public ScreenController.ElementFxData[]           _routeUnlockFx             = new ScreenController.ElementFxData[6]{null, null, null, null, null, null};
-    public ScreenController.ElementFxData[]           _routeGoldChiFx            = new ScreenController.ElementFxData[6]{null, null, null, null, null, null};
+    public RouteGuiElements[]           _routeElements              = new RouteGuiElements[GlobalDefines._cNumberOfRoutes]{null, null, null, null, null, null};
+    public ScreenController.ElementFxData[]           _routeUnlockFx             = new ScreenController.ElementFxData[GlobalDefines._cNumberOfRoutes]{null, null, null, null, null, null};
+    public ScreenController.ElementFxData[]           _routeGoldChiFx            = new ScreenController.ElementFxData[GlobalDefines._cNumberOfRoutes]{null, null, null, null, null, null};
 
     public RouteMapElementList[]        _mapElements                = new RouteMapElementList[3];
     private GUIObject[]                 _partnerSigns               = new GUIObject[4]{null,null,null,null};
@@ -165,7 +165,7 @@ public class ScreenControllerLevelSelect : ScreenController
             SetGuiElements(true);
         }
 
-        if(_currentEffectId!=9898989)
+        if(_currentEffectId!=GlobalDefines._cInvalidInt)
         {
             if (_effectTimer >= _effectDelay)
             {
@@ -199,7 +199,7 @@ public class ScreenControllerLevelSelect : ScreenController
     //==================================================================
     private void UpdateEffects()
     {
-        if( _currentEffectId == 9898989 ) return;
+        if( _currentEffectId == GlobalDefines._cInvalidInt ) return;
 
         if (_routeGoldChiFx[_currentEffectId] == null )                     return;
         if (_routeUnlockFx[_currentEffectId] == null)                       return;
@@ -224,8 +224,8 @@ public class ScreenControllerLevelSelect : ScreenController
 
         SoundManager.Instance.PlayOneShot3DSound("Menu_Select_02", Vector3.zero);
         SaveLevelData();
-        int offset = (GlobalInGameData._pTournamentNum * 6);
-        GlobalDefines._globalDummyValue.setNumber( (float)(_currentRouteIndex+1+offset));                                               // load last route values
+        int offset = (GlobalInGameData._pTournamentNum * GlobalDefines._cNumberOfRoutes);
+        GlobalDefines._globalDummyValue.setNumber( _currentRouteIndex+1+offset);                                               // load last route values
         _gameData.ManageGameData(true, GameDataFacade.DATA_PARAM.GENERAL_DATA_FIRST, ref GlobalDefines._globalDummyValue );
         
         if (Facades<GameDataFacade>.Instance != null)
@@ -282,7 +282,7 @@ public class ScreenControllerLevelSelect : ScreenController
     {
         if( _gameData == null )                                             return;
 
-        GlobalDefines._globalDummyValue.setNumber( (float)(_currentRouteIndex+1) );                                               // load last route values
+        GlobalDefines._globalDummyValue.setNumber( _currentRouteIndex+1 );                                               // load last route values
         _gameData.ManageGameData(true, GameDataFacade.DATA_PARAM.LASTROUTE, ref GlobalDefines._globalDummyValue );
     }
 
@@ -301,7 +301,7 @@ public class ScreenControllerLevelSelect : ScreenController
         
         int tourNum         = GlobalInGameData._pTournamentNum;
         int numRoutes       = _mapElements[tourNum]._maps.Length;
-        int tourOffset      = GlobalInGameData._pTournamentNum * 6;
+        int tourOffset      = GlobalInGameData._pTournamentNum * GlobalDefines._cNumberOfRoutes;
 
         for( int i = 0; i < numRoutes; i++ )
         {
@@ -335,8 +335,8 @@ public class ScreenControllerLevelSelect : ScreenController
 
         if (showFxState!=0)
         {
-            _currentEffectId        = 9898989;
-            GlobalInGameData._pUnlockedRoute    = 9898989;
+            _currentEffectId        = GlobalDefines._cInvalidInt;
+            GlobalInGameData._pUnlockedRoute    = GlobalDefines._cInvalidInt;
         }
         else
         {
@@ -541,7 +541,7 @@ public class ScreenControllerLevelSelect : ScreenController
             if (m != null)
             {
                 m.isVisible = false;
-                int numRoutes = 6;
+                int numRoutes = GlobalDefines._cNumberOfRoutes;
 
                 for (int i = 0; i < numRoutes; ++i)
                 {
@@ -650,7 +650,7 @@ public class ScreenControllerLevelSelect : ScreenController
     //==================================================================
     private void setupEffects()
     {
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < GlobalDefines._cNumberOfRoutes; i++)
         {
             if (_routeGoldChiFx[i] != null)
             {
@@ -700,7 +700,7 @@ public class ScreenControllerLevelSelect : ScreenController
     //==================================================================
     private void clearEffects()
     {
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < GlobalDefines._cNumberOfRoutes; i++)
         {
             if (_routeGoldChiFx[i] != null)
             {

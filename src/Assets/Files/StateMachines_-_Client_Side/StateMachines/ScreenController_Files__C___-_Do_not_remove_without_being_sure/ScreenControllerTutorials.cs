@@ -7,7 +7,7 @@ public class ScreenControllerTutorials : ScreenController
 	#region Standard calls
 	protected override void OnScreenActivatedInherited()
 	{
-		this.initialTime = Time.realtimeSinceStartup;
+		this._initialTime = Time.realtimeSinceStartup;
 		this.FindGuiObjects();
 	}
 
@@ -36,7 +36,7 @@ public class ScreenControllerTutorials : ScreenController
 			}
 		}
 		this._lastGlobaltime = Time.realtimeSinceStartup;
-		if (this._lastGlobaltime - this.initialTime > 3f)
+		if (this._lastGlobaltime - this._initialTime > 3f)
 		{
 			this.OnExitPressed();
 		}
@@ -47,8 +47,8 @@ public class ScreenControllerTutorials : ScreenController
 		this._originalTimeScale = Time.timeScale;
 		Time.timeScale = 0f;
 		this._exitPressed = false;
-		this._exitInteration = 3;
-		this._exitCount = 1f;
+		this._exitIteration = _cNumExitFlashes;
+		this._exitCount = _cExitFlash;
 		this._activeType = GlobalInGameData._pCurrentTutorial;
 		this.SetGuiElements();
 		this._waitingForInput = !Input.anyKey;
@@ -87,15 +87,15 @@ public class ScreenControllerTutorials : ScreenController
 		this._exitCount -= Time.realtimeSinceStartup - this._lastGlobaltime;
 		if (this._exitCount < 0f)
 		{
-			this._exitCount = 1f;
-			this._exitInteration--;
+			this._exitCount = _cExitFlash;
+			this._exitIteration--;
 		}
 		if (this._countText != null)
 		{
-			this._countText.guiText = this._exitInteration.ToString();
+			this._countText.guiText = this._exitIteration.ToString();
 			this._countText.active = true;
 		}
-		if (this._exitInteration <= 0)
+		if (this._exitIteration <= 0)
 		{
 			this._activeData = null;
 			Time.timeScale = this._originalTimeScale;
@@ -171,7 +171,7 @@ public class ScreenControllerTutorials : ScreenController
 							GUIObject guiobject = null;
 							foreach (Neuron neuron in list)
 							{
-								if (!(neuron.getType() != "uiobj"))
+								if (neuron.getType() == "uiobj")
 								{
 									guiobject = (tutorialData._flashObject[j].tryGetChild(neuron.getName()) as GUIObject);
 									guiobject.visible = true;
@@ -197,7 +197,7 @@ public class ScreenControllerTutorials : ScreenController
 
 	public GUIEd_Object _countText_Ed;
 
-	private int _exitInteration;
+	private int _exitIteration;
 
 	private bool _waitingForInput;
 
@@ -211,7 +211,7 @@ public class ScreenControllerTutorials : ScreenController
 
 	private GlobalDefines.TUTORIALS _activeType;
 
-	private float initialTime;
+	private float _initialTime;
 
 	private GUIObject _titleText;
 

@@ -21,9 +21,9 @@ public class ScreenControllerTournament : ScreenController
 
 	protected override void OnUpdateInherited()
 	{
-		if (_TournamentRef != null)
+		if (_tournamentRef != null)
 		{
-			this._TournamentRef._characters.uniformColor = this._unLockedTournamentCol;
+			this._tournamentRef._characters.uniformColor = this._unLockedTournamentCol;
 			if (this._unLockedTournamentCol.r < 1f)
 			{
 				this._unLockedTournamentCol.r += 0.01f;
@@ -73,12 +73,12 @@ public class ScreenControllerTournament : ScreenController
 		{
 			return;
 		}
-		int num = 0;
-		int num2 = 0;
+		int tournamentIndex = 0;
+		int routeOffset = 0;
 
 		foreach (ScreenControllerTournament.TournamentElements tournamentElements in this._tournamentElements)
 		{
-			if (num <= GlobalInGameData._pTournamentNum)
+			if (tournamentIndex <= GlobalInGameData._pTournamentNum)
 			{
 				tournamentElements._unlocked = true;
 			}
@@ -90,15 +90,14 @@ public class ScreenControllerTournament : ScreenController
 			{
 				if (tournamentElements._characters != null)
 				{
-					Color uniformColor = new Color(0.1f, 0.1f, 0.1f, 1f);
-					tournamentElements._characters.uniformColor = uniformColor;
+					tournamentElements._characters.uniformColor = new Color(0.1f, 0.1f, 0.1f, 1f);
 					tournamentElements._raceButtonNew.active = false;
 				}
 				if (tournamentElements._raceButton != null)
 				{
 					tournamentElements._raceButton.active = false;
 				}
-				for (int j = 0; j < 6; j++)
+				for (int j = 0; j < GlobalDefines._cNumberOfRoutes; j++)
 				{
 					tournamentElements._raceUnlocked[j] = false;
 				}
@@ -109,7 +108,7 @@ public class ScreenControllerTournament : ScreenController
 				{
 					if (GlobalInGameData._pCompletedStage == 1)
 					{
-						this._TournamentRef = tournamentElements;
+						this._tournamentRef = tournamentElements;
 						this._unLockedTournamentCol.r = 0.1f;
 						this._unLockedTournamentCol.g = 0.1f;
 						this._unLockedTournamentCol.b = 0.1f;
@@ -131,13 +130,13 @@ public class ScreenControllerTournament : ScreenController
 						tournamentElements._raceButtonNew.active = false;
 					}
 				}
-				for (int k = 0; k < 6; k++)
+				for (int k = 0; k < GlobalDefines._cNumberOfRoutes; k++)
 				{
-					this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, k + 1 + num2);
+					this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, k + 1 + routeOffset);
 					tournamentElements._raceUnlocked[k] = ((int)GlobalDefines._globalDummyValue.getNumber() == 1);
 				}
-				num2 += 6;
-				num++;
+				routeOffset += GlobalDefines._cNumberOfRoutes;
+				tournamentIndex++;
 			}
 		}
 	}
@@ -154,7 +153,7 @@ public class ScreenControllerTournament : ScreenController
 					tournamentElements._lockIcon.visible = false;
 				}
 			}
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < GlobalDefines._cNumberOfRoutes; i++)
 			{
 				if (tournamentElements._raceUnlockBlocks[i] != null)
 				{
@@ -187,7 +186,7 @@ public class ScreenControllerTournament : ScreenController
 				{
 					this.FindSingleGuiObject(ref tournamentElements._lockIcon_Ed, ref tournamentElements._lockIcon);
 				}
-				for (int j = 0; j < 6; j++)
+				for (int j = 0; j < GlobalDefines._cNumberOfRoutes; j++)
 				{
 					if (tournamentElements._raceUnlockBlocks[j] == null)
 					{
@@ -200,14 +199,14 @@ public class ScreenControllerTournament : ScreenController
 
 	private void findUnlockedRoutes()
 	{
-		int tourneys = 0;
+		int unlockedRoutes = 0;
 		for (int i = 0; i < 12; i++)
 		{
 			this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, i + 1);
-			tourneys += (int)GlobalDefines._globalDummyValue.getNumber();
+			unlockedRoutes += (int)GlobalDefines._globalDummyValue.getNumber();
 		}
-		Debug.Log("<<******* UNLOCKED ROUTES = " + tourneys + " ********>>");
-		if (tourneys == 6)
+		Debug.Log("<<******* UNLOCKED ROUTES = " + unlockedRoutes + " ********>>");
+		if (unlockedRoutes == GlobalDefines._cNumberOfRoutes)
 		{
 			this._gameData.ManageSavedRouteData(false, GameDataFacade.DATA_PARAM.STARS_EARNED, ref GlobalDefines._globalDummyValue, 6);
 			if (GlobalDefines._globalDummyValue.getNumber() != 0f)
@@ -215,15 +214,15 @@ public class ScreenControllerTournament : ScreenController
 				GlobalDefines._globalDummyValue.setNumber(1f);
 				this._gameData.ManageSavedRouteData(true, GameDataFacade.DATA_PARAM.SAVED_ROUTE_DATA_FIRST, ref GlobalDefines._globalDummyValue, 7);
 				Debug.Log("AUTO OPENING TOURNAMENT 2");
-				tourneys++;
+				unlockedRoutes++;
 			}
 		}
-		if (tourneys > 0)
+		if (unlockedRoutes > 0)
 		{
-			tourneys--;
+			unlockedRoutes--;
 		}
-		Debug.Log("<<******* UNLOCKED ROUTES = " + tourneys + " ********>>");
-		GlobalInGameData.setTournamentNum(tourneys / 6);
+		Debug.Log("<<******* UNLOCKED ROUTES = " + unlockedRoutes + " ********>>");
+		GlobalInGameData.setTournamentNum(unlockedRoutes / GlobalDefines._cNumberOfRoutes);
 	}
 
 	private void OnBackButtonRelease()
@@ -234,7 +233,7 @@ public class ScreenControllerTournament : ScreenController
 	#endregion
 
 	#region Private fields
-    private TournamentElements _TournamentRef;
+    private TournamentElements _tournamentRef;
     private Color _unLockedTournamentCol = new Color(0.1f, 0.1f, 0.1f, 1f);
 	public ScreenControllerTournament.TournamentElements[] _tournamentElements;
 	#endregion
@@ -263,11 +262,11 @@ public class ScreenControllerTournament : ScreenController
 
 		internal GUIObject _raceButtonNew;
 
-		public GUIEd_Object[] _raceUnlockBlocks_Ed = new GUIEd_Object[6];
+		public GUIEd_Object[] _raceUnlockBlocks_Ed = new GUIEd_Object[GlobalDefines._cNumberOfRoutes];
 
-		internal bool[] _raceUnlocked = new bool[6];
+		internal bool[] _raceUnlocked = new bool[GlobalDefines._cNumberOfRoutes];
 
-		internal GUIObject[] _raceUnlockBlocks = new GUIObject[6];
+		internal GUIObject[] _raceUnlockBlocks = new GUIObject[GlobalDefines._cNumberOfRoutes];
 	}
 	#endregion
 }
